@@ -1,0 +1,27 @@
+using UnityEngine;
+using TalreLin.AccountServices;
+using TalreLin.AccountServices.ModeComponents;
+using Zenject;
+using UnityEngine.SceneManagement;
+using Cysharp.Threading.Tasks;
+using TalreLin.Core;
+using TalreLin.Store;
+using TalreLin.UserBackend;
+using TalreLin.Transitions;
+using TalreLin.Persistence;
+using TalreLin.Diagnostics.Reports;
+
+namespace TalreLin.Geometry.App {
+	public class ServiceLayerModeComponent : ModeComponent {
+		[SerializeField] ServiceLayer expectedServiceLayer;
+		[Inject] IAppContextServiceLayer serviceLayer;
+
+		/// <summary>
+		/// Active only when the injected service layer's type equals the one set in the inspector,
+		/// so one component can show or hide per mode.
+		/// </summary>
+		protected override bool ShouldBeActive() {
+			return serviceLayer.Type == expectedServiceLayer;
+		}
+	}
+}

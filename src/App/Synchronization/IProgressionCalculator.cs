@@ -1,0 +1,12 @@
+using WWTK.Persistence;
+
+namespace TalreLin.Geometry.App.Synchronization
+{
+    public interface IProgressionCalculator
+    {
+        /// <summary>
+        /// Builds a Progression from the persisted data model.
+        /// </summary>
+        Progression Compute(DataPersistenceObjectModel dataPersistenceObjectModel);
+    }
+}

@@ -1,0 +1,21 @@
+using TalreLin.Geometry.Menus.World;
+using TalreLin.Geometry.Menus.World.GameRender;
+using UnityEngine;
+
+namespace TalreLin.Geometry.Menus.ParentsCorner
+{
+    /// <summary>
+    /// Scene script for the parents' area; behaviour comes from ScBase.
+    /// </summary>
+    public class ScParentSCorner : ScBase
+    {
+        void Start()
+        {
+
+        }
+
+        void Update()
+        {
+        }
+	};
+}

@@ -1,0 +1,11 @@
+using TalreLin.Geometry.Skins.Picmin;
+
+namespace TalreLin.Geometry.Skins.Mario
+{
+	/// <summary>
+	/// Uses the Picmin background unchanged.
+	/// </summary>
+	public class SkinMarioBackGround	: SkinPicminBackGround
+	{
+	}
+}
