@@ -1,7 +1,6 @@
 using TalreLin.Geometry.Menus.Intro;
 using TalreLin.Geometry.Menus.Loading;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 public class BT_Quit : MonoBehaviour
 {
@@ -21,7 +20,7 @@ public class BT_Quit : MonoBehaviour
             return;
         }
 
-        if (ScIntro.instance.state == ScIntro.State.None)
+        if (ScIntro.instance.state == ScIntro.State.Intro)
         {
             ScIntro.instance.OnApplicationQuitConfirm();
         }

@@ -26,7 +26,7 @@ namespace TalreLin.Geometry.Actions
 
 		private bool m_Started;
 
-		public ActionPlaySound(string _SoundName, float _Volume, float _WaitLength)
+		public ActionPlaySound(string _SoundName, float _Volume = 1f, float _WaitLength = 0f)
 		{
 			this.m_SoundName = _SoundName;
 			this.m_WaitLength = _WaitLength;

@@ -1,4 +1,3 @@
-using TalreLin.Geometry.Compendium;
 using UnityEngine;
 
 namespace TalreLin.Geometry.Actions

@@ -8,7 +8,6 @@ namespace TalreLin.Geometry.Analytics
     using Kahoot.Profiles;
     using Kahoot.Profiles.Session;
     using System.Collections.Generic;
-    using TalreLin.Geometry.Core.Settings;
 
     /// <summary>
     /// Lazily created singleton that reports level events to analytics and survives scene loads.

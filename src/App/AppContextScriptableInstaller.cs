@@ -18,7 +18,7 @@ using Kahoot.Profiles.Session;
 using Zenject;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using WWTK.Persistence;
+using VALROVIA.Persistence;
 
 namespace TalreLin.Geometry.App {
     

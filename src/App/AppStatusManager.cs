@@ -3,7 +3,7 @@ using TalreLin.Geometry.Audio;
 using TalreLin.Geometry.Localization;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using WWTK.Persistence;
+using VALROVIA.Persistence;
 using Zenject;
 
 namespace TalreLin.Geometry.App {

@@ -3,7 +3,7 @@ using TalreLin.Geometry.Core.Progression;
 using TalreLin.Geometry.Menus.Polydex;
 using Kahoot.Profiles;
 using UnityEngine;
-using WWTK.Persistence;
+using VALROVIA.Persistence;
 using Zenject;
 
 namespace TalreLin.Geometry.App {

@@ -4,12 +4,7 @@ using TalreLin.AccountServices.ModeComponents;
 using Zenject;
 using UnityEngine.SceneManagement;
 using Cysharp.Threading.Tasks;
-using TalreLin.Core;
-using TalreLin.Store;
-using TalreLin.UserBackend;
 using TalreLin.Transitions;
-using TalreLin.Persistence;
-using TalreLin.Diagnostics.Reports;
 
 namespace TalreLin.Geometry.App {
 	public class ServiceLayerModeComponent : ModeComponent {

@@ -12,7 +12,8 @@ namespace TalreLin.Geometry.Audio
 			Rain = 2,
 			Evening = 3,
 			Night = 4,
-			NbMax = 5
+			NbMax = 5,
+			None
 		}
 
 		MeteoState state;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TalreLin.Geometry.Core.Editor;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Display.Buttons;
@@ -11,6 +10,7 @@ using TalreLin.Geometry.Utilities;
 using TalreLin.LegacyGUIElements;
 using TalreLin.Geometry.Core.Display;
 using TalreLin.Geometry.Core.Elements.Characters;
+using SimpleQueue = System.Collections.Queue;
 
 namespace TalreLin.Geometry.Debugging
 {

@@ -90,11 +90,11 @@ namespace TalreLin.Geometry.Debugging
         {
             if (m_ShowCommands)
             {
-                FontManager.Instance.GUILabel(GUIUtility.AdaptToScreenR(new Rect(GUIUtility.RefScreen.x / 2 - 200, 50, 400, 50)), "Command list", FontManager.Style.Medium,TextAnchor.MiddleCenter);
+                FontManager.Instance.GUILabel(GUIUtility.AdaptToScreenR(new Rect(GUIUtility.RefScreen.x / 2 - 200, 50, 400, 50)), "Command list", 2,TextAnchor.MiddleCenter);
                 int lCnt = 0;
                 foreach(var lCode in MonoSingleton<DebugConsoleManager>.Instance.m_DConsoleCodeCallback.Values)
                 {
-                    FontManager.Instance.GUILabel(GUIUtility.AdaptToScreenR(new Rect(150, 120 + lCnt * 30, 1000, 30)), lCode.Name + " : " + lCode.Info, FontManager.Style.Instruction, TextAnchor.MiddleLeft);
+                    FontManager.Instance.GUILabel(GUIUtility.AdaptToScreenR(new Rect(150, 120 + lCnt * 30, 1000, 30)), lCode.Name + " : " + lCode.Info, 1, TextAnchor.MiddleLeft);
                     ++lCnt;
                 }
             }

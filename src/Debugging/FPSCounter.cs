@@ -46,7 +46,7 @@ namespace TalreLin.Geometry.Debugging
         {
             // The readout appears only while the help manager is active.
             if (Core.Help.HelpManager.GetActive())
-                TalreLin.Geometry.Display.FontManager.Instance.GUILabel(m_RLabel, FramesPerSec.ToString() + " fps", TalreLin.Geometry.Display.FontManager.Style.Big, TextAnchor.MiddleCenter);
+                TalreLin.Geometry.Display.FontManager.Instance.GUILabel(m_RLabel, FramesPerSec.ToString() + " fps", 3, TextAnchor.MiddleCenter);
         }
     }
 }

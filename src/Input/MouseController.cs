@@ -2,13 +2,11 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Events;
 using System;
 
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Debugging;
-using TalreLin.Diagnostics.Logs;
 
 using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 

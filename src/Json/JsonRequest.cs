@@ -301,7 +301,7 @@ namespace TalreLin.Geometry.Json
             return AsList(_Name, OptionalField(_Name, _DefaultValue));
         }
 
-        public string OptionalStringField(string _Name, string _DefaultValue)
+        public string OptionalStringField(string _Name, string _DefaultValue = "")
         {
             return AsString(_Name, OptionalField(_Name, _DefaultValue));
         }

@@ -45,7 +45,7 @@ namespace TalreLin.Geometry.Logging
 		
 		public void Warn(string _Format, params object[] _Args)
 		{
-			if(m_Level <= LogLevel.Warn)
+			if(m_Level <= LogLevel.Warning)
 			{
 				Log("WARN", _Format, _Args);
 			}

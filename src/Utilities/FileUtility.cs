@@ -51,7 +51,7 @@ public static class	FileUtility
 		return LvMap;
 	}
 	
-	public static T LoadJson<T>(IJsonSerializable<T> _decodeur , string	_path, bool _interne)
+	public static T LoadJson<T>(IJsonSerializable<T> _decodeur , string	_path, bool _interne = true)
 	{
         string	ContentFichier	=	"";
         Dictionary<string, object>	decode	=	new Dictionary<string, object>();

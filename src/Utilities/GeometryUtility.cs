@@ -90,7 +90,7 @@ public static class GeometryUtility
 		}
 		
 	
-	public static Rect	ZoomRect(Rect	_Src, float	_Fact)
+	public static Rect	ZoomRect(this Rect	_Src, float	_Fact)
 	{
 		Rect	R	=	_Src;
 		
@@ -104,7 +104,7 @@ public static class GeometryUtility
 		return R;
 	}
 	
-	public static Rect	ZoomRect(Rect	_Src, float	_FactW, float	_FactH)
+	public static Rect	ZoomRect(this Rect	_Src, float	_FactW, float	_FactH)
 	{
 		Rect	R	=	_Src;
 		
@@ -129,7 +129,7 @@ public static class GeometryUtility
 		return R;
 	}
 	
-	public static Rect	SyncRectCenter(Rect	_ToSync, Vector2	_Center) 
+	public static Rect	SyncRectCenter(this Rect	_ToSync, Vector2	_Center) 
 	{
 		Rect	R	=	_ToSync;
 		
@@ -139,14 +139,33 @@ public static class GeometryUtility
 		return R;
 	}
 	
-	public static Vector2	GetPosFromRect(Rect	_rct) 
+	public static Vector2	GetPosFromRect(this Rect	_rct) 
 	{
 		return new Vector2(_rct.x, _rct.y);
 	}
 	
-	public static Vector2	GetSizeFromRect(Rect	_rct) 
+	public static Vector2	GetSizeFromRect(this Rect	_rct) 
 	{
 		return new Vector2(_rct.width, _rct.height);
+	}
+	
+	public static Vector2	GetPosition(this Rect	_rct) 
+	{
+		return GetPosFromRect(_rct);
+	}
+	
+	public static Vector2	GetSize(this Rect	_rct) 
+	{
+		return GetSizeFromRect(_rct);
+	}
+	
+	/// <summary>
+	/// Moves the rect itself (it is passed by reference) so its top-left corner is at _Pos.
+	/// </summary>
+	public static void	SetPosition(this ref Rect	_rct, Vector2	_Pos) 
+	{
+		_rct.x	=	_Pos.x;
+		_rct.y	=	_Pos.y;
 	}
 	
 	

@@ -1,4 +1,4 @@
-using WWTK.Persistence;
+using VALROVIA.Persistence;
 
 namespace TalreLin.Geometry.App.Synchronization
 {

@@ -12,7 +12,7 @@ namespace TalreLin.Geometry.App.Synchronization
     using Kahoot.Synchronization;
     using TalreLin.AccountServices.Storage;
     using TalreLin.Geometry.App.Synchronization;
-    using TalreLin.Geometry.Storage;
+    using TalreLin.Geometry.App.Storage;
     using UnityEngine;
     using VALROVIA.Persistence;
 

@@ -155,7 +155,7 @@ namespace TalreLin.Geometry.Core.Actions
                 _center.x = ScreenManager.ScreenStandard.GetSize().x * 0.2f;
             }
 
-            if (ScreenManager.m_Ratio != ScreenManager.ScreenRatio.Ratio_4_3)
+            if (ScreenManager.m_Ratio != ScreenManager.RATIO.Ratio_4_3)
             {
                 if (m_IsDroitier)
                 {

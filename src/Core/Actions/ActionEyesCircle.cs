@@ -48,7 +48,7 @@ namespace TalreLin.Geometry.Core.Actions
 			float num = m_Circle.m_Radius / 3.5f;
 			// The marker shows only if the circle is part of the current context selection, unless
 			// m_ForceAction is set.
-			m_DoAction = (ElementBase.EltListComparaison(_permissif: true, ComboManager.instance.contextManager.currentContextElements, m_Circle) || m_ForceAction);
+			m_DoAction = (ElementBase.EltListComparaison(_listIsTheSame: false, ComboManager.instance.contextManager.currentContextElements, m_Circle) || m_ForceAction);
 			if (m_DoAction)
 			{
 				m_ActS = new ActionSerie();
@@ -64,7 +64,7 @@ namespace TalreLin.Geometry.Core.Actions
 				// makes it return false, the marker shrinks away.
 				ActD.DoActionEvent += delegate
 				{
-					if (!m_ForceAction && !ElementBase.EltListComparaison(_permissif: true, ComboManager.instance.contextManager.currentContextElements, m_Circle))
+					if (!m_ForceAction && !ElementBase.EltListComparaison(_listIsTheSame: false, ComboManager.instance.contextManager.currentContextElements, m_Circle))
 					{
 						return false;
 					}

@@ -1,6 +1,7 @@
 using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Elements;
+using TalreLin.Geometry.Core.Elements.Shapes;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Utilities;
 using UnityEngine;

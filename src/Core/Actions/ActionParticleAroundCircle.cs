@@ -49,7 +49,7 @@ namespace TalreLin.Geometry.Core.Actions {
     }
 
     public override void StartAction() {
-      Vector2 v1 = Input.MouseController.Instance.m_CurrentEvt.m_RealPos - m_Center;
+      Vector2 v1 = Geometry.Input.MouseController.Instance.m_CurrentEvt.m_RealPos - m_Center;
       m_AlphaStart = Mathf.Atan2(v1.y, v1.x);
 
       StartTime = Time.time;

@@ -18,7 +18,7 @@ namespace TalreLin.Geometry.Core.Actions {
     protected UnityEngine.Vector2 m_ZoomPart1 = new UnityEngine.Vector2(2f, 2f);
     protected UnityEngine.Vector2 m_ZoomPart2 = new UnityEngine.Vector2(1f, 1f);
 
-    public ActionPointZoom(ElementPoint element, FxType _FxType) {
+    public ActionPointZoom(ElementPoint element, FxType _FxType = FxType.Custom) {
       this.element = element;
 
       switch (_FxType) {

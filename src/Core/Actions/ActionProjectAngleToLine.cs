@@ -6,7 +6,6 @@ using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Display;
-using TalreLin.Geometry.Extension;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Skins;

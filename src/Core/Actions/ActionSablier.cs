@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 
-using TalreLin.Geometry.Limit;
-using TalreLin.Geometry.Math;
 using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Input;
 
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Audio;
-using TalreLin.Geometry.Animations;
-using TalreLin.Geometry.Scenes;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Debugging;

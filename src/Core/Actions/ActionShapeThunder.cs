@@ -4,7 +4,6 @@ using TalreLin.Geometry.Debugging;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Elements.Shapes;
-using TalreLin.Geometry.Cache;
 
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System;
 using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Audio;
-using TalreLin.Geometry.Scenes;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Input;
 

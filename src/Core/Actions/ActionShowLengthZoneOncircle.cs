@@ -3,15 +3,10 @@ using System.Collections.Generic;
 
 using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Core.Elements;
-using TalreLin.Geometry.Core.Elements.Circles;
-using TalreLin.Geometry.Application;
-using TalreLin.Geometry.Core.Events.Elements;
 using TalreLin.Geometry.Debugging;
 
 using UnityEngine;
 
-using TalreLin.Geometry.Math;
-using TalreLin.Geometry.Core.Rule.Construct;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Core.Elements.Shapes;

@@ -2,11 +2,8 @@ using System;
 
 using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Core.Combos;
-using TalreLin.Geometry.Math;
-using TalreLin.Geometry.Limit;
 using TalreLin.Geometry.Localization;
 using TalreLin.Geometry.Audio;
-using TalreLin.Geometry.Scenes;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Display;

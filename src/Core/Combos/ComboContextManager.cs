@@ -7,6 +7,7 @@ using TalreLin.Geometry.Core.Levels;
 using UnityEngine;
 using TalreLin.Geometry.Core.Elements.Shapes;
 using TalreLin.Geometry.Core.Display;
+using ActCombo = TalreLin.Geometry.Core.Actions.ActCombo;
 
 namespace TalreLin.Geometry.Core.Combos
 {

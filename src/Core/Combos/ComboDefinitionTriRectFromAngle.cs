@@ -84,12 +84,12 @@ namespace TalreLin.Geometry.Core.Combos
                     // Fewer than three shape points means nothing is built.
                     if(LPnt.Count >= 3)
                     {
-                        ElementShapeTriRect triRct = new ElementShapeTriRect(LPnt[0], LPnt[1], LPnt[2]);
+                        ElementShapeTriRect triRct = new ElementShapeTriRect(LPnt[0], LPnt[1], LPnt[2], ElementBase.State.Constructed);
                         triRct.m_DrawCharacter = false;
 
                         // A plain triangle on the same three points is used only as a lookup key
                         // to find the element already in the graph.
-                        ElementShapeTriBase triBaseNew = new ElementShapeTriBase(LPnt[0], LPnt[1], LPnt[2]);
+                        ElementShapeTriBase triBaseNew = new ElementShapeTriBase(LPnt[0], LPnt[1], LPnt[2], ElementBase.State.Constructed);
                         triBaseNew.m_DrawCharacter = false;
 
                         ElementShapeTriBase triBaseExist = (ElementShapeTriBase)LevelController.instance.elementGraphManager.FindIfEltAlreadyExistAndGetElt(triBaseNew);

@@ -117,7 +117,7 @@ namespace TalreLin.Geometry.Core.Combos
         /// "Skin/ShapesHead/but/Cerise3". Angle only uses the second folder part, so "Gold" gives
         /// "Skin/Goal/angle60gold".
         /// </summary>
-        public static string ImageNameFromType(ComboType Type, string _Option, int _NbtElt = 1)
+        public static string ImageNameFromType(ComboType Type, string _Option = "Normal", int _NbtElt = 1)
         {
             string PathFolder1 = "inZeGame";
             string PathFolder2 = "nb";
@@ -393,7 +393,7 @@ namespace TalreLin.Geometry.Core.Combos
                 var json = new JsonRequest(data);
 
                 type = json.OptionnalEnumField("m_Type", ComboType.Length);
-                m_Nb = json.DecodeOptionalInt("m_Nb");
+                m_Nb = json.DecodeOptionalInt("m_Nb", 0);
                 m_GroupID = json.DecodeOptionalInt("m_GroupID", -1);
 
                 crtNb = 0;

@@ -13,6 +13,7 @@ using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Skins.Nigth;
 using TalreLin.Geometry.Utilities;
 using UnityEngine;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Core.Combos
 {

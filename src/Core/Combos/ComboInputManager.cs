@@ -17,6 +17,8 @@ using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Menus.Play;
 using TalreLin.Geometry.Utilities;
 using UnityEngine;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
+using ActCombo = TalreLin.Geometry.Core.Actions.ActCombo;
 
 namespace TalreLin.Geometry.Core.Combos
 {
@@ -292,7 +294,7 @@ namespace TalreLin.Geometry.Core.Combos
             {
                 if (Elt is ElementAngleBase)
                     LevelController.instance.actionManager
-                        .Add(new ActionHightLightLengthOrAngle(Elt, 1f, null));
+                        .Add(new ActionHightLightLengthOrAngle(Elt, 1f));
 
                 if (Elt is ElementLength)
                 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TalreLin.Geometry.Behavior;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Utilities;
@@ -143,7 +142,7 @@ namespace TalreLin.Geometry.Core.Display
 		}
 
 		// BEHAVIOUR
-		public void CreateRibbonMeshFromSkin(SkinLineBase _sklb)
+		public void CreateRibbonMeshFromSkin(SkinEltBase _sklb)
 		{
 			if (m_ObjRoot == null) InitObjRoot();
 			UpdateObjRoot();

@@ -27,7 +27,11 @@ namespace TalreLin.Geometry.Core.Elements
             Target2,
             TargetComplete,
             Constructed,
-            Contextible
+            Contextible,
+            Unconstructed,
+            Default,
+            Satisfy,
+            StarterShock
         }
 
         ////////////////////////////////

@@ -4,7 +4,6 @@ using TalreLin.Geometry.Core.Display;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Json;
 using TalreLin.Geometry.Skins;
-using TalreLin.Geometry.Shapes;
 using TalreLin.Geometry.Utilities;
 
 namespace TalreLin.Geometry.Core.Elements

@@ -3,7 +3,6 @@ using UnityEngine;
 using TalreLin.Geometry.Core.Display;
 using TalreLin.Geometry.Json;
 using TalreLin.Geometry.Skins;
-using TalreLin.Geometry.Shapes;
 using TalreLin.Geometry.Utilities;
 
 namespace TalreLin.Geometry.Core.Elements

@@ -7,13 +7,14 @@ using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Display;
 using TalreLin.Geometry.Core.Elements.Characters;
 using TalreLin.Geometry.Core.Elements.Shapes;
+using TalreLin.Geometry.Core.Help;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Display;
-using TalreLin.Geometry.Gameplay.Help;
 using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Skins;
 using TalreLin.Geometry.Utilities;
 using System.Linq;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 
 namespace TalreLin.Geometry.Core.Elements
@@ -509,7 +510,7 @@ namespace TalreLin.Geometry.Core.Elements
                 ComboManager.instance.contextManager.RefreshFiltre();
                 InitShapeProperties();
 
-                if (LevelController.instance.helpManager.mode == NewHelpManager.ModeHelp.Tutorial)
+                if (LevelController.instance.helpManager.mode == HelpManager.HelpManagerMode.HpPlay)
                 {
                     LevelController.instance.helpManager.player.UpdateRuleDone();
                 }
@@ -580,7 +581,7 @@ namespace TalreLin.Geometry.Core.Elements
         /// Same-type matches are compared directly. Cargo elements also search their own
         /// sub-elements, whatever the type.
         /// </summary>
-        public bool FindIfEltAlreadyExist(ElementBase element, SnapManager.AcceptSnap _AcceptedState)
+        public bool FindIfEltAlreadyExist(ElementBase element, SnapManager.AcceptSnap _AcceptedState = SnapManager.AcceptSnap.All)
         {
             List<ElementBase> di = GetFullElements();
             for (int i = 0; i < di.Count; i++)

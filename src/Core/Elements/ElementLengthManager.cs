@@ -7,13 +7,9 @@ using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Core.Actions.ActCombo;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Display;
-using TalreLin.Geometry.Core.Displayers;
-using TalreLin.Geometry.Core.Elements.Interface;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Utilities;
-using TalreLin.Geometry.Sound;
 using TalreLin.Geometry.Core.Elements.Shapes;
-using TalreLin.Utilities;
 
 namespace TalreLin.Geometry.Core.Elements
 {

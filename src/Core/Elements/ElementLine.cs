@@ -7,10 +7,7 @@ using System;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Skins;
 using TalreLin.Geometry.Core.Levels;
-using TalreLin.Geometry.Core.Displayers;
 using TalreLin.Geometry.Utilities;
-using TalreLin.Geometry.Sound;
-using TalreLin.Easing;
 
 namespace TalreLin.Geometry.Core.Elements
 {

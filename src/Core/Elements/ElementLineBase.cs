@@ -4,18 +4,11 @@ using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Json;
 using TalreLin.Geometry.Skins;
-using TalreLin.Geometry.Core.Elements.Interface;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Core.Display;
-using TalreLin.Geometry.Text;
-using TalreLin.Easing;
 using UnityEngine.SceneManagement;
-using TalreLin.Geometry.Core.Displayers;
-using TalreLin.Geometry.Core.Display.Previews;
 using TalreLin.Geometry.Core.Levels;
-using TalreLin.Utilities;
 using TalreLin.Geometry.Utilities;
-using TalreLin.Geometry.Core.Commands;
 
 namespace TalreLin.Geometry.Core.Elements
 {

@@ -124,7 +124,7 @@ namespace TalreLin.Geometry.Core.Elements
             JsonRequest jr = new JsonRequest(data);
             m_Pos = jr.DecodeType<Vector2>("m_Pos");
             // Optional, so older saves without this key still load.
-            m_IsMinimized = jr.DecodeOptionalBool("m_IsMinimized");
+            m_IsMinimized = jr.DecodeOptionalBool("m_IsMinimized", m_IsMinimized);
             return this;
         }
 

@@ -93,7 +93,7 @@ namespace TalreLin.Geometry.Core.Help
         public void Init()
         {
             // Mode change button
-            if (UnityEngine.Application.isEditor && !AppStatusManager.m_ProdVersion && levelController.mode == LevelController.LevelControllerMode.Normal && active)
+            if (UnityEngine.Application.isEditor && !AppStatusManager.m_ProdVersion && levelController.mode == LevelController.Mode.Play && active)
             {
                 ButtonValue<HelpManagerMode> buttonMode = new ButtonValue<HelpManagerMode>(mode, "HelpMode", new Vector2(0.9f, 0.9f), new Vector2(80, 80), true, false);
                 // Switching mode re-runs Init so the recorder is reset and the play record

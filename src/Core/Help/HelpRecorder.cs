@@ -25,7 +25,7 @@ namespace TalreLin.Geometry.Core.Help
             currentElements.AddRange(LevelController.instance.elementGraphManager.GetFullElements());
         }
 
-        public void AddNewRule(string _name, List<ElementBase> _startElt, List<ElementBase> _lElt)
+        public void AddNewRule(string _name, List<ElementBase> _startElt, List<ElementBase> _lElt = null)
         {
             var allElements = new List<ElementBase>();
             var levelElements = LevelController.instance.elementGraphManager.GetFullElements();

@@ -9,7 +9,6 @@ using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Rules;
 using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Core.Display;
-using SimpleJSON;
 using TalreLin.Geometry.Skins;
 using TalreLin.Geometry.Skins.Fx;
 using TalreLin.Geometry.Input;

@@ -39,7 +39,7 @@ namespace TalreLin.Geometry.Core.Levels
 
         public string Serialize()
         {
-            return Json.Serialize(GetData());
+            return Json.Json.Serialize(GetData());
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace TalreLin.Geometry.Core.Levels
         /// Replaces the previous contents rather than appending, unlike the chapter and level
         /// banks.
         /// </summary>
-        public void Load(string directoryPath, bool isInternal)
+        public void Load(string directoryPath, bool isInternal = true)
         {
             Books.Clear();
             var books = new List<Book>();

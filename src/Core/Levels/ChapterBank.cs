@@ -35,7 +35,7 @@ namespace TalreLin.Geometry.Core.Levels
             chapters.AddRange(_chapters);
         }
 
-        public void LoadChapter(string _pathFile, bool _interne)
+        public void LoadChapter(string _pathFile, bool _interne = true)
         {
             var chap = new Chapter();
             chap = FileUtility.LoadJson(new Chapter(), _pathFile, _interne);

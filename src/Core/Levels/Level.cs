@@ -71,13 +71,13 @@ namespace TalreLin.Geometry.Core.Levels
             level.theorems = request.DecodeListType<string>("m_LActiveTheorem");
             level.goals = request.DecodeListType("m_LGoalDesc", ComboGoalManager.ComboDescriptorFactory.Instance);
             level.inputMode = request.DecodeOptionalEnum("m_StartInputMode", LevelController.InputMode.Rule);
-            level.useSwitchModeButton = request.DecodeOptionalBool("m_UseSwitchModeButton");
-            level.zoomStart = request.DecodeOptionalFloat("m_ZoomStart");
+            level.useSwitchModeButton = request.DecodeOptionalBool("m_UseSwitchModeButton", level.useSwitchModeButton);
+            level.zoomStart = request.DecodeOptionalFloat("m_ZoomStart", level.zoomStart);
             // A missing zoom position falls back to the screen centre when the level is read, not
             // the constructor's zero.
             level.zoomPos = request.DecodeOptionalVector2("m_ZoomPos", ScreenManager.ScreenReal.center);
-            level.zoomAngle = request.DecodeOptionalFloat("m_ZoomAngle");
-            level.zoomMacaron = request.DecodeOptionalFloat("m_ZoomMacaron");
+            level.zoomAngle = request.DecodeOptionalFloat("m_ZoomAngle", level.zoomAngle);
+            level.zoomMacaron = request.DecodeOptionalFloat("m_ZoomMacaron", level.zoomMacaron);
             return level;
         }
 
@@ -116,7 +116,7 @@ namespace TalreLin.Geometry.Core.Levels
 
         public string Serialize()
         {
-            return Json.Serialize(GetData());
+            return Json.Json.Serialize(GetData());
         }
     }
 }

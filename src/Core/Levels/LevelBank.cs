@@ -33,7 +33,7 @@ namespace TalreLin.Geometry.Core.Levels
         /// Appends to the existing levels without removing duplicates; GetLevel returns the
         /// earliest of a name.
         /// </summary>
-        public void Load(string path, bool isInternal)
+        public void Load(string path, bool isInternal = true)
         {
             var levels = new List<Level>();
             levels = FileUtility.LoadJsonDirectory(new Level(), path, isInternal);
@@ -41,7 +41,7 @@ namespace TalreLin.Geometry.Core.Levels
         }
 
         // WARNING can return null
-        public static Level LoadLevel(string path, bool isInternal)
+        public static Level LoadLevel(string path, bool isInternal = true)
         {
             // The color manager is initialized before parsing, so a level can be read even when
             // the bank was not used first.
@@ -51,7 +51,7 @@ namespace TalreLin.Geometry.Core.Levels
         }
 
         // WARNING can return null
-        public Level LoadAndStoreLevel(string path, bool isInternal)
+        public Level LoadAndStoreLevel(string path, bool isInternal = true)
         {
             var level = LoadLevel(path, isInternal);
             if (level != null)

@@ -48,7 +48,8 @@ namespace TalreLin.Geometry.Core.Levels
         public enum InputMode
         {
             Rule,
-            Combo
+            Combo,
+            Button
         }
 
         public static LevelController instance;

@@ -388,7 +388,7 @@ namespace TalreLin.Geometry.Core.Levels {
             };
         }
         public string Serialize() {
-            return Json.Serialize(GetData());
+            return Json.Json.Serialize(GetData());
         }
     }
 }

@@ -203,7 +203,7 @@ namespace TalreLin.Geometry.Core.Levels
                 m_LCoinsGain.Add(0);
                 m_CrtCoinsGain = 0;
 
-                if (levelController.state == LevelController.State.EnCours)
+                if (levelController.state == LevelController.State.Started)
                     levelController.moveCounter++;
             }
         }

@@ -3,7 +3,6 @@ using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Display.Buttons;
-using TalreLin.Geometry.Display.Buttons.Tools;
 using TalreLin.Geometry.Input;
 using System.Collections.Generic;
 using UnityEngine;

@@ -204,7 +204,7 @@ namespace TalreLin.Geometry.Core.Rules
                 ElementPoint ElementPointRadius = (ElementPoint)_lEltB[1];
 
                 // The first point is the center and the second gives the radius.
-                ElementCircle newCircle = new ElementCircle(ElementPointCenter.m_Pos, ElementPointRadius.m_Pos);
+                ElementCircle newCircle = new ElementCircle(ElementPointCenter.m_Pos, ElementPointRadius.m_Pos, ElementBase.State.Constructed);
                 _graph.AddElt(newCircle);
                 return true;
             }
@@ -294,7 +294,7 @@ namespace TalreLin.Geometry.Core.Rules
                 // radius of the circle gets a new length.
                 if (_Arc == null || _Arc.IsInArc(_CrtCircle.m_Center, TalreLin.Geometry.Utilities.EqualityUtility.AreSamePoint(CenterPos, LsegFound[i].m_P2, 0.001f) ? LsegFound[i].m_P1 : LsegFound[i].m_P2))
                 {
-                    ElementLength EltLen = new ElementLength(LsegFound[i].m_P1, LsegFound[i].m_P2);
+                    ElementLength EltLen = new ElementLength(LsegFound[i].m_P1, LsegFound[i].m_P2, ElementBase.State.Constructed);
                     _LCreatedLength.Add(EltLen);
                 }
             }
@@ -441,7 +441,7 @@ namespace TalreLin.Geometry.Core.Rules
                 }
                 else
                 {
-                    elementLength = new ElementLength(elementSegDest);
+                    elementLength = new ElementLength(elementSegDest, ElementBase.State.Constructed);
                     elementLength.SetGroupID(elementLenSrc.m_GroupID);
                     LevelController.GetGraphMgr().AddElt(elementLength);
                 }

@@ -5,7 +5,6 @@ using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Display.Buttons;
-using TalreLin.Geometry.Builders;
 using TalreLin.Geometry.Utilities;
 using UnityEngine;
 

@@ -1,17 +1,13 @@
 using TalreLin.Geometry.Actions;
-using TalreLin.Geometry.AnimCore;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Core.Combos;
-using TalreLin.Geometry.Core.Editor;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Elements.Characters;
-using TalreLin.Geometry.Core.Elements.Tools;
 using TalreLin.Geometry.Core.Help;
 using TalreLin.Geometry.Core.Input;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Display.Buttons;
-using TalreLin.Geometry.Graph;
 using TalreLin.Geometry.Utilities;
 using UnityEngine;
 using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;

@@ -1,13 +1,10 @@
-using TalreLin.Geometry.AnimCore;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Core.Combos;
-using TalreLin.Geometry.Core.Editor;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Elements.Characters;
 using TalreLin.Geometry.Core.Help;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Tutorials.Anims;
-using TalreLin.Geometry.Graph;
 using TalreLin.Geometry.Utilities;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,16 +1,15 @@
 using System.Collections.Generic;
 using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Core.Combos;
-using TalreLin.Geometry.Core.Controllers;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Elements.Shapes;
-using TalreLin.Geometry.Core.Inputs;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Utilities;
-using TalreLin.Geometry.Utilities.ExtensionMethods;
 using UnityEngine;
 using TalreLin.Geometry.Core.Tutorials.Anims;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
+using ActCombo = TalreLin.Geometry.Core.Actions.ActCombo;
 
 namespace TalreLin.Geometry.Core.Tutorials
 {

@@ -2,16 +2,14 @@ using System;
 using System.Collections.Generic;
 using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Core.Combos;
-using TalreLin.Geometry.Core.Controllers;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Elements.Shapes;
-using TalreLin.Geometry.Core.Inputs;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Tutorials.Anims;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Utilities;
-using TalreLin.Geometry.Utilities.ExtensionMethods;
 using UnityEngine;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Core.Tutorials
 {

@@ -4,6 +4,7 @@ using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Tutorials.Anims;
 using TalreLin.Geometry.Utilities;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Core.Tutorials
 {

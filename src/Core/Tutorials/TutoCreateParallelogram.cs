@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using TalreLin.Geometry.Core.Tutorials.Anims;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Elements.Shapes;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Core.Tutorials
 {

@@ -5,12 +5,6 @@ using TalreLin.Geometry.Core.Tutorials.Anims;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Actions.ActCombo;
 using TalreLin.Geometry.Display;
-using TalreLin.Geometry.GGM.Display;
-using TalreLin.Geometry.Core.CardSystem;
-using TalreLin.Geometry.Core.Resources;
-using TalreLin.Geometry.Core.Prolls;
-using TalreLin.Geometry.Core.Sounds;
-using TalreLin.Geometry.GGM.Data.LevelDesign.Worlds.Elements.EltTuto;
 using TalreLin.Geometry.Core.Levels;
 using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 

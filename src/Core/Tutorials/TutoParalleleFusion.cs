@@ -4,6 +4,7 @@ using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Tutorials.Anims;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Utilities;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Core.Tutorials {
 	//===========================================================================================

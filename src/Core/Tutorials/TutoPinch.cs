@@ -2,6 +2,7 @@ using UnityEngine;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Core.Tutorials.Anims;
 using TalreLin.Geometry.Input;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Core.Tutorials {
 	//===========================================================================================

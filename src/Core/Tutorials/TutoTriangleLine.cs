@@ -4,6 +4,7 @@ using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Core.Tutorials.Anims;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Core.Tutorials
 {

@@ -45,7 +45,7 @@ namespace TalreLin.Geometry.Display.Buttons
 
 
 
-        public ButtonValue(T _default, string _name, Rect _R,bool _writeEnabled = true, bool _option = false) :
+        public ButtonValue(T _default, string _name, Rect _R = default,bool _writeEnabled = true, bool _option = false) :
             this(_default, _name, ScreenManager.m_Inst.PixelToPctgScreen(TalreLin.Geometry.Utilities.GeometryUtility.GetPosFromRect(_R)), TalreLin.Geometry.Utilities.GeometryUtility.GetSizeFromRect(_R), _writeEnabled, _option)
         {
              

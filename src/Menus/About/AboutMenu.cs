@@ -4,12 +4,12 @@ using TalreLin.LegacyGUIElements;
 
 using TalreLin.Geometry.Analytics;
 using TalreLin.Geometry.App;
-using TalreLin.Geometry.Encoding;
 using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Localization;
 using TalreLin.Geometry.Menus.Intro;
 using TalreLin.Geometry.Social;
 using TalreLin.Geometry.Utilities;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Menus.About
 {

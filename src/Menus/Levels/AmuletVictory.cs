@@ -204,7 +204,7 @@ namespace TalreLin.Geometry.Menus.Levels
             if (!m_DoAmulette)
             {
 
-                if (Input.GetButtonUp("Fire1"))
+                if (UnityEngine.Input.GetButtonUp("Fire1"))
                 {
                     ScWorldMap.GoToChapter = ScWorldMap.CurrentChapterNumber;
                     ScWorldMap.JustFinishChapter = true;

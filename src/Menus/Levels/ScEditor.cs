@@ -737,7 +737,7 @@ namespace TalreLin.Geometry.Menus.Levels
                 }
                 m_DActivatedCombo.Add(_Name, _Activated);
             }
-            for (int i = 0; i < (int)ComboInputManager.Theorem.Nb; i++)
+            for (int i = 0; i < (int)ComboInputManager.Theorem.NbMax; i++)
             {
                 string _Name = ((ComboInputManager.Theorem)i).ToString();
                 bool _Activated = false;

@@ -437,7 +437,7 @@ namespace TalreLin.Geometry.Menus.Levels
             // one second.
             ActionParallel actionParallel = new ActionParallel();
             actionParallel.AddAction(new ActionZoomMove(GUIUtility.zoomFactor, 20f, 1f));
-            var ActIn = new ActionInterpolate(InterpolationUtility.Equations.Linear, 0.0f, 1f, 1f, (AnimationCurve) null);
+            var ActIn = new ActionInterpolate(InterpolationUtility.Equations.Linear, 0.0f, 1f, 1f, null);
             ActIn.updateValueCallback += () =>
             {
                 SkinPorteBackGround.m_Opacite = ActIn.GetValue();
@@ -484,7 +484,7 @@ namespace TalreLin.Geometry.Menus.Levels
             m_ActS = new ActionSerie();
             var actionParallel = new ActionParallel();
             actionParallel.AddAction(new ActionZoomMove(20f, 1.5f, 1f));
-            var ActIn = new ActionInterpolate(InterpolationUtility.Equations.Linear, 1f, 0.0f, 1f, (AnimationCurve) null);
+            var ActIn = new ActionInterpolate(InterpolationUtility.Equations.Linear, 1f, 0.0f, 1f, null);
             ActIn.updateValueCallback += () =>
             {
                 SkinPorteBackGround.m_Opacite = ActIn.GetValue();

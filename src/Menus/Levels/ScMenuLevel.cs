@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Serialization;
 using Zenject;
 using TalreLin.Geometry.App;
-using Ralvania.Profiles;
+using Kahoot.Profiles;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Progression;
 using TalreLin.Geometry.Core.Tutorials;

@@ -377,7 +377,7 @@ namespace TalreLin.Geometry.Menus.Options
             // Restores GUI.color so later GUI drawing is not tinted.
             GUI.color = C;
 
-            if (DebugManager.m_ShowDebug != DebugManager.ShowDebug.Off)
+            if (DebugManager.m_ShowDebug != DebugManager.ShowDebugStatus.Nothing)
             {
                 GUI.Label(new Rect(Screen.width - 100, 10, 100, 25), "Debug " + DebugManager.m_ShowDebug);
             }

@@ -2,10 +2,8 @@ using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Audio;
 using TalreLin.Geometry.Menus.Intro;
 using TalreLin.Geometry.Menus.World;
-using TalreLin.Geometry.Menus.World.GameRender;
 using TalreLin.Geometry.Social;
 using TalreLin.Geometry.Utilities;
-using TalreLin.UniRXExtensions;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -16,7 +16,7 @@ namespace TalreLin.Geometry.Menus.ParentsCorner
         void Update()
         {
 
-            if (Input.GetKeyDown(KeyCode.Escape))
+            if (UnityEngine.Input.GetKeyDown(KeyCode.Escape))
             {
                 // Reuses the click handler so both inputs take the same path.
                 OnMouseUpAsButton();

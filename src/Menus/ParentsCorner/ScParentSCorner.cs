@@ -1,5 +1,4 @@
 using TalreLin.Geometry.Menus.World;
-using TalreLin.Geometry.Menus.World.GameRender;
 using UnityEngine;
 
 namespace TalreLin.Geometry.Menus.ParentsCorner

@@ -41,7 +41,7 @@ namespace TalreLin.Geometry.Menus.ParentsCorner
             {
                 // Mouse position in world units, so the delta matches the text root's world
                 // position.
-                m_Pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                m_Pos = Camera.main.ScreenToWorldPoint(UnityEngine.Input.mousePosition);
 
                 // First frame of a drag has no previous point, so the delta starts at zero.
                 if (m_LastPos == Vector3.zero)
@@ -110,7 +110,7 @@ namespace TalreLin.Geometry.Menus.ParentsCorner
 
             // Checked globally, since releasing outside the collider sends no OnMouseUp to this
             // object.
-            if (Input.GetMouseButtonUp(0))
+            if (UnityEngine.Input.GetMouseButtonUp(0))
             {
                 m_DragDown = false;
             }
@@ -123,7 +123,7 @@ namespace TalreLin.Geometry.Menus.ParentsCorner
         {
             m_DragDown = true;
 
-            m_DragStartPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            m_DragStartPos = Camera.main.ScreenToWorldPoint(UnityEngine.Input.mousePosition);
             m_DeltaDrag = Vector3.zero;
             m_LastPos = Vector3.zero;
             m_Pos = Vector3.zero;

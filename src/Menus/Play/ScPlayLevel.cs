@@ -10,7 +10,6 @@ using TalreLin.Geometry.Audio;
 using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Core.Actions.ActCombo;
 using TalreLin.Geometry.Core.Combos;
-using TalreLin.Geometry.Core.Combos.ActSyn;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Elements.Characters;
 using TalreLin.Geometry.Core.Elements.Characters.Behaviour;
@@ -22,7 +21,7 @@ using TalreLin.Geometry.Menus.Levels;
 using TalreLin.Geometry.Menus.Popups;
 using TalreLin.Geometry.Menus.World;
 using TalreLin.Geometry.Utilities;
-using Ralvania.Family;
+using Kahoot.Family;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Serialization;
@@ -1331,7 +1330,7 @@ namespace TalreLin.Geometry.Menus.Play
 						this.appContextServiceLayer.RequestRateApp().Subscribe(x =>
 						{
 							Debug.Log("requesting review result:" + x);
-						}, ex => { Debug.LogException(new Exception("exception requesting review")); }).AddTo(RalvaniaFamilyManager.Instance);
+						}, ex => { Debug.LogException(new Exception("exception requesting review")); }).AddTo(KahootFamilyManager.Instance);
 					}
 					else
 					{

@@ -529,7 +529,7 @@ namespace TalreLin.Geometry.Menus.Polydex
                 {
                     LevelStatus levelStatus = chapterStatus.levels[j];
                     if (BT_Level.m_DLevelState.ContainsKey(levelStatus.id) &&
-                        BT_Level.m_DLevelState[levelStatus.id] != BT_Level.LevelState.Locked)
+                        BT_Level.m_DLevelState[levelStatus.id] != BT_Level.LvState.Closed)
                     {
                         AddLevelBadge(levelStatus, chapter);
                     }

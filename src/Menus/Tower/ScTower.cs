@@ -15,6 +15,7 @@ using TalreLin.Geometry.Skins.Porte;
 using TalreLin.Geometry.Utilities;
 using UnityEngine;
 using Zenject;
+using GUIUtility = TalreLin.Geometry.Utilities.GUIUtility;
 
 namespace TalreLin.Geometry.Menus.Tower
 {
@@ -30,7 +31,7 @@ namespace TalreLin.Geometry.Menus.Tower
             Demo
         };
 
-        [Inject] private Ralvania.Profiles.IProfile profile;
+        [Inject] private Kahoot.Profiles.IProfile profile;
 
         public Mode m_Mode;
 

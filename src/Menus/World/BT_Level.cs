@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 
 using TalreLin.Geometry.Core;
-using TalreLin.Geometry.Ragnarok;
 using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Audio;
 using TalreLin.Geometry.Core.Levels;
@@ -138,14 +137,14 @@ namespace TalreLin.Geometry.Menus.World
 		public bool m_Clickable = true;
 		void OnMouseDown()
 		{
-			m_DownPos = (Vector2)Input.mousePosition;
+			m_DownPos = (Vector2)UnityEngine.Input.mousePosition;
 		}
 		void OnMouseUpAsButton ()
 		{
 			if(PartyGame.isRunning)
 				return;
 			// A release more than 20 pixels from the press counts as a drag of the map, not a tap.
-			if(Vector2.Distance(m_DownPos,(Vector2)Input.mousePosition)>20)
+			if(Vector2.Distance(m_DownPos,(Vector2)UnityEngine.Input.mousePosition)>20)
 			{
 				return;
 			}
@@ -159,7 +158,7 @@ namespace TalreLin.Geometry.Menus.World
 			// this one, so overlapping colliders resolve to the closest button. Needs at least one
 			// button under "Levels".
 			BT_Level[]allG = GameObject.Find("Levels").GetComponentsInChildren<BT_Level>();
-			Vector3 p = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+			Vector3 p = Camera.main.ScreenToWorldPoint(UnityEngine.Input.mousePosition);
 			float dMin = Vector3.Distance(p,allG[0].transform.position);
 			
 			BT_Level levelsss = allG[0];

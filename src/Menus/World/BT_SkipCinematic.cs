@@ -55,7 +55,7 @@ namespace TalreLin.Geometry.Menus.World
 				}
 			}
 			// Interruption avec échap
-			if(Cinematic_Intro.Instance.IsPlaying && Input.GetKeyUp(KeyCode.Escape))
+			if(Cinematic_Intro.Instance.IsPlaying && UnityEngine.Input.GetKeyUp(KeyCode.Escape))
 			{
 				OnMouseUpAsButton();
 			}

@@ -59,15 +59,15 @@ namespace TalreLin.Geometry.Menus.World
 			if(PartyGame.isRunning)
 				return;
 			
-			if( Input.GetMouseButtonDown(0))
+			if( UnityEngine.Input.GetMouseButtonDown(0))
 			{
 				MDown();
 			}
-			if( Input.GetMouseButtonUp(0))
+			if( UnityEngine.Input.GetMouseButtonUp(0))
 			{
 				MUp();
 			}
-			if( Input.GetMouseButton(0))
+			if( UnityEngine.Input.GetMouseButton(0))
 			{
 				MDrag();
 			}
@@ -80,13 +80,13 @@ namespace TalreLin.Geometry.Menus.World
 			Timestamp_ClickDown = Time.time;
 			
 			// With two or more touches the first touch stands in for the mouse position.
-			if(Input.touchCount >= 2)
+			if(UnityEngine.Input.touchCount >= 2)
 			{
-				ClickDownPos = Input.touches[0].position;
+				ClickDownPos = UnityEngine.Input.touches[0].position;
 			}
 			else
 			{
-				ClickDownPos = (Vector2)Input.mousePosition;
+				ClickDownPos = (Vector2)UnityEngine.Input.mousePosition;
 			}
 		}
 		
@@ -111,13 +111,13 @@ namespace TalreLin.Geometry.Menus.World
 			float timeClapsed = Time.time - Timestamp_ClickDown; 
 			Vector3 ClickUpPos = Vector3.zero;
 			
-			if(Input.touchCount >= 2)
+			if(UnityEngine.Input.touchCount >= 2)
 			{
-				ClickUpPos = Input.touches[0].position;
+				ClickUpPos = UnityEngine.Input.touches[0].position;
 			}
 			else
 			{
-				ClickUpPos = Input.mousePosition;
+				ClickUpPos = UnityEngine.Input.mousePosition;
 			}
 			
 			Vector3 realUpPos = Camera.main.ScreenToWorldPoint(ClickUpPos);
@@ -165,13 +165,13 @@ namespace TalreLin.Geometry.Menus.World
 		{
 			Vector3 ClickPos = Vector3.zero;
 			
-			if(Input.touchCount >= 2)
+			if(UnityEngine.Input.touchCount >= 2)
 			{
-				ClickPos = Input.touches[0].position;
+				ClickPos = UnityEngine.Input.touches[0].position;
 			}
 			else
 			{
-				ClickPos = Input.mousePosition;
+				ClickPos = UnityEngine.Input.mousePosition;
 			}
 			
 			CurrentMousePosition = Camera.main.ScreenToWorldPoint(ClickPos) - Camera.main.transform.position;

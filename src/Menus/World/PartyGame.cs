@@ -1,12 +1,10 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Serialization;
-using TalreLin.Geometry.Core.Values;
 using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.Audio;
 using TalreLin.Geometry.Utilities;
-using TalreLin.Geometry.Menus.Bonus;
 using TalreLin.Geometry.Menus.World;
 using TalreLin.Geometry.Core.Progression;
 using TalreLin.Geometry.App;
@@ -115,7 +113,7 @@ namespace TalreLin.Geometry.Menus.World
                 }
 
                 // Stop tuto
-                if (Input.anyKeyDown)
+                if (UnityEngine.Input.anyKeyDown)
                     m_TutoPTG.Stop();
             }
         }

@@ -1,10 +1,5 @@
 using UnityEngine;
-using TalreLin.Geometry.Core.Hiphop;
-using TalreLin.Geometry.Core.MasterBalls;
-using TalreLin.Common;
-using TalreLin.Core.PDWorld;
 using TalreLin.Geometry.Utilities;
-using TalreLin.Geometry.Menus.UI;
 using TalreLin.Geometry.Core.Combos;
 
 namespace TalreLin.Geometry.Menus.World

@@ -2,10 +2,7 @@ using TalreLin.Geometry.Actions;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Audio;
 using TalreLin.Geometry.Core.Levels;
-using TalreLin.Geometry.Core.Menus;
 using TalreLin.Geometry.Core.Progression;
-using TalreLin.Geometry.Core.Quests;
-using TalreLin.Geometry.Profiles;
 using TalreLin.Geometry.Utilities;
 using System.Collections.Generic;
 using System.Linq;
@@ -359,8 +356,8 @@ namespace TalreLin.Geometry.Menus.World
 			List<BT_Level> LBt = new List<BT_Level>();
 			foreach (BT_Level bt in LAllMapLevel)
 			{
-				// LeDFini buttons are left out, so fades never touch them.
-				if (bt != null && bt.m_State != BT_Level.LvState.LeDFini &&
+				// Closed buttons are left out, so fades never touch them.
+				if (bt != null && bt.m_State != BT_Level.LvState.Closed &&
 					bt.m_CurrentChapterNumber == _chapter)
 				{
 					LBt.Add(bt);
@@ -439,7 +436,7 @@ namespace TalreLin.Geometry.Menus.World
 				ComputeAllLevelOfChapter(chapterStatus, chapterIndex, chapters);
 				
 				// m_ShowCloud is read after the buttons are placed: it stays true only if every
-				// button was LeDFini.
+				// button was Closed.
 				m_ShowAficionados[chapterIndex] = m_ShowCloud;
 				
 				// Chapter Show
@@ -944,7 +941,7 @@ namespace TalreLin.Geometry.Menus.World
 					
 					Lgo.Add(Node.gameObject);
 					
-					if (Node.m_State != BT_Level.LvState.LeDFini)
+					if (Node.m_State != BT_Level.LvState.Closed)
 					{
 						m_ShowCloud = false;
 					}

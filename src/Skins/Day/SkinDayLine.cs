@@ -5,8 +5,6 @@ using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Skins.Picmin;
 using UnityEngine;
-using TalreLin.Geometry.Tutorials;
-using TalreLin.Geometry.Skins.Models;
 
 using TalreLin.Geometry.Skins.Fx;
 

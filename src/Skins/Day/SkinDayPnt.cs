@@ -1,15 +1,11 @@
 using System;
 using TalreLin.Geometry.Audio;
-using TalreLin.Geometry.Bonus;
 using TalreLin.Geometry.Core.Actions;
 using TalreLin.Geometry.Core.Display;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Display;
 using TalreLin.Geometry.Skins.Picmin;
-using TalreLin.Geometry.Tutorials;
-using TalreLin.Geometry.Skins.Models;
-using TalreLin.Geometry.Skins.Tools;
 using UnityEngine;
 using TalreLin.Geometry.Utilities;
 
@@ -132,6 +128,8 @@ namespace TalreLin.Geometry.Skins.Day
 			{
 				m_SkinPic = new SkinPicminPnt(element);
 			}
+			// The factory builds the skin before its element is set, so the inner skin follows it here.
+			m_SkinPic.element = element;
 
             // The sub-skin always gets the state, even when this skin's own state is unchanged.
             m_SkinPic.SetState_LL(_State,_IsStoned,_VisualState);

@@ -3,7 +3,6 @@ using TalreLin.Geometry.Display;
 
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Elements;
-using TalreLin.Geometry.Core.Shapes;
 using System.Collections.Generic;
 
 namespace TalreLin.Geometry.Skins.Fx

@@ -7,7 +7,6 @@ using TalreLin.Geometry.Skins;
 using TalreLin.Geometry.Skins.Nigth;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Display;
-using TalreLin.Geometry.Bonus;
 using TalreLin.Geometry.Audio;
 
 

@@ -108,6 +108,8 @@ namespace TalreLin.Geometry.Skins.Mario
 			{
 				m_SkinPic = new SkinPicminPnt(element);
 			}
+			// The factory builds the skin before its element is set, so the inner skin follows it here.
+			m_SkinPic.element = element;
 				// The inner skin is updated on every call, even when nothing changes for this
 				// skin.
 				m_SkinPic.SetState_LL(_State, _IsStoned, _VisualState);

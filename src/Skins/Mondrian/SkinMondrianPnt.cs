@@ -50,7 +50,7 @@ namespace TalreLin.Geometry.Skins.Mondrian
 			// Snap uses the same texture as selection.
 			m_TxtPntSnap							= (Texture2D)Resources.Load("Images/Construction/PointSelected");
 		}
-		public virtual void SetState_LL(ElementBase.State _State, bool _IsStoned, SkinPntBase.VisualState _VisualState)
+		public override void SetState_LL(ElementBase.State _State, bool _IsStoned, SkinPntBase.VisualState _VisualState)
 		{
 			base.SetState_LL(_State, _IsStoned, _VisualState);
 			// A stoned point always shows the selection texture, whatever its state.

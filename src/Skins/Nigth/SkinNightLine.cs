@@ -2,7 +2,6 @@ using UnityEngine;
 using TalreLin.Geometry.Utilities;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Display;
-using TalreLin.Geometry.Core.Shapes;
 
 namespace TalreLin.Geometry.Skins.Nigth
 {

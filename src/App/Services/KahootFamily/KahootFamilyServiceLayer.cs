@@ -4,8 +4,6 @@ using Kahoot.Profiles;
 using UniRx;
 using UnityEngine;
 using VALROVIA.Glocalization;
-using Kahoot.Family.RateApp;
-using TalreLin.UserBackend;
 using Kahoot.Family.UserDialogSystem;
 using Cysharp.Threading.Tasks;
 using Kahoot.Profiles.Session;

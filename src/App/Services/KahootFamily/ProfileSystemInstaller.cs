@@ -2,14 +2,11 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using TalreLin.AccountServices.Storage;
 using TalreLin.Geometry.App.Synchronization;
-using TalreLin.UserBackend;
 using Kahoot.CloudStorage;
 using Kahoot.Profiles;
 using Kahoot.Profiles.Synchronization.State;
-using Kahoot.Profiles.Synchronization.Triggers;
 using Kahoot.Synchronization;
 using KahootFamily.Profiles;
-using SimpleBuild;
 using UnityEngine;
 using VALROVIA.Persistence;
 

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using TalreLin.Commands;
 using TalreLin.Zenject.SceneContextHierarchy;
-using SimpleBuild;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VALROVIA.Glocalization;

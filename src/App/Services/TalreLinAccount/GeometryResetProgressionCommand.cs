@@ -3,7 +3,6 @@ using System.Threading;
 using Cysharp.Threading.Tasks;
 using TalreLin.AccountServices.Commands;
 using TalreLin.AccountServices.Storage;
-using TalreLin.Core;
 using TalreLin.Geometry.Core.Progression;
 using TalreLin.SceneFieldUtility;
 using Kahoot.Profiles.Session;

@@ -6,7 +6,6 @@ using TalreLin.SceneFieldUtility;
 using Zenject;
 using TalreLin.Zenject.SceneContextHierarchy;
 using Cysharp.Threading.Tasks;
-using SimpleBuild;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VALROVIA.Glocalization;

@@ -1,6 +1,5 @@
 using System;
 using TalreLin.AccountServices.Login;
-using TalreLin.UserBackend;
 using Kahoot.Profiles;
 using Kahoot.Profiles.Session;
 using UniRx;

@@ -32,7 +32,7 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 		public ActCbSelectLength(ElementBase _ELt, float _TimeLength, float _coef = 1f)
 		{
 			element = _ELt;
-			lc = _TimeLength;
+			m_SelectDuration = _TimeLength;
 			m_coef = _coef;
 		}
 
@@ -57,7 +57,7 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 			SetEltTransform();
 			for (int i = 0; i < num; i++)
 			{
-				// The rise takes 0.01 seconds, so the element snaps to its peak and the lc
+				// The rise takes 0.01 seconds, so the element snaps to its peak and the m_SelectDuration
 				// duration is spent easing back down.
 				ActionInterpolate ActIntS = new ActionInterpolate(InterpolationUtility.Equations.CubicEaseOut, num2, num3, 0.01f);
 				ActIntS.updateValueCallback += delegate
@@ -80,7 +80,7 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 						SetEltTransform();
 					}
 				};
-				ActionInterpolate ActIntE = new ActionInterpolate(InterpolationUtility.Equations.CubicEaseIn, num3, num2, lc);
+				ActionInterpolate ActIntE = new ActionInterpolate(InterpolationUtility.Equations.CubicEaseIn, num3, num2, m_SelectDuration);
 				ActIntE.updateValueCallback += delegate
 				{
 					if (element is ElementLength)
@@ -114,7 +114,7 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 				Vector2 Pd = ((ElementLength)element).m_P2;
 				Vector2 va = (Pt - Pd).normalized;
 				float Dist = (Pt - Pd).magnitude;
-				ActionThunder ActTh = new ActionThunder(shapeCenter, (Pt + Pd) / 2f, lc);
+				ActionThunder ActTh = new ActionThunder(shapeCenter, (Pt + Pd) / 2f, m_SelectDuration);
 				ActTh.SetFadeOut(true, 0.3f);
 				ActTh.SetSnapAlpha(0f);
 				ActTh.m_PlaySound = false;
@@ -141,15 +141,15 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 			}
 			else if (element is ElementAngleBase && ComboManager.instance.contextManager.contextDefine && ComboManager.instance.contextManager.currentContextElements[0] is ElementShapeBase)
 			{
-				ActionThunder ActTh2 = new ActionThunder(((ElementShapeBase)ComboManager.instance.contextManager.currentContextElements[0]).GetFaceRct().center, ((ElementAngleBase)element).m_Pnt, lc);
+				ActionThunder ActTh2 = new ActionThunder(((ElementShapeBase)ComboManager.instance.contextManager.currentContextElements[0]).GetFaceRct().center, ((ElementAngleBase)element).m_Pnt, m_SelectDuration);
 				ActTh2.SetFadeOut(true, 0.3f);
 				ActTh2.SetSnapAlpha(0f);
 				ActTh2.m_PlaySound = false;
 				ActTh2.SetBeamTintColor(ActionThunder.GetColorRGBFromHSV(((ElementAngleBase)element).GetHSVAngle(), 1f), false);
 				ActTh2.SetSnapTintColor(ActionThunder.GetColorRGBFromHSV(((ElementAngleBase)element).GetHSVAngle(), 1f), false);
 			}
-			// The highlight runs alongside the pulse for half of lc.
-			m_ActP.AddAction(new ActionHightLightLengthOrAngle(element, lc / 2f));
+			// The highlight runs alongside the pulse for half of m_SelectDuration.
+			m_ActP.AddAction(new ActionHightLightLengthOrAngle(element, m_SelectDuration / 2f));
 			m_ActP.StartAction();
 		}
 

@@ -54,7 +54,7 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 		public ActCbSweepLength(ElementLength _StartLength, ElementLength _DestLength)
 		{
 			m_DestLength = _DestLength;
-			lc = m_Duration;
+			m_SelectDuration = m_Duration;
 			List<Vector2> startPoints = new List<Vector2>();
 			startPoints.Add(_StartLength.m_P1);
 			startPoints.Add(_StartLength.m_P2);
@@ -104,7 +104,7 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 			// taken from the far ends toward the pivot.
 			m_Angle = MathUtility.GetAngle(startDir, destDir, true);
 			m_MovingPt = m_StartLenPt;
-			le = Time.time;
+			m_SelectStartTime = Time.time;
 			m_InterpType = GetRandomInterpFctType();
 		}
 
@@ -148,12 +148,12 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 				EndAction();
 				return false;
 			}
-			// Past lc the last angle is kept, so the segment rests on the destination until the
+			// Past m_SelectDuration the last angle is kept, so the segment rests on the destination until the
 			// timer ends.
-			if (Time.time - le < lc)
+			if (Time.time - m_SelectStartTime < m_SelectDuration)
 			{
-				float t = Mathf.Repeat(Time.time - le, lc);
-				m_CrtAngle = InterpolationUtility.Interpol(m_InterpType, t, 0f, m_Angle, lc);
+				float t = Mathf.Repeat(Time.time - m_SelectStartTime, m_SelectDuration);
+				m_CrtAngle = InterpolationUtility.Interpol(m_InterpType, t, 0f, m_Angle, m_SelectDuration);
 			}
 			float angleRad = m_CrtAngle * 0.017453292f;
 			// Standard 2D rotation of the free start end about the pivot by m_CrtAngle; for

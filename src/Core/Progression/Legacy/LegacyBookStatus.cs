@@ -42,7 +42,7 @@ namespace TalreLin.Geometry.Core.Progression.Legacy
 
         public string Serialize()
         {
-            return Json.Serialize(GetData());
+            return Json.Json.Serialize(GetData());
         }
     }
 }

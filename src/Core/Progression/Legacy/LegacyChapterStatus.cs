@@ -22,7 +22,7 @@ namespace TalreLin.Geometry.Core.Progression.Legacy
 
         public string Serialize()
         {
-            return Json.Serialize(GetData());
+            return Json.Json.Serialize(GetData());
         }
 
         public Dictionary<string, object> GetData()

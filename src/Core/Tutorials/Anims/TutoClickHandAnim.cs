@@ -65,7 +65,7 @@ namespace TalreLin.Geometry.Core.Tutorials.Anims
       sourcePos.x += messageOffset.x;
       sourcePos.y += messageOffset.y;
 
-      AddText (message, sourcePos, 1.0f, Display.FontManager.Type.Title, 3, 0.0f);
+      AddText (message, sourcePos, 1.0f, Geometry.Display.FontManager.Type.Title, 3, 0.0f);
 
       base.StartAction ();
       m_StateStartTime = Time.time;

@@ -235,7 +235,7 @@ namespace TalreLin.Geometry.Core.Tutorials.Anims
             m_LText.Add(ntext);
         }
 
-        internal void AddTexture(Rect _Where, Texture2D _Tex, float Delay)
+        internal void AddTexture(Rect _Where, Texture2D _Tex, float Delay = 0f)
         {
             ShowTexture ntex = new ShowTexture(_Where, _Tex, Delay);
             m_LTexture.Add(ntex);
@@ -263,7 +263,7 @@ namespace TalreLin.Geometry.Core.Tutorials.Anims
 
         internal void AddTexture(Rect _Where, float _StartAlpha, float _EndAlpha, float _Phase2MvtDuration, Texture2D _Tex,
                                  float _Delay,
-                                 float _Phase1IdleDuration, float _Phase3IdleDuration)
+                                 float _Phase1IdleDuration, float _Phase3IdleDuration = 0f)
         {
             ShowTexture ntex = new ShowTexture(_Where, _StartAlpha, _EndAlpha, _Phase2MvtDuration, _Tex, _Delay, _Phase1IdleDuration, _Phase3IdleDuration);
             m_LTexture.Add(ntex);

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TalreLin.Geometry.Core.ClassMethods;
-using TalreLin.Geometry.Core.OldeInput;
 using TalreLin.Geometry.Core.Levels;
 
 namespace TalreLin.Geometry.Core.Elements.Characters.Behaviour

@@ -1,0 +1,104 @@
+// Stand-ins for the engine's assets and renderers: they hold the state the game sets and reads
+// back; nothing is drawn.
+namespace UnityEngine
+{
+    public partial class Texture : Object
+    {
+        internal int m_Width, m_Height;
+        public virtual int width { get => m_Width; set => m_Width = value; }
+        public virtual int height { get => m_Height; set => m_Height = value; }
+    }
+
+    public partial class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            m_Width = width;
+            m_Height = height;
+        }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
+    }
+
+    public partial class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
+    public partial class Material : Object
+    {
+        public Material(Shader shader) { this.shader = shader; }
+
+        public Shader shader { get; set; }
+    }
+
+    public partial class AudioClip : Object
+    {
+        public float length { get; internal set; } = 1f;
+    }
+
+    public partial class Font : Object { }
+
+    public partial class AnimationClip : Object
+    {
+        public float length { get; set; } = 1f;
+    }
+
+    public partial class Mesh : Object { }
+
+    public partial class Renderer : Component
+    {
+        Material m_SharedMaterial;
+        bool m_Instanced;
+
+        public bool enabled { get; set; } = true;
+
+        public Material sharedMaterial
+        {
+            get => m_SharedMaterial;
+            set { m_SharedMaterial = value; m_Instanced = false; }
+        }
+
+        /// <summary>The renderer's own copy of its material, made on first use as Unity does.</summary>
+        public Material material
+        {
+            get
+            {
+                if (!m_Instanced && m_SharedMaterial != null)
+                {
+                    m_SharedMaterial = new Material(m_SharedMaterial) { name = m_SharedMaterial.name + " (Instance)" };
+                    m_Instanced = true;
+                }
+                return m_SharedMaterial;
+            }
+            set { m_SharedMaterial = value; m_Instanced = true; }
+        }
+
+        public Material[] materials
+        {
+            get => material != null ? new[] { material } : new Material[0];
+            set => material = value != null && value.Length > 0 ? value[0] : null;
+        }
+
+        public Material[] sharedMaterials
+        {
+            get => m_SharedMaterial != null ? new[] { m_SharedMaterial } : new Material[0];
+            set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null;
+        }
+
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+    }
+
+    public partial class MeshRenderer : Renderer { }
+
+    public partial class MeshFilter : Component
+    {
+        public Mesh sharedMesh { get; set; }
+
+        public Mesh mesh
+        {
+            get => sharedMesh ?? (sharedMesh = new Mesh { name = name });
+            set => sharedMesh = value;
+        }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for UnityEngine.SceneManagement: scenes are built by functions the host registers.
+using System;
+using System.Linq;
+using UnityEngine.StandIn;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        readonly Runtime.SceneData m_Data;
+
+        internal Scene(Runtime.SceneData data) { m_Data = data; }
+
+        public string name => m_Data?.name ?? "";
+        public int handle => m_Data?.handle ?? 0;
+        public int buildIndex => m_Data?.buildIndex ?? -1;
+        public bool isLoaded => m_Data != null && m_Data.loaded;
+        public bool IsValid() => m_Data != null && m_Data.handle != 0;
+        public GameObject[] GetRootGameObjects() => m_Data == null ? new GameObject[0] : Runtime.RootsOf(m_Data.handle);
+
+        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
+        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
+        public override bool Equals(object other) => other is Scene s && s.handle == handle;
+        public override int GetHashCode() => handle;
+    }
+
+    public static class SceneManager
+    {
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+
+        internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
+
+        public static int sceneCount => Runtime.LoadedScenes.Count();
+
+        public static Scene GetActiveScene() => Runtime.ActiveScene;
+        public static bool SetActiveScene(Scene scene) => Runtime.SetActiveScene(scene);
+        public static Scene GetSceneByName(string name) => Runtime.GetSceneByName(name);
+        public static Scene GetSceneAt(int index) => Runtime.LoadedScenes.ElementAt(index);
+
+        public static void LoadScene(string sceneName) => Runtime.QueueLoad(sceneName, LoadSceneMode.Single);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Runtime.QueueLoad(sceneName, mode);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) => Runtime.LoadAsync(sceneName, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Runtime.LoadAsync(sceneName, mode);
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            Runtime.Unload(sceneName);
+            var op = new AsyncOperation();
+            op.m_IsDone = true;
+            return op;
+        }
+    }
+}

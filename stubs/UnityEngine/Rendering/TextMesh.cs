@@ -1,0 +1,15 @@
+// Stand-in for UnityEngine.TextMesh: the text and its look as the game sets them, for the host to read; nothing is drawn.
+namespace UnityEngine
+{
+    public partial class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+        public Color color { get; set; } = Color.white;
+        public Font font { get; set; }
+        public int fontSize { get; set; }
+        public FontStyle fontStyle { get; set; }
+        public TextAnchor anchor { get; set; } = TextAnchor.UpperLeft;
+        public TextAlignment alignment { get; set; } = TextAlignment.Left;
+        public float characterSize { get; set; } = 1f;
+    }
+}
