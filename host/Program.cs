@@ -1,10 +1,27 @@
-// The host: plays the engine's part and starts the game (filled in by the start issue).
+// The host: plays the engine's part, starts the game and plays an input script (a file, or stdin).
+using System;
+using System.IO;
+
 namespace Host
 {
     public static class Program
     {
         public static int Main(string[] args)
         {
+            string script = null, data = null;
+            bool log = false;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--log") log = true;
+                else script = args[i];
+            }
+            Game.Start(data, log);
+            using (TextReader reader = script != null ? File.OpenText(script) : Console.In)
+            {
+                Script.Run(reader);
+            }
+            if (UnityEngine.StandIn.Runtime.QuitRequested) Game.Output("quit");
             return 0;
         }
     }

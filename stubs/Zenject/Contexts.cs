@@ -49,8 +49,22 @@ namespace Zenject
 
         public static bool HasInstance => s_Instance != null;
 
-        /// <summary>The project context; an empty one is made the first time it is asked for, as when no installers are set up.</summary>
-        public static ProjectContext Instance => s_Instance != null ? s_Instance : Create();
+        /// <summary>
+        /// The project context; the first time it is asked for, it is made from the "ProjectContext" prefab in
+        /// Resources with the installers that prefab holds, or empty when there is none.
+        /// </summary>
+        public static ProjectContext Instance => s_Instance != null ? s_Instance : FromResources();
+
+        static ProjectContext FromResources()
+        {
+            var prefab = Resources.Load<GameObject>("ProjectContext");
+            if (prefab == null) return Create();
+            var go = Instantiate(prefab);
+            DontDestroyOnLoad(go);
+            s_Instance = go.GetComponent<ProjectContext>();
+            s_Instance.Run(null);
+            return s_Instance;
+        }
 
         public static ProjectContext Create(params ScriptableObjectInstaller[] installers) => Create(installers, null);
 
