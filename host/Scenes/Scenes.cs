@@ -41,11 +41,34 @@ namespace Host
         static void Init()
         {
             Context();
-            Camera();
+            Camera cam = Camera();
             GameObject fade = Obj("FadeLevelManager");
             fade.Add<FadeLevelWithCurrentScreenSimple>();
             fade.Add<FadeLevelManager>();
             Obj("Loader").Add<SceneMonoLoader>().Set("sceneField", new SceneField("ProfileContext"));
+
+            // The loading animation kept across loads: a shield that grows over the screen while
+            // the loading scene loads the next one.
+            GameObject loader = Obj("LoadAnim");
+            var anim = loader.Add<Animation>();
+            anim.AddClip(new AnimationClip { name = "LoadAnimFI", length = 0.5f }, "LoadAnimFI");
+            anim.AddClip(new AnimationClip { name = "LoadFO", length = 0.5f }, "LoadFO");
+            GameObject shield = Quad("Bouclier", loader.transform, 512, 384, 1024, 768, "Images/Loading/Bouclier", -50);
+            loader.Add<GOLoader>(l =>
+            {
+                l.m_Cam = cam;
+                l.m_Bouclier = shield;
+                l.m_BouclierRenderer = shield.GetComponent<Renderer>();
+            });
+        }
+
+        /// <summary>The loading screen: loads the scene the loader names, then lets the shield fade out.</summary>
+        [Scene("ScLoading")]
+        static void Loading()
+        {
+            Context();
+            Camera();
+            Obj("ScLoading").Add<ScLoading>();
         }
 
         /// <summary>The profile's context, kept across loads once its ProfileContext wakes; then the title.</summary>

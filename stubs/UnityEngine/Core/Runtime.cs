@@ -159,14 +159,16 @@ namespace UnityEngine.StandIn
             s_DestroyQueue.Add((obj, Time.time + delay));
         }
 
-        internal static void DestroyNow(Object obj)
+        internal static void DestroyNow(Object obj) => DestroyNow(obj, false);
+
+        static void DestroyNow(Object obj, bool disabled)
         {
             if (obj.m_Destroyed) return;
             switch (obj)
             {
                 case GameObject go:
-                    foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject);
-                    bool active = go.activeInHierarchy;
+                    foreach (Transform child in go.transform.m_Children.ToArray()) DestroyNow(child.gameObject, disabled);
+                    bool active = go.activeInHierarchy && !disabled;
                     foreach (Component c in go.m_Components.ToArray()) DestroyComponent(c, active);
                     go.transform.DetachFromParent();
                     go.m_Destroyed = true;
@@ -542,6 +544,19 @@ namespace UnityEngine.StandIn
             return op;
         }
 
+        /// <summary>Unloads objects as Unity unloads a scene: every script is disabled first, then all are destroyed.</summary>
+        static void UnloadObjects(GameObject[] roots)
+        {
+            foreach (GameObject root in roots)
+            {
+                foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>())
+                {
+                    if (mb.m_Awoken && mb.m_Enabled && !mb.m_Destroyed) Send(mb, "OnDisable", null);
+                }
+            }
+            foreach (GameObject root in roots) DestroyNow(root, true);
+        }
+
         /// <summary>Unloads the current scenes (but the objects kept across loads) and builds the named one.</summary>
         public static void LoadSceneNow(string name, LoadSceneMode mode = LoadSceneMode.Single)
         {
@@ -552,8 +567,7 @@ namespace UnityEngine.StandIn
             }
             if (mode == LoadSceneMode.Single)
             {
-                foreach (GameObject go in s_Objects.Where(g => g.m_Scene != DontDestroyScene && g.transform.parent == null).ToArray())
-                    DestroyNow(go);
+                UnloadObjects(s_Objects.Where(g => g.m_Scene != DontDestroyScene && g.transform.parent == null).ToArray());
                 s_DestroyQueue.RemoveAll(d => d.obj.m_Destroyed);
                 foreach (SceneData old in s_Scenes) old.loaded = false;
                 s_Scenes.Clear();
@@ -584,7 +598,7 @@ namespace UnityEngine.StandIn
         {
             SceneData data = s_Scenes.LastOrDefault(s => s.name == name);
             if (data == null) return;
-            foreach (GameObject go in RootsOf(data.handle)) DestroyNow(go);
+            UnloadObjects(RootsOf(data.handle));
             data.loaded = false;
             s_Scenes.Remove(data);
             if (s_ActiveScene == data && s_Scenes.Count > 0) s_ActiveScene = s_Scenes[0];
