@@ -17,19 +17,26 @@ namespace Host
         /// <summary>Written to for every scene loaded and URL opened.</summary>
         public static Action<string> Output = Console.WriteLine;
 
-        /// <summary>The scene the engine loads first, as the build settings list it.</summary>
-        public const string FirstScene = "Init";
-
-        /// <summary>The service layer the app context installer holds.</summary>
+        /// <summary>The service layer the build is made for (--layer): it picks the build's first scene and project context.</summary>
         public static ServiceLayer Layer = ServiceLayer.Default;
+
+        /// <summary>The scene the engine loads first, as the build settings list it.</summary>
+        public static string FirstScene => Scenes.FirstScene(Layer);
+
+        /// <summary>The storage manager asset, which the app context installer and the family hub's profile system both hold.</summary>
+        public static DataStorageManagerScriptableProxy StorageProxy;
 
         /// <summary>
         /// Starts the game with its saves under the given folder (by default the engine's
-        /// persistent data path) and runs the frames until the title screen is up.
+        /// persistent data path) and runs the frames until the title screen (or the layer's sign-in
+        /// or profile menu) is up.
         /// </summary>
         public static void Start(string persistentDataPath = null, bool log = false)
         {
             Runtime.Reset();
+            // A start is a new process: no profile of an earlier start in this one is left.
+            TalreLin.Geometry.Core.Progression.ProgressionStatusManager.Instance?.Dispose();
+            ProfileContext.Instance = null;
             // Exceptions always show; the game's own log lines only when asked for.
             Runtime.LogHandler = (type, message) =>
             {
@@ -39,14 +46,16 @@ namespace Host
             // The game is played as its desktop player build.
             Application.platform = RuntimePlatform.WindowsPlayer;
             if (persistentDataPath != null) Application.persistentDataPath = persistentDataPath;
-            // Level data and texts are text assets: a missing one is missing, not a blank picture.
-            Runtime.PlaceholderType = path => path.StartsWith("LD/") || path.StartsWith("Std/Text/") ? null : typeof(Texture2D);
+            // Level data and texts are text assets: a missing one is missing, not a blank picture; a sound is a blank clip.
+            Runtime.PlaceholderType = path => path.StartsWith("LD/") || path.StartsWith("Std/Text/") ? null
+                : path.StartsWith("Sounds/") ? typeof(AudioClip) : typeof(Texture2D);
             Runtime.OnSceneLoaded = name => Output("scene " + name);
             Runtime.OnUrlOpened = url => Output("url " + url);
             Runtime.RegisterPrefab("ProjectContext", ProjectContextPrefab);
+            StorageProxy = ScriptableObject.CreateInstance<DataStorageManagerScriptableProxy>();
             Scenes.Register();
             Runtime.LoadSceneNow(FirstScene);
-            Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Intro", 300);
+            Run(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == Scenes.StartScreen(Layer), 300);
         }
 
         /// <summary>Runs frames until the condition holds or the frame budget is spent; false if it never held.</summary>
@@ -60,16 +69,38 @@ namespace Host
             return until();
         }
 
+        /// <summary>
+        /// Makes a folder the engine's data path (where the editors write Resources/LD); a folder
+        /// without Resources/ gets a copy of the program's, so the shipped data is never written.
+        /// </summary>
+        public static void UseDataPath(string dir)
+        {
+            string from = Path.Combine(AppContext.BaseDirectory, "Resources"), to = Path.Combine(dir, "Resources");
+            if (!Directory.Exists(to))
+            {
+                foreach (string file in Directory.EnumerateFiles(from, "*", SearchOption.AllDirectories))
+                {
+                    string copy = Path.Combine(to, Path.GetRelativePath(from, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                    File.Copy(file, copy);
+                }
+            }
+            Application.dataPath = Path.GetFullPath(dir);
+        }
+
         /// <summary>The project context as its prefab holds it: the app context installer asset and its fields.</summary>
         static GameObject ProjectContextPrefab()
         {
             var go = new GameObject("ProjectContext");
             var installer = ScriptableObject.CreateInstance<AppContextScriptableInstaller>();
-            installer.Set("serviceLayer", Layer)
-                     .Set("serviceLayerSelections", new List<AppContextScriptableInstaller.ServiceLayerSelection>())
+            installer.Set("serviceLayer", ServiceLayer.Default)
+                     .Set("serviceLayerSelections", Scenes.ServiceLayerSelections())
                      .Set("settings", new DataStorageManager.Settings())
-                     .Set("dataStorageManagerScriptableProxy", ScriptableObject.CreateInstance<DataStorageManagerScriptableProxy>());
-            go.AddComponent<ProjectContext>().ScriptableObjectInstallers.Add(installer);
+                     .Set("dataStorageManagerScriptableProxy", StorageProxy);
+            var context = go.AddComponent<ProjectContext>();
+            context.ScriptableObjectInstallers.Add(installer);
+            // The account build's project context also holds the account kit's installer.
+            if (Layer == ServiceLayer.TalreLin) context.ScriptableObjectInstallers.Add(Scenes.AccountKit());
             return go;
         }
     }

@@ -14,6 +14,9 @@ namespace Host
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
                 else if (args[i] == "--log") log = true;
+                else if (args[i] == "--layer" && i + 1 < args.Length) Game.Layer = Enum.Parse<TalreLin.Geometry.App.ServiceLayer>(args[++i], true);
+                else if (args[i] == "--editor") UnityEngine.Application.isEditor = true;
+                else if (args[i] == "--datapath" && i + 1 < args.Length) Game.UseDataPath(args[++i]);
                 else script = args[i];
             }
             Game.Start(data, log);

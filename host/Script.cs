@@ -1,5 +1,5 @@
 // Plays an input script, one event a line, in GUI pixels (origin at the top left):
-//   click X Y | down X Y | move X Y | up X Y | drag X1 Y1 X2 Y2 [FRAMES] | key NAME | wait N | screen | quit
+//   click X Y | down X Y | move X Y | up X Y | drag X1 Y1 X2 Y2 [FRAMES] | key NAME | type TEXT | wait N | screen | quit
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Globalization;
@@ -67,6 +67,10 @@ namespace Host
                     var key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
                     Input.SimulateKey(key, true);
                     Input.SimulateKey(key, false);
+                    Frames(2);
+                    break;
+                case "type":
+                    foreach (char c in line.Trim().Substring(4).TrimStart()) Input.SimulateChar(c);
                     Frames(2);
                     break;
                 case "wait":

@@ -1,4 +1,5 @@
 // The title screen.
+using TalreLin.Geometry.App.Synchronization;
 using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Menus.About;
 using TalreLin.Geometry.Menus.AgeGate;
@@ -31,6 +32,7 @@ namespace Host
             Button("BT_Quit", null, 970, 714, 80, 80, "Std/Tex/Button2/Delete").Add<BT_Quit>();
             GameObject parents = Button("BT_Parents", null, 90, 714, 120, 80, "Std/Tex/Button2/About");
             parents.Add<AboutButton>().Set("text", Text("ParentsText", parents.transform, 0, -0.6f));
+            parents.Add<ParentZoneModeComponent>();
             GameObject options = Button("BT_Options", null, 970, 54, 80, 80, "Std/Tex/Button2/Options");
             Text("OptionsText", options.transform, 0, -0.6f);
             options.Add<OptionsButton>();

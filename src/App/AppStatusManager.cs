@@ -113,9 +113,8 @@ namespace TalreLin.Geometry.App {
             AudioManager.AddMusicVol(Status.musicVol);
             AudioManager.AddSoundEffectVol(Status.soundEffectVol);
 
-            // The language always starts from the system default, and Status.languageName is not
-            // read back on load.
-            SetCurrentLanguage(LanguageUtility.DefaultSystemLanguage());
+            // The saved language comes back; with none saved, the system default.
+            SetCurrentLanguage(LanguageUtility.StringToLanguage(Status.languageName, LanguageUtility.DefaultSystemLanguage()));
         }
 
         public void SavePrefs() {

@@ -149,6 +149,8 @@ namespace TalreLin.Geometry.Core.Levels
             this.mode = mode;
             this.fontManager = fontManager;
             Polydex = polydex;
+            // These modes are not handed a progression; the help manager reads the profile's.
+            progressionStatusManager = ProgressionStatusManager.Instance;
 
             PreInit();
         }
@@ -484,8 +486,10 @@ namespace TalreLin.Geometry.Core.Levels
                 Polydex.Update();
             }
 
-            // The win is polled every frame, besides the delayed check after animations.
-            this.ComputeLevelFinished();
+            // The win is polled every frame outside the editor, where a level being built is not
+            // played, besides the delayed check after animations.
+            if (this.mode != Mode.Editor)
+                this.ComputeLevelFinished();
 
             if (this.mode == Mode.Play)
             {

@@ -322,6 +322,12 @@ namespace TalreLin.Geometry.Menus.Levels
                 // The mode is written both to the level, so it is saved, and to the controller, so
                 // it applies at once.
                 levelController.inputMode = m_BtInputMode.GetValue();
+                // The undo and redo buttons belong to the Button mode, so they are made again for
+                // the new mode.
+                ButtonManager.Instance.RemoveButton("Undo");
+                ButtonManager.Instance.RemoveButton("Redo");
+                ButtonManager.Instance.ClearCache();
+                levelController.undoManager.Init();
                 ComputeBtGoalVisibility();
             };
             levelController.inputMode = m_BtInputMode.GetValue();

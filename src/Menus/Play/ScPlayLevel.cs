@@ -507,13 +507,13 @@ namespace TalreLin.Geometry.Menus.Play
 				// Test intro.
 				if (levelController.level.inputMode == LevelController.InputMode.Combo)
 				{
-					levelController.elementGraphManager.alphaForeground = 1f;
-					levelController.elementGraphManager.alphaBackGround = 1f;
+					levelController.elementGraphManager.alphaForeground = 0;
+					levelController.elementGraphManager.alphaBackGround = 0;
 				}
 				else
 				{
-					levelController.elementGraphManager.alphaForeground = 0;
-					levelController.elementGraphManager.alphaBackGround = 0;
+					levelController.elementGraphManager.alphaForeground = 1f;
+					levelController.elementGraphManager.alphaBackGround = 1f;
 				}
 
 				levelController.elementGraphManager.SetAllPntMinimizedValue(true);
@@ -538,8 +538,8 @@ namespace TalreLin.Geometry.Menus.Play
                 };
 
 				// Foreground and background each fade from 0 to 1 over 0.7s. They are only added
-				// to the series in Combo mode, where their alpha starts at 1 (set above); in other
-				// modes alpha stays 0.
+				// to the series in Combo mode, where their alpha starts at 0 (set above); in other
+				// modes alpha is 1 from the start.
 				ActionInterpolate ActInt0 = new ActionInterpolate(InterpolationUtility.Equations.Linear, 0f, 1f, 0.7f);
 				ActInt0.updateValueCallback += delegate
 				{

@@ -17,6 +17,8 @@ namespace Kahoot.Family
 
         /// <summary>Run to enter a profile (e.g. load its first scene).</summary>
         public CommandScriptableObject startProfileCommand;
+        /// <summary>Run to leave the playing profile for the profile menu (loads that menu itself); without one, the menu scene is loaded.</summary>
+        public CommandScriptableObject quitProfileCommand;
         /// <summary>Run before a modal shows and after it closes.</summary>
         public CommandScriptableObject beforeShowUIModalCommand;
         public CommandScriptableObject afterCloseUIModalCommand;
@@ -44,11 +46,13 @@ namespace Kahoot.Family
                 Instance = null;
         }
 
-        /// <summary>Leaves the game for the hub: the current profile stops playing and the profile menu loads.</summary>
+        /// <summary>Leaves the game for the hub: the current profile stops playing, then the quit command (or the profile menu) runs.</summary>
         public void GoToProfileMenu()
         {
             m_ProfileSessionManager?.Stop();
-            if (!string.IsNullOrEmpty(profileMenuScene))
+            if (quitProfileCommand != null)
+                quitProfileCommand.Execute().Forget();
+            else if (!string.IsNullOrEmpty(profileMenuScene))
                 SceneManager.LoadSceneAsync(profileMenuScene);
         }
 

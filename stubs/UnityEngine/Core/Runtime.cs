@@ -206,6 +206,8 @@ namespace UnityEngine.StandIn
         internal static GameObject CloneGameObject(GameObject original)
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            // Only the clone wakes here: a scene still waking (its context making the project context) wakes after.
+            int pending = s_PendingAwake.Count;
             s_DeferAwake++;
             GameObject clone;
             try
@@ -218,7 +220,7 @@ namespace UnityEngine.StandIn
                 }
             }
             finally { s_DeferAwake--; }
-            if (s_DeferAwake == 0) FlushAwake();
+            if (s_DeferAwake == 0) FlushAwake(pending);
             return clone;
         }
 
@@ -425,12 +427,12 @@ namespace UnityEngine.StandIn
             var passes = new List<EventType>();
             if (Input.GetMouseButtonDown(0)) passes.Add(EventType.MouseDown);
             if (Input.GetMouseButtonUp(0)) passes.Add(EventType.MouseUp);
-            if (Input.m_KeysDown.Count > 0) passes.Add(EventType.KeyDown);
+            if (Input.m_KeysDown.Count > 0 || Input.m_Character != '\0') passes.Add(EventType.KeyDown);
             passes.Add(EventType.Repaint);
             List<MonoBehaviour> behaviours = RunningBehaviours().Where(mb => Has(mb, "OnGUI")).ToList();
             foreach (EventType pass in passes)
             {
-                Event.current = new Event { type = pass, mousePosition = Input.GuiMousePosition, keyCode = Input.m_KeysDown.FirstOrDefault() };
+                Event.current = new Event { type = pass, mousePosition = Input.GuiMousePosition, keyCode = Input.m_KeysDown.FirstOrDefault(), character = Input.m_Character };
                 if (pass == EventType.Repaint) Draws.Clear();
                 foreach (MonoBehaviour mb in behaviours)
                 {
@@ -452,12 +454,12 @@ namespace UnityEngine.StandIn
             }
         }
 
-        internal static void FlushAwake()
+        internal static void FlushAwake(int from = 0)
         {
-            while (s_PendingAwake.Count > 0)
+            while (s_PendingAwake.Count > from)
             {
-                Component c = s_PendingAwake[0];
-                s_PendingAwake.RemoveAt(0);
+                Component c = s_PendingAwake[from];
+                s_PendingAwake.RemoveAt(from);
                 if (!c.m_Destroyed && c.m_GameObject != null && c.m_GameObject.activeInHierarchy) Awaken(c);
             }
         }

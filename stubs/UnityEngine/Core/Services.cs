@@ -154,7 +154,9 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_KeysHeld = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> m_KeysDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
-        static readonly Queue<(KeyCode key, bool down)> s_KeyQueue = new Queue<(KeyCode, bool)>();
+        static readonly Queue<(KeyCode key, bool down, char c)> s_KeyQueue = new Queue<(KeyCode, bool, char)>();
+        /// <summary>The character typed this frame ('\0': none).</summary>
+        internal static char m_Character;
         static float s_Scroll, s_PendingScroll;
 
         /// <summary>Mouse position in screen pixels, origin at the bottom left as Unity has it.</summary>
@@ -179,7 +181,7 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => s_KeysUp.Contains(key);
         public static bool anyKey => s_KeysHeld.Count > 0 || s_Held[0] || s_Held[1] || s_Held[2];
         public static bool anyKeyDown => m_KeysDown.Count > 0 || s_Down[0] || s_Down[1] || s_Down[2];
-        public static string inputString => "";
+        public static string inputString => m_Character == '\0' ? "" : m_Character.ToString();
 
         public static bool GetButton(string buttonName) => false;
         public static bool GetButtonDown(string buttonName) => false;
@@ -195,7 +197,17 @@ namespace UnityEngine
         /// <summary>Presses or releases a mouse button; each change takes effect at its own frame.</summary>
         public static void SimulateButton(int button, bool down) => s_ButtonQueue.Enqueue((button, down));
 
-        public static void SimulateKey(KeyCode key, bool down) => s_KeyQueue.Enqueue((key, down));
+        public static void SimulateKey(KeyCode key, bool down) => s_KeyQueue.Enqueue((key, down, '\0'));
+
+        /// <summary>Types a character: its key goes down and up, the character going to the GUI's focused text field.</summary>
+        public static void SimulateChar(char c)
+        {
+            // Letters, digits, space and , - . / have their key codes at their (lower case) character codes.
+            char l = char.ToLowerInvariant(c);
+            KeyCode key = l >= 'a' && l <= 'z' || l >= '0' && l <= '9' || " ,-./".IndexOf(l) >= 0 ? (KeyCode)l : KeyCode.None;
+            s_KeyQueue.Enqueue((key, true, c));
+            s_KeyQueue.Enqueue((key, false, '\0'));
+        }
 
         public static void SimulateScroll(float amount) => s_PendingScroll = amount;
 
@@ -219,8 +231,9 @@ namespace UnityEngine
             }
             if (s_KeyQueue.Count > 0)
             {
-                var (key, down) = s_KeyQueue.Dequeue();
+                var (key, down, c) = s_KeyQueue.Dequeue();
                 if (down && s_KeysHeld.Add(key)) m_KeysDown.Add(key);
+                m_Character = c;
                 if (!down && s_KeysHeld.Remove(key)) s_KeysUp.Add(key);
             }
         }
@@ -230,6 +243,7 @@ namespace UnityEngine
             for (int i = 0; i < 3; i++) s_Down[i] = s_Up[i] = false;
             m_KeysDown.Clear();
             s_KeysUp.Clear();
+            m_Character = '\0';
         }
 
         internal static void Reset()
@@ -251,6 +265,7 @@ namespace UnityEngine
         public EventType type { get; set; }
         public Vector2 mousePosition { get; set; }
         public KeyCode keyCode { get; set; }
+        public char character { get; set; }
         public int button { get; set; }
         public int clickCount { get; set; } = 1;
         public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag;

@@ -92,9 +92,29 @@ namespace UnityEngine
             return Clicked(position);
         }
 
-        /// <summary>Shows the text for editing; no typing reaches it here, so the text comes back as given.</summary>
+        /// <summary>The text field that has the keyboard, known by its place on screen (null: none).</summary>
+        static Rect? s_Focus;
+
+        /// <summary>
+        /// Shows the text for editing: a press inside gives the field the keyboard (a press outside
+        /// takes it away); while it has it, typed characters are added at the end and Backspace
+        /// takes the last one off.
+        /// </summary>
         public static string TextField(Rect position, string text)
         {
+            Event e = Event.current;
+            Rect screen = ToScreen(position);
+            if (enabled && e != null && e.type == EventType.MouseDown)
+            {
+                if (screen.Contains(e.mousePosition)) { s_Focus = screen; e.Use(); }
+                else if (s_Focus == screen) s_Focus = null;
+            }
+            else if (enabled && e != null && e.type == EventType.KeyDown && s_Focus == screen)
+            {
+                if (e.keyCode == KeyCode.Backspace && text.Length > 0) text = text.Substring(0, text.Length - 1);
+                else if (e.character >= ' ') text += e.character;
+                e.Use();
+            }
             Record("TextField", position, text, null);
             return text;
         }
