@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Host;
+using TalreLin.Geometry.App;
+using TalreLin.Geometry.Audio;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +21,9 @@ namespace Tests
             data ??= Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N"));
             Output.Clear();
             Game.Output = Output.Add;
+            // As in a new process: the app's settings are loaded again, onto volumes at zero.
+            typeof(AppStatusManager).GetField("m_LoadingState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+            AudioManager.m_MusicVol = AudioManager.m_SoundEffectVol = 0f;
             Game.Start(data);
             return data;
         }

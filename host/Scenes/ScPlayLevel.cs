@@ -1,12 +1,11 @@
 // The level screen: the board is drawn by the GUI; the scene holds the shepherd, the side walls, the
-// cameras the managers look up and the back/restart popups.
+// cameras the managers look up, the back/restart popups and the help popup.
 using TalreLin.Geometry.Display;
+using TalreLin.Geometry.Menus.Help;
 using TalreLin.Geometry.Menus.Play;
 using TalreLin.Geometry.Menus.Polydex;
 using TalreLin.Geometry.Menus.Popups;
-using TalreLin.Geometry.Skins.Fx;
 using UnityEngine;
-using UnityEngine.StandIn;
 using static Host.Builder;
 
 namespace Host
@@ -31,22 +30,40 @@ namespace Host
             Obj("FxGodRay", null, 512, 768, 8);
             Obj("FxGodRayPrecis", null, 512, 768, 8);
             Quad("Bouche", null, 120, 150, 20, 10, "Images/Shepherd/Bouche", -6).GetComponent<Renderer>().enabled = false;
+            // The badges line up from BadgeStart; they fly out of the Polydex's book.
             Obj("BadgeStart", null, 900, 700, -5);
-            Obj("Polydex", null, 60, 700, -5);
-            Obj("Shapes");
+            GameObject polydexButton = Quad("Polydex", null, 60, 700, 80, 80, null, -5);
+            polydexButton.Add<BT_Polydex>();
             Camera cam = Prefabs.OtherCamera("CamPolyDex");
             Text("PolydexGoaText", cam.transform, 0, 300).gameObject.layer = PolydexLayer;
             Camera popupCam = Prefabs.OtherCamera("CamPopup");
-            GameObject polydexButton = Quad("BT_Polydex", null, 60, 700, 80, 80, null, -5);
-            polydexButton.Add<BT_Polydex>();
+            Prefabs.OtherCamera("CamForeground");
 
             Obj("ScPlayLevel").Add<ScPlayLevel>(s =>
             {
-                s.backPopup = Popup("PopBack", "Popup.Back", 1);
-                s.restartPopup = Popup("PopReStart", "Popup.Restart", -1);
+                s.backPopup = LevelPopup("PopBack", "Popup.Back", 1);
+                s.restartPopup = LevelPopup("PopReStart", "Popup.Restart", -1);
                 s.popupCamera = popupCam;
                 s.polydexButton = polydexButton;
             });
+            // After the level's script: it starts once the level controller is made.
+            LevelHelpPopup();
+        }
+
+        /// <summary>The help button's popup, closed: next rule, all rules, support (behind the parents' gate), close.</summary>
+        static void LevelHelpPopup()
+        {
+            GameObject go = Obj("HelpPopup", null, 512, 384, -5);
+            var popup = go.Add<HelpPopup>();
+            popup.background = Quad("BackGround", go.transform, 0, -130, 420, 200, "Images/Help/Background", 1);
+            popup.closeButton = Button("Close", go.transform, 190, -50, 50, 50, "Std/Tex/Button2/Delete");
+            popup.closeButton.Add<HelpPopupCloseButton>(b => b.helpPopup = popup);
+            GameObject next = Button("NextRule", go.transform, -120, -130, 120, 70, "Images/Help/NextRule");
+            popup.nextRuleButton = next.Add<HelpPopupNextRuleButton>(b => { b.helpPopup = popup; b.m_YourText = "Help.NextRule"; b.m_TextMesh = Text("Text", next.transform, 0, -0.8f); });
+            GameObject all = Button("AllRules", go.transform, 0, -130, 120, 70, "Images/Help/AllRules");
+            popup.allRulesButton = all.Add<HelpPopupAllRulesButton>(b => { b.helpPopup = popup; b.m_YourText = "Help.AllRules"; b.m_TextMesh = Text("Text", all.transform, 0, -0.8f); });
+            GameObject support = Button("Support", go.transform, 120, -130, 120, 70, "Images/Help/Support");
+            popup.supportButton = support.Add<HelpPopupSupportButton>(b => { b.helpPopup = popup; b.m_YourText = "Help.Support"; b.m_TextMesh = Text("Text", support.transform, 0, -0.8f); b.m_AgeGate = AgeGate(null); });
         }
 
         /// <summary>
@@ -54,7 +71,7 @@ namespace Host
         /// back button at the top left, the restart one at the top right): its parts hang below it,
         /// toward the middle of the screen (side = 1 rightward, -1 leftward).
         /// </summary>
-        static Popup Popup(string name, string key, float side)
+        static Popup LevelPopup(string name, string key, float side)
         {
             GameObject go = Obj(name, null, 512, 384, -30);
             var popup = go.Add<Popup>(p => { p.m_YourText = key; p.m_Localised = true; });

@@ -12,58 +12,59 @@ namespace Host
     public static partial class Scenes
     {
         /// <summary>The map's units: a floor is 70.2 high (the span ScWorldMap stacks chapter planes by), the camera shows one floor.</summary>
-        const float Floor = 70.2f, Floors = 7, MapZ = -50;
+        const float MapFloor = 70.2f, MapZ = -50;
+        const int MapFloors = 7;
 
         /// <summary>Where each level's button goes on its floor, relative to the floor's centre: "NNN#levelId" markers of Chapter_c.</summary>
-        static readonly Dictionary<int, (string id, float x, float y)[]> LevelMarkers = new Dictionary<int, (string, float, float)[]>
+        static readonly Dictionary<int, (string id, float x, float y)[]> MapLevelMarkers = new Dictionary<int, (string, float, float)[]>
         {
             { 0, new[] { ("L1", -28f, -12f), ("L2", -6f, 4f), ("L3", 18f, -6f) } },
             { 1, new[] { ("L4", -20f, -8f), ("L5", 10f, 6f) } },
         };
 
-        static float FloorY(int c) => Floor * 0.5f + Floor * c;
+        static float MapFloorY(int c) => MapFloor * 0.5f + MapFloor * c;
 
         [Scene("ScWorldMap")]
         static void WorldMap()
         {
             Prefabs.Register();
             Context();
-            GameObject camGo = Obj("Main Camera", null, 0, FloorY(0), MapZ);
+            GameObject camGo = Obj("Main Camera", null, 0, MapFloorY(0), MapZ);
             camGo.tag = "MainCamera";
-            Camera cam = camGo.Add<Camera>(c => { c.orthographic = true; c.orthographicSize = Floor / 2; c.nearClipPlane = 0.3f; c.farClipPlane = 1000; });
+            Camera cam = camGo.Add<Camera>(c => { c.orthographic = true; c.orthographicSize = MapFloor / 2; c.nearClipPlane = 0.3f; c.farClipPlane = 1000; });
             Systems();
 
             GameObject world = Obj("World");
             GameObject tower = Obj("Tower", world.transform);
             var select = tower.Add<ChapterSelect>();
             GameObject background = Obj("BackGround", world.transform), foreground = Obj("ForeGround", world.transform);
-            for (int c = 0; c < Floors; c++)
+            for (int c = 0; c < MapFloors; c++)
             {
-                float y = FloorY(c);
+                float y = MapFloorY(c);
                 select.LTarget.Add(Obj("Target_" + c, tower.transform, 0, y, MapZ));
-                Quad("C" + (c + 1), background.transform, 0, y, Floor * 4 / 3, Floor, null, 5).Add<HSVEffect>(h => h.FXType = HSVEffect.HSVEffectTarget.BG);
+                Quad("C" + (c + 1), background.transform, 0, y, MapFloor * 4 / 3, MapFloor, null, 5).Add<HSVEffect>(h => h.FXType = HSVEffect.HSVEffectTarget.BG);
                 Quad("C" + (c + 1), foreground.transform, 0, y, 60, 30, "Images/WorldMap/Curve", 1).GetComponent<Renderer>().enabled = false;
                 GameObject b = Obj("B" + (c + 1), world.transform, 0, y);
                 GameObject laser = Obj("UltraLaser", Obj("Cross_Pivot", b.transform).transform);
                 laser.Add<AudioSource>();
                 laser.SetActive(false);
-                Obj("Spread_" + (c + 1), world.transform, 0, y + Floor / 2);
+                Obj("Spread_" + (c + 1), world.transform, 0, y + MapFloor / 2);
                 Obj("Aficionado" + (c + 1), world.transform, -40, y - 25);
             }
-            GameObject shepherd = Obj("Shepherd", world.transform, -35, FloorY(0) - 20);
+            Obj("Shepherd", world.transform, -35, MapFloorY(0) - 20);
             Obj("Data");
             Obj("Levels");
             Obj("Fade");
 
-            GameObject fakeScreen = Obj("FakeScreen", null, 0, FloorY(0), MapZ + 1);
+            GameObject fakeScreen = Obj("FakeScreen", null, 0, MapFloorY(0), MapZ + 1);
             fakeScreen.Add<BoxCollider>(b => b.enabled = false);
 
             // The intro: one travelling shot down the tower to the first floor, skippable.
             var intro = Obj("Cinematic_Intro").Add<Cinematic_Intro>(i => i.m_Camera = cam);
             GameObject shot = Obj("Shoot_TravellingDown", intro.transform);
-            Obj("Pos1", shot.transform, 0, FloorY((int)Floors - 1), MapZ);
-            Obj("Pos2", shot.transform, 0, FloorY(0), MapZ);
-            intro.m_CamSettings = shot.Add<Shoot_TravellingDown>(s => { s.m_Duration = 4; s.OrthoSize = Floor / 2; });
+            Obj("Pos1", shot.transform, 0, MapFloorY(MapFloors - 1), MapZ);
+            Obj("Pos2", shot.transform, 0, MapFloorY(0), MapZ);
+            intro.m_CamSettings = shot.Add<Shoot_TravellingDown>(s => { s.m_Duration = 4; s.OrthoSize = MapFloor / 2; });
             GameObject skip = Button("BT_SkipCinematic", null, 0, 0, 9, 5, "Images/WorldMap/Skip");
             skip.Add<GUIAnchor>(a => { a.m_Cam = cam; a.m_ViewportPosition = new Vector3(0.9f, 0.07f, 1); });
             skip.Add<BT_SkipCinematic>();
@@ -71,18 +72,23 @@ namespace Host
             back.Add<GUIAnchor>(a => { a.m_Cam = cam; a.m_ViewportPosition = new Vector3(0.06f, 0.92f, 1); });
             back.Add<BT_Back>();
 
+            // The top of the tower: the boss and the maelstrom until the game is finished, then the flower.
+            GameObject boss = Obj("Boss", world.transform, 0, MapFloorY(MapFloors - 1));
+            GameObject maelstrom = Obj("Maelstrom", world.transform, 0, MapFloorY(MapFloors - 1));
+            GameObject flower = Obj("TopTowerWithFlower", world.transform, 0, MapFloorY(MapFloors - 1));
+            flower.SetActive(false);
+
             Obj("ScWorldMap").Add<ScWorldMap>(m =>
             {
                 m.m_ChapterSelect = select;
                 m.m_FakeScreen = fakeScreen;
                 m.m_Prefab_BTLevel = Prefabs.Asset("ScWorldMap/BT_Level", LevelButtonPrefab);
                 m.Prefab_Cloud = Prefabs.Asset("ScWorldMap/Cloud", CloudPrefab);
-                m.ChapterPlane = Prefabs.Asset("ScWorldMap/ChapterPlane", () => Quad("ChapterPlane", null, 0, 0, Floor * 4 / 3, Floor, null, 8));
+                m.ChapterPlane = Prefabs.Asset("ScWorldMap/ChapterPlane", () => Quad("ChapterPlane", null, 0, 0, MapFloor * 4 / 3, MapFloor, null, 8));
                 m.LvlPosNormal = Prefabs.Asset("ScWorldMap/LvlPosNormal", LevelPositionsPrefab);
-                m.m_Boss = Obj("Boss", world.transform, 0, FloorY((int)Floors - 1));
-                m.m_Maelstrom = Obj("Maelstrom", world.transform, 0, FloorY((int)Floors - 1));
-                m.TopTowerWithFlower = Obj("TopTowerWithFlower", world.transform, 0, FloorY((int)Floors - 1));
-                m.TopTowerWithFlower.SetActive(false);
+                m.m_Boss = boss;
+                m.m_Maelstrom = maelstrom;
+                m.TopTowerWithFlower = flower;
             });
         }
 
@@ -101,7 +107,7 @@ namespace Host
         static GameObject CloudPrefab()
         {
             GameObject go = Obj("Cloud");
-            Quad("CloudPart", go.transform, 0, 0, Floor * 4 / 3, Floor, "Images/WorldMap/Cloud").Add<CloudScript>(c => c.Delta = new Vector3(0.1f, 0, 0));
+            Quad("CloudPart", go.transform, 0, 0, MapFloor * 4 / 3, MapFloor, "Images/WorldMap/Cloud").Add<CloudScript>(c => c.Delta = new Vector3(0.1f, 0, 0));
             return go;
         }
 
@@ -109,11 +115,11 @@ namespace Host
         static GameObject LevelPositionsPrefab()
         {
             GameObject go = Obj("LvlPosNormal");
-            for (int c = 0; c < Floors; c++)
+            for (int c = 0; c < MapFloors; c++)
             {
-                GameObject chapter = Obj("Chapter_" + c, go.transform, 0, FloorY(c));
+                GameObject chapter = Obj("Chapter_" + c, go.transform, 0, MapFloorY(c));
                 chapter.Add<LinkChildWithLineRenderer>();
-                if (!LevelMarkers.TryGetValue(c, out var markers)) continue;
+                if (!MapLevelMarkers.TryGetValue(c, out var markers)) continue;
                 for (int i = 0; i < markers.Length; i++) Obj(i.ToString("000") + "#" + markers[i].id, chapter.transform, markers[i].x, markers[i].y);
             }
             return go;

@@ -1,0 +1,146 @@
+using System.IO;
+using System.Linq;
+using Host;
+using TalreLin.Geometry.Core.Elements;
+using TalreLin.Geometry.Core.Levels;
+using TalreLin.Geometry.Core.Progression;
+using TalreLin.Geometry.Core.Rules;
+using TalreLin.Geometry.Menus.World;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>From the title to the world map and through the first levels, as a player does it.</summary>
+    public class PlayTests
+    {
+        // GUI positions: Play on the title, Skip on the intro, the first floor's level buttons,
+        // the Next button of the end of a level; the levels' points are where their data puts them.
+        const string PlayButton = "click 512 438", SkipIntro = "click 922 714", Level1 = "click 206 515", Next = "click 870 653";
+
+        /// <summary>L1: the segment between its two points.</summary>
+        static readonly string[] Segment = { "drag 362 384 662 384", "wait 100" };
+
+        /// <summary>L2: from the centre to the other point, a pause there, then round the circle.</summary>
+        static readonly string[] Circle =
+        {
+            "down 462 384", "move 500 384", "move 540 384", "move 580 384", "move 612 384", "move 612 384",
+            "move 610 410", "move 603 435", "move 592 459", "move 577 480", "up 577 480", "wait 100"
+        };
+
+        static string StartFirstLevel()
+        {
+            string data = Play.Start();
+            Script.Run(PlayButton, "wait 100", SkipIntro, "wait 30", Level1, "wait 60");
+            Assert.Equal("ScPlayLevel", Play.Scene);
+            return data;
+        }
+
+        static LevelController.State State => LevelController.instance.state;
+
+        static BT_Level.LvState ButtonState(string level) =>
+            Object.FindObjectsOfType<BT_Level>().Single(b => b.m_LvlStat.id == level).m_State;
+
+        [Fact]
+        public void PlayLeavesTheTitleForTheWorldMapWhoseIntroIsSkipped()
+        {
+            Play.Start();
+            Script.Run(PlayButton, "wait 100");
+
+            Assert.Equal("ScWorldMap", Play.Scene);
+            Assert.Contains("scene ScLoading", Play.Output);
+            Assert.True(Cinematic_Intro.Instance.IsPlaying);
+            Assert.Empty(Object.FindObjectsOfType<BT_Level>());
+
+            Script.Run(SkipIntro, "wait 30");
+            Assert.Equal("ScWorldMap", Play.Scene);
+            Assert.False(Cinematic_Intro.Instance.IsPlaying);
+            Assert.Equal(BT_Level.LvState.Open, ButtonState("L1"));
+            Assert.Equal(BT_Level.LvState.Closed, ButtonState("L2"));
+        }
+
+        [Fact]
+        public void FirstLevelsAreWonTheNextUnlockedAndTheProgressionKeptAfterARestart()
+        {
+            string data = StartFirstLevel();
+            // Mistakes first: drags that start or end on no point draw nothing.
+            Script.Run("drag 100 600 250 650", "drag 362 384 500 600", "drag 500 600 662 384", "wait 30");
+            Assert.Equal(LevelController.State.Started, State);
+
+            Script.Run(Segment);
+            Assert.Equal(LevelController.State.Won, State);
+            Assert.Contains("Level complete", Play.Texts);
+
+            Script.Run(Next, "wait 60");
+            Assert.Equal("L2", LevelController.instance.level.name);
+            Script.Run(Circle);
+            Assert.Equal(LevelController.State.Won, State);
+
+            Play.Start(data);
+            Script.Run(PlayButton, "wait 100");
+            Assert.Equal("ScWorldMap", Play.Scene);
+            Assert.Equal(BT_Level.LvState.Finished, ButtonState("L1"));
+            Assert.Equal(BT_Level.LvState.Finished, ButtonState("L2"));
+            Assert.Equal(BT_Level.LvState.Open, ButtonState("L3"));
+            LevelStatus l2 = ProgressionStatusManager.Instance.Status.chapters.Single(c => c.id == "C1").levels.Single(l => l.id == "L2");
+            Assert.True(l2.isWon && l2.star3);
+            Assert.Contains("\\\"isWon\\\":true", File.ReadAllText(Path.Combine(data, "data", "profile_auto.json")));
+        }
+
+        [Fact]
+        public void TargetIsWonOnlyOnceCoveredWhole()
+        {
+            StartFirstLevel();
+            LevelController level = LevelController.instance;
+            RlBase segment = level.ruleManager.GetRuleByName("RlLineSegment");
+            // A point in the middle of the target splits it in two halves.
+            level.ruleManager.GetRuleByName("RlPoint").ExecuteRule(level.elementGraphManager, Point(512, 384));
+
+            segment.ExecuteRule(level.elementGraphManager, Point(362, 384), Point(512, 384));
+            Script.Run("wait 30");
+            Assert.Equal(LevelController.State.Started, State);
+            Assert.NotEmpty(level.elementGraphManager.GetElementsForState(ElementBase.State.Target, ElementBase.State.Target2));
+
+            segment.ExecuteRule(level.elementGraphManager, Point(512, 384), Point(662, 384));
+            Script.Run("wait 30");
+            Assert.Equal(LevelController.State.Won, State);
+        }
+
+        [Fact]
+        public void ToolTheLevelLacksDrawsNothing()
+        {
+            StartFirstLevel();
+            Script.Run(Segment);
+            Script.Run(Next, "wait 60");
+            int count = LevelController.instance.elementGraphManager.GetEltCount();
+
+            // L2 has the circle alone: a straight stroke between its points is no segment.
+            Script.Run(Segment);
+            Assert.Equal(count, LevelController.instance.elementGraphManager.GetEltCount());
+            Assert.Equal(LevelController.State.Started, State);
+        }
+
+        [Fact]
+        public void StarsComeFromTheMoveCountAndAreKeptOnAWorseReplay()
+        {
+            StartFirstLevel();
+            // L1 asks for 1 move for three stars, 2 for two.
+            LevelController.instance.moveCounter = 2;
+            Script.Run(Segment);
+            Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "Star"));
+            LevelStatus status = ProgressionStatusManager.Instance.currentLevel;
+            Assert.True(status.star2 && !status.star3);
+
+            // Replay with 3 moves: one star this time, the second one earned before stays.
+            Script.Run("click 992 40", "wait 30", "click 772 180", "wait 60");
+            LevelController.instance.moveCounter = 3;
+            Script.Run(Segment);
+            Assert.Equal(1, Runtime.Draws.Count(d => d.texture == "Star"));
+            status = ProgressionStatusManager.Instance.currentLevel;
+            Assert.True(status.star1 && status.star2 && !status.star3);
+        }
+
+        static ElementPoint Point(float x, float y) => new ElementPoint(new Vector2(x, y), ElementBase.State.Constructed);
+    }
+}
