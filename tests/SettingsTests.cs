@@ -1,8 +1,5 @@
 using System.Linq;
-using System.Reflection;
 using Host;
-using TalreLin.Geometry.App;
-using TalreLin.Geometry.Audio;
 using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Menus.World;
 using UnityEngine;
@@ -15,14 +12,6 @@ namespace Tests
     /// <summary>Options, the profile's settings, About, the parents' gate and the parents' corner.</summary>
     public class SettingsTests
     {
-        /// <summary>Starts the game as a new process would: the app settings loaded once a process are loaded again.</summary>
-        static string Start(string data = null)
-        {
-            typeof(AppStatusManager).GetField("m_LoadingState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-            AudioManager.m_MusicVol = AudioManager.m_SoundEffectVol = 0f;
-            return Play.Start(data);
-        }
-
         /// <summary>Quits from the title screen, answering yes.</summary>
         static void Quit()
         {
@@ -33,7 +22,7 @@ namespace Tests
         [Fact]
         public void OptionsChangeTheLanguageAndVolumesAndKeepThemAfterARestart()
         {
-            string data = Start();
+            string data = Play.Start();
             Script.Run("click 970 714", "wait 40");
             Assert.Equal("ScOption", Play.Scene);
             Assert.Contains("English", Play.Texts);
@@ -52,7 +41,7 @@ namespace Tests
             Assert.Contains("Jouer", Play.Texts);
             Quit();
 
-            Start(data);
+            Play.Start(data);
             Script.Run("wait 2");
             Assert.Contains("Jouer", Play.Texts);
             Script.Run("click 970 714", "wait 40");
@@ -60,55 +49,43 @@ namespace Tests
             Assert.Equal(new[] { "7", "4" }, Runtime.Draws.Where(d => d.kind == "Label").Select(d => d.text));
         }
 
-        /// <summary>Until the world map's builder holds the profile settings, they are added as it loads.</summary>
-        static void AddProfileSettings(Scene scene, LoadSceneMode mode)
-        {
-            if (scene.name != "ScWorldMap" || GameObject.Find("DifficultyChoice") != null) return;
-            Object.FindObjectOfType<ScWorldMap>().m_DifficultyChoice = Scenes.ProfileSettings(Camera.main);
-        }
-
         [Fact]
         public void DifficultyAndDominantHandAreSavedWithTheProfile()
         {
-            SceneManager.sceneLoaded += AddProfileSettings;
-            try
-            {
-                string data = Start();
-                // Play, then skip the intro cinematic.
-                Script.Run("click 512 438", "wait 60", "click 922 714", "wait 40");
-                Assert.Equal("ScWorldMap", Play.Scene);
-                Assert.Contains("Normal", Play.Texts);
-                Assert.Contains("Right-handed", Play.Texts);
+            string data = Play.Start();
+            // Play, then skip the intro cinematic.
+            Script.Run("click 512 438", "wait 60", "click 922 714", "wait 40");
+            Assert.Equal("ScWorldMap", Play.Scene);
+            Assert.Contains("Normal", Play.Texts);
+            Assert.Contains("Right-handed", Play.Texts);
 
-                // A new difficulty rebuilds the map; the same one again does nothing.
-                Play.Output.Clear();
-                Script.Run("click 95 687", "wait 60");
-                Assert.Equal(new[] { "scene ScLoading", "scene ScWorldMap" }, Play.Output);
-                Script.Run("click 95 687", "wait 60");
-                Assert.Equal(2, Play.Output.Count);
-                // The current difficulty's label beside its button's.
-                Assert.Equal(2, Play.Texts.Count(t => t == "Easy"));
-                Assert.Equal(1, Play.Texts.Count(t => t == "Normal"));
-                Script.Run("click 737 687");
-                Assert.Contains("Left-handed", Play.Texts);
+            // A new difficulty rebuilds the map; the same one again does nothing.
+            Play.Output.Clear();
+            Script.Run("click 95 687", "wait 60");
+            Assert.Equal(new[] { "scene ScLoading", "scene ScWorldMap" }, Play.Output);
+            Script.Run("click 95 687", "wait 60");
+            Assert.Equal(2, Play.Output.Count);
+            // The current difficulty's label beside its button's.
+            Assert.Equal(2, Play.Texts.Count(t => t == "Easy"));
+            Assert.Equal(1, Play.Texts.Count(t => t == "Normal"));
+            Script.Run("click 737 687");
+            Assert.Contains("Left-handed", Play.Texts);
 
-                Script.Run("click 61 61", "wait 40");
-                Assert.Equal("Intro", Play.Scene);
-                Quit();
+            Script.Run("click 61 61", "wait 40");
+            Assert.Equal("Intro", Play.Scene);
+            Quit();
 
-                Start(data);
-                Script.Run("click 512 438", "wait 60", "click 922 714", "wait 40");
-                Assert.Contains("Left-handed", Play.Texts);
-                Assert.Equal(2, Play.Texts.Count(t => t == "Easy"));
-            }
-            finally { SceneManager.sceneLoaded -= AddProfileSettings; }
+            Play.Start(data);
+            Script.Run("click 512 438", "wait 60", "click 922 714", "wait 40");
+            Assert.Contains("Left-handed", Play.Texts);
+            Assert.Equal(2, Play.Texts.Count(t => t == "Easy"));
         }
 
         [Fact]
         public void AboutScrollsTheCreditsPausesWhilePressedAndOpensItsLinks()
         {
-            Start();
-            // Only the tower loads the about screen, as it does here.
+            Play.Start();
+            // Only the tower's about button opens it, and nothing here builds the tower: loaded as that button does.
             ScBase.m_ScBaseInst.LoadLevel("ScAbout");
             Script.Run("wait 40");
             Assert.Equal("ScAbout", Play.Scene);
@@ -131,9 +108,9 @@ namespace Tests
         }
 
         [Fact]
-        public void TheParentsGateOpensTheParentsCornerAfterAThreeSecondHold()
+        public void AThreeSecondHoldOnTheGateOpensTheParentsCornerWhoseTabsAndLinksWork()
         {
-            Start();
+            Play.Start();
             Script.Run("click 90 54", "down 512 384", "wait 95");
             Assert.Equal("Intro", Play.Scene);
             Script.Run("wait 40");
@@ -163,7 +140,7 @@ namespace Tests
         [Fact]
         public void TheParentsGateClosesOnAnEarlyReleaseOrATapBesideIt()
         {
-            Start();
+            Play.Start();
             Script.Run("click 90 54");
             Assert.Contains("Hold", Play.Texts);
             Script.Run("down 512 384", "wait 60", "up 512 384", "wait 60");

@@ -21,12 +21,12 @@ namespace Host
             GameObject choice = Obj("DifficultyChoice");
             choice.Add<GUIAnchor>(a => { a.m_Cam = cam; a.m_ViewportPosition = new Vector3(0.2f, 0.08f, 10); });
             GameObject current = Obj("BtChangeDifficulty", choice.transform, 0, 75 * px);
-            GameObject Mesh(Difficulty d) => Quad("Mesh" + d, current.transform, -60 * px, 0, 40 * px, 40 * px, "Images/WorldMap/Difficulty/" + d);
+            GameObject DifficultyMesh(Difficulty d) => Quad("Mesh" + d, current.transform, -60 * px, 0, 40 * px, 40 * px, "Images/WorldMap/Difficulty/" + d);
             current.Add<DifficultyButton>(b =>
             {
-                b.m_MeshEasy = Mesh(Difficulty.Easy);
-                b.m_MeshNormal = Mesh(Difficulty.Normal);
-                b.m_MeshHard = Mesh(Difficulty.Hard);
+                b.m_MeshEasy = DifficultyMesh(Difficulty.Easy);
+                b.m_MeshNormal = DifficultyMesh(Difficulty.Normal);
+                b.m_MeshHard = DifficultyMesh(Difficulty.Hard);
                 b.m_BtChange = Text("DifficultyText", current.transform, 10 * px, 0);
                 // On the map: a new difficulty rebuilds it.
                 b.m_BtIsOnTower = true;

@@ -89,6 +89,7 @@ namespace Host
                 m.m_Boss = boss;
                 m.m_Maelstrom = maelstrom;
                 m.TopTowerWithFlower = flower;
+                m.m_DifficultyChoice = ProfileSettings(cam);
             });
         }
 

@@ -609,7 +609,7 @@ namespace UnityEngine.StandIn
         /// <summary>Puts the engine back as it was at start: no objects, no scenes, time zero.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in s_Objects.ToArray()) DestroyNow(go);
+            UnloadObjects(s_Objects.Where(g => !g.m_Destroyed && g.transform.parent == null).ToArray());
             s_Objects.Clear();
             s_PendingAwake.Clear();
             s_DestroyQueue.Clear();
