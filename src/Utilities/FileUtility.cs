@@ -104,8 +104,15 @@ public static class	FileUtility
         return false;
 	}
 	
+	/// <summary>
+	/// Deletes an asset file given by its project path, which starts with the data folder
+	/// ("Assets/Resources/...").
+	/// </summary>
 	public static void	DestroyAsset(string	_path)
 	{
+		string file = Path.Combine(Application.dataPath, _path.Substring(_path.IndexOf('/') + 1));
+		if (File.Exists(file))
+			File.Delete(file);
 	}
 	
     /// <summary>

@@ -143,7 +143,7 @@ namespace TalreLin.Geometry.Core.Levels
             List<ElementBase> lLsub2 = GetSubLEltFromLElt(_l2);
 
             // Each match is removed from the second list, so duplicates have to match one for one.
-            // Extra entries left in the second list do not make the result false.
+            // An entry left over in the second list (an element deleted since) makes them differ.
             for (int i = 0; i < lLsub1.Count; i++)
             {
                 bool IsIn = false;
@@ -162,7 +162,7 @@ namespace TalreLin.Geometry.Core.Levels
                 }
             }
 
-            return true;
+            return lLsub2.Count == 0;
         }
 
 

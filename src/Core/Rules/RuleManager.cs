@@ -109,14 +109,26 @@ namespace TalreLin.Geometry.Core.Rules
 			//RlEraser
 			eraserRule=new RlEraser();
 			rules.Add(eraserRule);
+			//Constructions and shapes
+			rules.Add(new RlPointMiddle());
+			rules.Add(new RlLineMed());
+			rules.Add(new RlLinePerp());
+			rules.Add(new RlLinePara());
+			rules.Add(new RlLineBisector());
+			rules.Add(new RlAngleOpposite());
+			rules.Add(new RlTriangle());
+			rules.Add(new RlTriEquil());
+			rules.Add(new RlTriangleIso());
+			rules.Add(new RlTriangleRect());
+			rules.Add(new RlQuadRect());
+			rules.Add(new RlQuadSquare());
+			rules.Add(new RlQuadPara());
 
-			// Sets the order of the toolbar buttons. Entries are compared with type names, so
-			// "RlEquilToLength" matches no type in rules, and RlTriEquil has no instance in rules
-			// either.
+			// Sets the order of the toolbar buttons. Entries are compared with type names.
 			toolbarRulesOrder.Add("RlCreateAngle"); 
 			toolbarRulesOrder.Add("RlCircleToLength");
 			toolbarRulesOrder.Add("RlLengthToEquil");
-			toolbarRulesOrder.Add("RlEquilToLength");
+			toolbarRulesOrder.Add("RlEquilToLengthAngle");
 			toolbarRulesOrder.Add("RlTriEquil");
 		}
 
@@ -190,7 +202,7 @@ namespace TalreLin.Geometry.Core.Rules
 			{
 				case "RlCircleToLength":	texName="Tool5";break;
 				case "RlLengthToEquil":		texName="Tool6";break;
-				case "RlEquilToLength":		texName="Tool7";break;
+				case "RlEquilToLengthAngle":	texName="Tool7";break;
 				case "RlTriEquil":			texName="Tool8";break;
 			}
 

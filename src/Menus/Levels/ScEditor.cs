@@ -265,6 +265,7 @@ namespace TalreLin.Geometry.Menus.Levels
                 ScChapterEdition.m_StartOnLevelPage = true;
                 Application.LoadLevel("ScChapterEdition");
             };
+            ButtonManager.Instance.AddButton(m_BtChapterEdit, "");
 
 
             // container infobouton
@@ -583,10 +584,12 @@ namespace TalreLin.Geometry.Menus.Levels
             }
 
 
-            MTemp.elements = levelController.elementGraphManager.GetAllElementsNoCargo();
+            // Each copy gets a list of its own: the graph hands out one shared list, which it
+            // empties again on its next call.
+            MTemp.elements = new List<ElementBase>(levelController.elementGraphManager.GetAllElementsNoCargo());
             // MTemp2 gets its own second element list, taken before MTemp is filtered. It keeps
             // the constructed elements so Edit can rebuild the full editing scene from it.
-            MTemp2.elements = levelController.elementGraphManager.GetAllElementsNoCargo();
+            MTemp2.elements = new List<ElementBase>(levelController.elementGraphManager.GetAllElementsNoCargo());
             MTemp2.tools.AddRange(MTemp.tools);
 
             for (int i = 0; i < MTemp.elements.Count; i++)

@@ -82,8 +82,11 @@ namespace UnityEngine
             if (dir == null) return null;
             string stem = path.Substring(slash + 1);
             return Directory.EnumerateFiles(dir).OrderBy(f => f, StringComparer.Ordinal)
-                .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase) && !f.EndsWith(".meta"));
+                .FirstOrDefault(f => string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase) && !Ignored(f));
         }
+
+        /// <summary>Files the engine does not import: its .meta files and hidden files (a name starting with a dot).</summary>
+        static bool Ignored(string file) => file.EndsWith(".meta") || Path.GetFileName(file).StartsWith(".");
 
         static Object FromFile(string file, string path, Type type)
         {
@@ -129,7 +132,7 @@ namespace UnityEngine
             var result = new List<Object>();
             foreach (string file in Directory.EnumerateFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal))
             {
-                if (file.EndsWith(".meta")) continue;
+                if (Ignored(file)) continue;
                 string rel = Path.GetRelativePath(Root, file).Replace('\\', '/');
                 rel = rel.Substring(0, rel.Length - Path.GetExtension(rel).Length);
                 Object asset = FromFile(file, rel, type);

@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using TalreLin.Geometry.App;
+using TalreLin.Geometry.Core.Elements;
+using TalreLin.Geometry.Core.Levels;
+using TalreLin.Geometry.Input;
+using TalreLin.Geometry.Menus.Levels;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The level editor and the chapter edition, played as the editor runs them: the developer menu
+    /// reached from the title (debug console code "prod"), files written under a copy of the data.
+    /// </summary>
+    public class EditorTests : IDisposable
+    {
+        readonly string m_DataPath = Path.Combine(Path.GetTempPath(), "geometry-editor-" + Guid.NewGuid().ToString("N"));
+
+        public EditorTests()
+        {
+            Application.isEditor = true;
+            Game.UseDataPath(m_DataPath);
+        }
+
+        public void Dispose()
+        {
+            Application.isEditor = false;
+            Application.dataPath = null;
+            AppStatusManager.m_ProdVersion = true;
+            ScEditor.m_Ptotoload = null;
+            MouseController.m_ZoomControl = MouseController.m_MoveControl = false;
+            Directory.Delete(m_DataPath, true);
+        }
+
+        string LevelFile(string name) => Path.Combine(m_DataPath, "Resources", "LD", "Level", name + ".txt");
+
+        static LevelController Controller => LevelController.instance;
+
+        /// <summary>Backspaces enough to empty a field, then types the text.</summary>
+        static string[] Retype(string text) => Enumerable.Repeat("key Backspace", 10).Append("type " + text).ToArray();
+
+        /// <summary>From the title: the console's tap sequence, "prod", then a developer menu button.</summary>
+        static void OpenFromDevMenu(string button)
+        {
+            Script.Run("wait 2", "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300",
+                       "click 600 743", "type prod", "click 927 760", "wait 2");
+            Assert.Contains("ScEditor", Play.Texts);
+            Script.Run(button, "wait 100");
+        }
+
+        /// <summary>In the editor: the draw mode, two points and the segment between them.</summary>
+        static void DrawSegment()
+        {
+            Script.Run("click 949 613", "click 949 613", "click 400 400", "click 600 400", "wait 5", "drag 400 400 600 400 20", "wait 10");
+        }
+
+        [Fact]
+        public void LevelBuiltInTheEditorIsSavedLoadedBackAndPlayed()
+        {
+            Play.Start();
+            OpenFromDevMenu("click 150 290");
+            Assert.Equal("ScEditor", Play.Scene);
+
+            DrawSegment();
+            // A stray point, every element a starter, the segment a target, the stray point deleted.
+            Script.Run("click 500 550", "wait 5", "click 65 307", "click 65 367", "click 455 367", "click 65 307",
+                       "click 75 269", "click 140 300", "click 140 419", "click 225 419", "click 140 449", "click 375 449", "click 75 269");
+            Assert.Equal(2, Controller.elementGraphManager.GetLPoint().Count);
+            // The info layer; Combo mode shows the goals (one added, then removed); Button mode the undo buttons.
+            Script.Run("click 65 307", "click 65 337", "click 65 307", "click 461 449", "click 985 535");
+            Assert.Contains("1 Length -1", Play.Texts);
+            Script.Run("click 910 535", "click 461 449", "click 790 57");
+            Assert.Equal(0, Controller.elementGraphManager.GetEltCount());
+            Script.Run("click 880 57");
+            Assert.Equal(2, Controller.elementGraphManager.GetLPoint().Count);
+            // Back to Rule mode, the Segment tool on, the level named and saved.
+            Script.Run(new[] { "click 461 449", "click 323 38", "click 323 158", "click 323 38", "click 562 737" }
+                       .Concat(Retype("Seg7")).Append("click 410 737").ToArray());
+
+            Level saved = LevelBank.LoadLevel("LD/Level/Seg7");
+            Assert.Equal(new List<string> { "Segment" }, saved.tools);
+            Assert.Equal(LevelController.InputMode.Rule, saved.inputMode);
+            Assert.Equal(new[] { ElementBase.State.Starter, ElementBase.State.Starter, ElementBase.State.Starter },
+                         saved.elements.Select(e => e.GetState()));
+            Assert.Contains("{\"m_Name\":\"ElementLineSegment\",\"m_State\":\"Target\"", File.ReadAllText(LevelFile("Seg7")));
+
+            // Loaded back into a fresh editor, then tried: drawing the segment wins.
+            Script.Run(new[] { "click 512 707" }.Concat(Retype("Seg7")).Concat(new[] { "click 410 707", "wait 100" }).ToArray());
+            Assert.Equal(2, Play.Output.Count(o => o == "scene ScEditor"));
+            Assert.Equal("Seg7", Controller.level.name);
+            Script.Run("click 1000 645", "wait 10");
+            Assert.Equal(LevelController.Mode.Play, Controller.mode);
+            Assert.Equal(LevelController.State.Started, Controller.state);
+            Script.Run("drag 400 400 600 400 20", "wait 60");
+            Assert.Equal(LevelController.State.Won, Controller.state);
+            Script.Run("click 1000 645", "wait 10");
+            Assert.Equal(LevelController.Mode.Editor, Controller.mode);
+            Assert.Equal(3, Controller.elementGraphManager.GetEltCount());
+            Script.Run("click 984 40", "wait 10");
+            Assert.Equal("ScChapterEdition", Play.Scene);
+            Assert.Contains("Seg7", Play.Texts);
+        }
+
+        [Fact]
+        public void ChapterEditionSavesAChapterHoldingTheLevelAndABookHoldingTheChapter()
+        {
+            File.WriteAllText(LevelFile("Seg7"), File.ReadAllText(LevelFile("L1")).Replace("\"L1\"", "\"Seg7\""));
+            Play.Start();
+            OpenFromDevMenu("click 150 350");
+            Assert.Equal("ScChapterEdition", Play.Scene);
+
+            // A new chapter, Seg7 added to it, applied.
+            Script.Run(new[] { "click 440 54", "click 102 384", "click 102 409" }.Concat(Retype("Cap7"))
+                       .Concat(new[] { "click 102 434", "wait 2", "click 462 222", "click 410 422", "click 410 447", "click 560 447" })
+                       .Concat(Retype("Seg7")).Concat(new[] { "click 710 447", "wait 2", "click 768 653", "wait 2" }).ToArray());
+            // A new book, the chapter added to it, applied.
+            Script.Run(new[] { "click 220 54", "click 102 384", "click 102 409" }.Concat(Retype("Book4"))
+                       .Concat(new[] { "click 102 434", "wait 2", "click 782 222", "click 410 422", "click 410 447", "click 560 447" })
+                       .Concat(Retype("Cap7")).Concat(new[] { "click 710 447", "wait 2", "click 768 653", "wait 2" }).ToArray());
+
+            // The game reads them back: the book, its chapter, the chapter's level.
+            BookBank.Instance.Load("LD/Book");
+            Book book = BookBank.Instance.GetBook("Book4");
+            Assert.Equal(new List<string> { "Cap7" }, book.chapterNames);
+            LevelManager.Instance.SetBookAndLoadChapters(book);
+            Level level = LevelManager.Instance.GetLevelsFromChapter(ChapterBank.Instance.GetChapter("Cap7")).Single();
+            Assert.Equal("Seg7", level.name);
+            Assert.Equal(3, level.elements.Count);
+
+            Script.Run("click 40 40", "wait 200");
+            Assert.Equal("Intro", Play.Scene);
+        }
+
+        [Fact]
+        public void UndoStopsAtTheFirstStepAndANewActionDropsTheRedo()
+        {
+            Play.Start();
+            OpenFromDevMenu("click 150 290");
+            Script.Run("click 949 613", "click 949 613", "click 300 300", "click 500 300", "click 700 300", "click 500 500", "wait 5");
+            UndoManager undo = Controller.undoManager;
+            ElementGraphManager graph = Controller.elementGraphManager;
+            // A deletion is a step, as the selector's Delete button records it.
+            void Delete(int i) { graph.RemoveElt(graph.GetLPoint()[i], true); undo.AddNewEvent(); }
+
+            Delete(3);
+            Delete(2);
+            undo.Undo();
+            Assert.Equal(3, graph.GetLPoint().Count);
+            undo.Undo();
+            undo.Undo();
+            // Past the first step the board stays as the editor opened it.
+            Assert.Equal(0, undo.m_CurrentIndex);
+            Assert.Equal(0, graph.GetEltCount());
+            undo.Redo();
+            Assert.Equal(3, graph.GetLPoint().Count);
+
+            // A new action after an undo drops the undone step: redo has nothing left to do.
+            Delete(0);
+            undo.Redo();
+            Assert.Equal(2, graph.GetLPoint().Count);
+            undo.Undo();
+            Assert.Equal(3, graph.GetLPoint().Count);
+        }
+
+        [Fact]
+        public void SavingOverALevelAsksFirstAndALevelSavedWithoutNameIsNotListed()
+        {
+            Play.Start();
+            OpenFromDevMenu("click 150 290");
+            DrawSegment();
+            Script.Run(new[] { "click 562 737" }.Concat(Retype("Seg7")).Append("click 410 737").ToArray());
+            string first = File.ReadAllText(LevelFile("Seg7"));
+
+            // The same name again: the overwrite prompt; Cancel keeps the file, Yes writes it.
+            Script.Run("click 500 550", "wait 5", "click 949 613", "click 410 737");
+            Assert.Contains("File already exists. Overwrite?", Play.Texts);
+            Script.Run("click 692 399");
+            Assert.DoesNotContain("File already exists. Overwrite?", Play.Texts);
+            Assert.Equal(first, File.ReadAllText(LevelFile("Seg7")));
+            Script.Run("click 410 737", "click 637 399");
+            Assert.Equal(3, LevelBank.LoadLevel("LD/Level/Seg7").elements.Count(e => e is ElementPoint));
+
+            // No name: the file has no name before its extension, a hidden file the game never lists.
+            Script.Run(new[] { "click 562 737" }.Concat(Retype("")).Append("click 410 737").ToArray());
+            Assert.True(File.Exists(LevelFile("")));
+            LevelBank.Instance.levels.Clear();
+            LevelBank.Instance.Load("LD/Level");
+            Assert.DoesNotContain(LevelBank.Instance.levels, l => l.name == "");
+            Assert.Contains(LevelBank.Instance.levels, l => l.name == "Seg7");
+        }
+    }
+}
