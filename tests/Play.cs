@@ -5,6 +5,7 @@ using System.Reflection;
 using Host;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Audio;
+using TalreLin.Geometry.Utilities;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -24,6 +25,9 @@ namespace Tests
             // As in a new process: the app's settings are loaded again, onto volumes at zero.
             typeof(AppStatusManager).GetField("m_LoadingState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
             AudioManager.m_MusicVol = AudioManager.m_SoundEffectVol = 0f;
+            // and the view as it starts, unzoomed on the reference screen's centre.
+            GUIUtility.zoomFactor = 1f;
+            GUIUtility.zoomPosition = new UnityEngine.Vector2(512, 384);
             Game.Start(data);
             return data;
         }

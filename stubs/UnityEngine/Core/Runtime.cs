@@ -623,6 +623,7 @@ namespace UnityEngine.StandIn
             Errors.Clear();
             QuitRequested = false;
             Time.Reset();
+            Random.InitState(0);
             Input.Reset();
             Resources.ClearCache();
         }
