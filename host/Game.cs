@@ -34,9 +34,11 @@ namespace Host
         public static void Start(string persistentDataPath = null, bool log = false)
         {
             Runtime.Reset();
-            // A start is a new process: no profile of an earlier start in this one is left.
+            // A start is a new process: no profile, nor load under way, nor level, of an earlier start in this one is left.
             TalreLin.Geometry.Core.Progression.ProgressionStatusManager.Instance?.Dispose();
             ProfileContext.Instance = null;
+            TalreLin.Geometry.Menus.Loading.GOLoader.m_IsLoading = false;
+            TalreLin.Geometry.Core.Levels.LevelController.instance = null;
             // Exceptions always show; the game's own log lines only when asked for.
             Runtime.LogHandler = (type, message) =>
             {

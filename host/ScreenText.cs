@@ -22,6 +22,7 @@ namespace Host
                 sb.AppendLine("  gui " + d);
             }
             foreach (string line in WorldLines()) sb.AppendLine("  " + line);
+            foreach (string line in Sounds()) sb.AppendLine("  " + line);
             return sb.ToString().TrimEnd();
         }
 
@@ -30,6 +31,11 @@ namespace Host
             Runtime.Draws.Where(d => !string.IsNullOrEmpty(d.text)).Select(d => d.text)
                 .Concat(VisibleObjects().Select(o => o.GetComponent<TextMesh>()).Where(t => t != null && !string.IsNullOrEmpty(t.text)).Select(t => t.text))
                 .ToList();
+
+        /// <summary>The sounds playing: each playing source's clip, volume and whether it loops.</summary>
+        public static IEnumerable<string> Sounds() =>
+            Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => string.Format(CultureInfo.InvariantCulture,
+                "sound {0} vol {1:0.00}{2}", a.clip != null ? a.clip.name : "(one-shot)", a.volume, a.loop ? " loop" : ""));
 
         static IEnumerable<GameObject> VisibleObjects()
         {
@@ -52,6 +58,14 @@ namespace Host
             {
                 Vector3 p = cam.WorldToScreenPoint(go.transform.position);
                 Vector3 s = go.transform.lossyScale;
+                // A mesh with vertices (a plane, a primitive, a built mesh) is measured by its bounds, turned as the object is.
+                Mesh mesh = go.GetComponent<MeshFilter>()?.sharedMesh;
+                if (mesh != null && mesh.vertexCount > 0)
+                {
+                    Bounds b = go.GetComponent<Renderer>().bounds;
+                    p = cam.WorldToScreenPoint(b.center);
+                    s = b.size;
+                }
                 string at = string.Format(CultureInfo.InvariantCulture, "({0:0},{1:0})", p.x, Screen.height - p.y);
                 var text = go.GetComponent<TextMesh>();
                 if (text != null)

@@ -1,5 +1,7 @@
 // Plays an input script, one event a line, in GUI pixels (origin at the top left):
 //   click X Y | down X Y | move X Y | up X Y | drag X1 Y1 X2 Y2 [FRAMES] | key NAME | type TEXT | wait N | screen | quit
+//   scene NAME: loads a scene of the build settings by name, as the engine's entry point does (for
+//   the scenes no code of the game loads: ScTower, ScLevelPorte, ScChapVictory).
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Globalization;
@@ -75,6 +77,10 @@ namespace Host
                     break;
                 case "wait":
                     Frames(n.Length > 0 ? (int)n[0] : 1);
+                    break;
+                case "scene":
+                    UnityEngine.SceneManagement.SceneManager.LoadScene(w[1]);
+                    Frames(2);
                     break;
                 case "screen":
                     Game.Output(ScreenText.Describe());

@@ -115,8 +115,11 @@ namespace Tests
             Assert.Equal("ScChapterEdition", Play.Scene);
 
             // A new chapter, Seg7 added to it, applied.
+            // The new chapter comes last in the row of chapters, scrolled into view and chosen by its label.
             Script.Run(new[] { "click 440 54", "click 102 384", "click 102 409" }.Concat(Retype("Cap7"))
-                       .Concat(new[] { "click 102 434", "wait 2", "click 462 222", "click 410 422", "click 410 447", "click 560 447" })
+                       .Concat(new[] { "click 102 434", "wait 2", "drag 900 222 100 222 20" }).ToArray());
+            Rect cap7 = UnityEngine.StandIn.Runtime.Draws.Last(d => d.text == "Cap7").rect;
+            Script.Run(new[] { $"click {(int)cap7.center.x} {(int)cap7.y}", "click 410 422", "click 410 447", "click 560 447" }
                        .Concat(Retype("Seg7")).Concat(new[] { "click 710 447", "wait 2", "click 768 653", "wait 2" }).ToArray());
             // A new book, the chapter added to it, applied.
             Script.Run(new[] { "click 220 54", "click 102 384", "click 102 409" }.Concat(Retype("Book4"))

@@ -19,6 +19,7 @@ namespace Host
         static void PlayLevel()
         {
             Prefabs.Register();
+            PlayExtras();
             Context();
             // The Polydex's layer is shown by its own camera only.
             Camera().cullingMask = ~(1 << PolydexLayer);
@@ -32,8 +33,17 @@ namespace Host
             Quad("Bouche", null, 120, 150, 20, 10, "Images/Shepherd/Bouche", -6).GetComponent<Renderer>().enabled = false;
             // The badges line up from BadgeStart; they fly out of the Polydex's book.
             Obj("BadgeStart", null, 900, 700, -5);
-            GameObject polydexButton = Quad("Polydex", null, 60, 700, 80, 80, null, -5);
-            polydexButton.Add<BT_Polydex>();
+            // The book at the bottom right; its parent's collider takes the clicks while the book is shown.
+            GameObject polydexCollider = Obj("PolydexCollider", null, 964, 60, -5);
+            polydexCollider.transform.localScale = new Vector3(80, 80, 1);
+            polydexCollider.Add<BoxCollider>();
+            GameObject polydexButton = Quad("Polydex", polydexCollider.transform, 0, 0, 1, 1, "Images/Polydex/BookButtonClosed");
+            polydexCollider.Add<BT_PolydexCollider>(c => c.m_BtPoly = polydexButton.Add<BT_Polydex>(b =>
+            {
+                b.m_TexBookOpen = Resources.Load<Texture2D>("Images/Polydex/BookButtonOpen");
+                b.m_TexBookClose = Resources.Load<Texture2D>("Images/Polydex/BookButtonClosed");
+                b.m_IDCardPrefab = Prefabs.Asset("ScPlayLevel/IDCard", Prefabs.IDCard);
+            }));
             Camera cam = Prefabs.OtherCamera("CamPolyDex");
             Text("PolydexGoaText", cam.transform, 0, 300).gameObject.layer = PolydexLayer;
             Camera popupCam = Prefabs.OtherCamera("CamPopup");

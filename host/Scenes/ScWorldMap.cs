@@ -20,6 +20,11 @@ namespace Host
         {
             { 0, new[] { ("L1", -28f, -12f), ("L2", -6f, 4f), ("L3", 18f, -6f) } },
             { 1, new[] { ("L4", -20f, -8f), ("L5", 10f, 6f) } },
+            { 2, new[] { ("L6", -20f, -8f), ("L7", 10f, 6f) } },
+            { 3, new[] { ("L8", -6f, -4f) } },
+            { 4, new[] { ("T5", -6f, -4f) } },
+            { 5, new[] { ("T6", -6f, -4f) } },
+            { 6, new[] { ("T7", -6f, -4f) } },
         };
 
         static float MapFloorY(int c) => MapFloor * 0.5f + MapFloor * c;
@@ -52,6 +57,15 @@ namespace Host
                 Obj("Aficionado" + (c + 1), world.transform, -40, y - 25);
             }
             Obj("Shepherd", world.transform, -35, MapFloorY(0) - 20);
+            // The tower's animated parts: its backdrop (blue once the game is won), the river of the
+            // third floor, the hills at its foot that lag behind the camera, the volcano's glow on the
+            // sixth floor, the little shapes hopping on the first.
+            Quad("Backdrop", world.transform, 0, MapFloor * MapFloors / 2, MapFloor * 4 / 3, MapFloor * MapFloors, "Images/WorldMap/Backdrop", 10)
+                .Add<FondZelda>(f => f.FullBlue = Resources.Load<Texture2D>("Images/WorldMap/FullBlue"));
+            Quad("River", world.transform, 25, MapFloorY(2) - 20, 30, 8, "Images/WorldMap/River", 4).Add<ScrollUV>(u => u.verticalScrollSpeed = 0);
+            Quad("Hills", world.transform, 0, MapFloorY(0) - 25, MapFloor * 4 / 3, 20, "Images/WorldMap/Hills", 6).Add<ParallaxItem>(h => h.ParallaxCoeff = 2);
+            Quad("VolcanoGlow", world.transform, 30, MapFloorY(5) + 10, 16, 12, "Images/WorldMap/VolcanoGlow", 4).Add<VolcanScript>();
+            for (int i = 0; i < 3; i++) Quad("MiniShape" + i, world.transform, 20 + 5 * i, MapFloorY(0) - 28, 3, 3, "Images/WorldMap/MiniShape", 3).Add<MiniShape>();
             Obj("Data");
             Obj("Levels");
             Obj("Fade");
@@ -71,6 +85,10 @@ namespace Host
             GameObject back = Button("BT_Back", null, 0, 0, 7, 7, "Images/Buttons/Retour");
             back.Add<GUIAnchor>(a => { a.m_Cam = cam; a.m_ViewportPosition = new Vector3(0.06f, 0.92f, 1); });
             back.Add<BT_Back>();
+            // Plays the intro again, from the top of the tower.
+            GameObject replay = Button("BT_LaunchVideoIntro", null, 0, 0, 7, 7, "Images/WorldMap/Replay");
+            replay.Add<GUIAnchor>(a => { a.m_Cam = cam; a.m_ViewportPosition = new Vector3(0.94f, 0.92f, 1); });
+            replay.Add<BT_LaunchVideoIntro>();
 
             // The top of the tower: the boss and the maelstrom until the game is finished, then the flower.
             GameObject boss = Obj("Boss", world.transform, 0, MapFloorY(MapFloors - 1));
@@ -91,6 +109,7 @@ namespace Host
                 m.TopTowerWithFlower = flower;
                 m.m_DifficultyChoice = ProfileSettings(cam);
             });
+            PartyGameObjects(cam);
         }
 
         /// <summary>A level button: its disc, the tutorial picture, the name picture and the number.</summary>

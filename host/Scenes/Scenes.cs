@@ -45,6 +45,8 @@ namespace Host
             GameObject fade = Obj("FadeLevelManager");
             fade.Add<FadeLevelWithCurrentScreenSimple>();
             fade.Add<FadeLevelManager>();
+            // The ambient sound goes on across loads (into the levels and back to the map) with the object the fade keeps.
+            fade.Add<AudioAmbientManager>();
             Obj("Loader").Add<SceneMonoLoader>().Set("sceneField", new SceneField("ProfileContext"));
 
             // The loading animation kept across loads: a shield that grows over the screen while
@@ -83,14 +85,14 @@ namespace Host
             Obj("Loader").Add<SceneMonoLoader>().Set("sceneField", new SceneField("Intro"));
         }
 
-        /// <summary>What every game screen holds besides its own objects: input, buttons, debug console, ambient sound.</summary>
+        /// <summary>What every game screen holds besides its own objects: input, buttons, debug console and panel (the ambient sound is kept from Init).</summary>
         static void Systems()
         {
             GameObject go = Obj("Systems");
             go.Add<MouseController>();
             go.Add<ButtonManager>();
             go.Add<DebugConsoleManager>();
-            go.Add<AudioAmbientManager>();
+            go.Add<DebugModePanel>();
         }
     }
 }

@@ -179,11 +179,12 @@ namespace TalreLin.Geometry.Debugging
 
         /// <summary>
         /// Keyboard shortcuts work whenever the build is not flagged as production, even with the
-        /// overlay hidden.
+        /// overlay hidden. OnGUI runs once per GUI event, so they are read on the repaint alone:
+        /// one press, one step.
         /// </summary>
         public static void OnGUI()
         {
-            if (!App.AppStatusManager.m_ProdVersion)
+            if (!App.AppStatusManager.m_ProdVersion && Event.current.type == EventType.Repaint)
                 HandleKeyPresses();
 
             if (GetShowDebug() == ShowDebugStatus.Nothing)

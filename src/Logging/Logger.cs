@@ -66,7 +66,7 @@ namespace TalreLin.Geometry.Logging
 			string message = string.Format(_Format, _Args);
 			TimeTicker.Ticks ticks = TimeTicker.Now();
 
-			string logLine = string.Format("{0}.{1}\t{2}:\t{3}: {4}", ticks.seconds, ticks.millis, _Level, m_Name, message);
+			string logLine = string.Format("{0}.{1:000}\t{2}:\t{3}: {4}", ticks.seconds, ticks.millis, _Level, m_Name, message);
 			m_Appender.Log(logLine);
 		}
 	}

@@ -37,6 +37,9 @@ namespace TalreLin.Geometry.Menus
         void Start()
         {
             ScPlayLevel.levelNameSize = 3;
+            // The levels link their Polydex button to the profile's Polydex, which the menus
+            // leading to a level initialise and this tool skips.
+            polydex.Init();
             StartScreenshooting();
         }
 
@@ -45,6 +48,7 @@ namespace TalreLin.Geometry.Menus
             // Cleared per book only, while CreateEmtpyChapterStatus appends per chapter. Level
             // numbering therefore runs on across the chapters of a book.
             updatedLevels.Clear();
+            m_CurrentLevel = 0;
             LevelManager.Instance.LoadBook(m_NumBook);
             chapters = ChapterBank.Instance.GetChapter(LevelManager.Instance.currentBook.chapterNames);
             ChangeChapter();

@@ -742,21 +742,16 @@ namespace TalreLin.Geometry.Core.Combos
                     var actSerie = new ActionSerie();
 
                     var actIncrementMarker = new ActionDelegate();
+                    var g = comboGoals[m_CompletedGoalIndex];
                     // This delayed step is what raises crtNb. It runs half a second later and
-                    // updates every goal of this type, whatever its group. It marks a goal as won
-                    // when the count reaches m_Nb.
+                    // updates the goal the element was counted for, not the other goals of its
+                    // type (another group's goal stays as it is). It marks the goal as won when
+                    // the count reaches m_Nb.
                     actIncrementMarker.StartActionEvent += () =>
                     {
-                        var goals = LevelController.instance.comboManager.goalManager.comboGoals;
-                        foreach (var g in goals)
-                        {
-                            if (g.descriptor.type == CbType)
-                            {
-                                g.descriptor.crtNb++;
-                                if (g.descriptor.m_Nb == g.descriptor.crtNb)
-                                    g.m_State = GoalState.Won;
-                            }
-                        }
+                        g.descriptor.crtNb++;
+                        if (g.descriptor.m_Nb == g.descriptor.crtNb)
+                            g.m_State = GoalState.Won;
                     };
                     actSerie.AddAction(new ActionWait(0.5f));
                     actSerie.AddAction(actIncrementMarker);

@@ -518,6 +518,9 @@ namespace TalreLin.Geometry.Core.Combos
                     // still runs with the unchanged list.
                     if (inputCombos.Count <= 0 || inputCombos[inputCombos.Count - 1].element != Elt)
                     {
+                        // The tapped element pulses as selected; the combos restart that pulse.
+                        node.actionSelect = new ActCombo.ActCbSelectLength(Elt, 1.5f);
+                        LevelController.instance.actionManager.Add(node.actionSelect);
                         inputCombos.Add(node);
                         nodeHistory.Add(node);
                     }

@@ -260,6 +260,7 @@ namespace TalreLin.Geometry.Core.Tutorials
 					}
 					TutorialBank.BadgeInfo aBadgeInfo = badgeInfos [i];
 					ActionBadgeToPolydex aAction = new ActionBadgeToPolydex(aBadgeInfo, i);
+					anim.AddAction(aAction);
 					ap.AddAction(anim);
 					LevelController.instance.Polydex.AddFocusedBadge (aBadgeInfo);
 				}

@@ -392,6 +392,9 @@ namespace TalreLin.Geometry.Menus.Levels
 
         protected override void InternalUpdate()
         {
+            // As in the editor, the door board is kept fully shown; nothing here fades it in.
+            levelController.elementGraphManager.alphaForeground = 1f;
+
             // While zoom sequences run, neither the chapter list nor the door scene takes input.
             // MActManager still runs below so the sequence can finish.
             if (!m_Zooming)

@@ -45,7 +45,7 @@ namespace TalreLin.Geometry.Menus.Levels
                 // rather than failing.
                 var chapterStatus = ProgressionStatusManager.Status.GetOrCreateChapterStatus(chapters[i]);
 
-                var button = new ChapterButton(chapterStatus, levelManager)
+                var button = new ChapterButton(chapterStatus, chapters[i], levelManager)
                 {
                     fontSize = 20,
                     Position =
@@ -103,8 +103,9 @@ namespace TalreLin.Geometry.Menus.Levels
             /// The label reads as the chapter name, then the won and total level counts, e.g. "Name
             /// 3/8".
             /// </summary>
-            public ChapterButton(ChapterStatus chapterStatus, LevelManager levelManager)
+            public ChapterButton(ChapterStatus chapterStatus, Chapter chapter, LevelManager levelManager)
             {
+                this.chapter = chapter;
                 var nLevels = chapterStatus.levels.Count;
                 var nWon = chapterStatus.levels.Count(level => level.isWon);
 

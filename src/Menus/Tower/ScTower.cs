@@ -602,6 +602,9 @@ namespace TalreLin.Geometry.Menus.Tower
 
         protected override void InternalUpdate()
         {
+            // As in the editor, the door board is kept fully shown; nothing here fades it in.
+            levelController.elementGraphManager.alphaForeground = 1f;
+
             switch (m_Mode)
             {
                 case Mode.Start: StartUpdate(); break;

@@ -1,5 +1,6 @@
 // Stand-in for the studio analytics kit: events and user properties are recorded in memory for a host or test to read; nothing is sent.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace TalreLin.Analytics
 {
@@ -26,6 +27,8 @@ namespace TalreLin.Analytics
         public static void LogEvent(string eventName, Dictionary<string, object> parameters)
         {
             Events.Add(new AnalyticsEvent { Name = eventName, Parameters = new Dictionary<string, object>(parameters ?? new Dictionary<string, object>()) });
+            // As the kit's debug mode does: each event shows in the log.
+            UnityEngine.Debug.Log("Analytics: " + eventName + " " + string.Join(", ", Events[Events.Count - 1].Parameters.Select(p => p.Key + "=" + p.Value)));
         }
 
         public static void SetUserProperties(Dictionary<string, object> properties)

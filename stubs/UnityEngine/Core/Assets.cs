@@ -59,14 +59,15 @@ namespace UnityEngine
             set { m_SharedMaterial = value; m_Instanced = false; }
         }
 
-        /// <summary>The renderer's own copy of its material, made on first use as Unity does.</summary>
+        /// <summary>The renderer's own copy of its material, made on first use as Unity does (of the default shader when it has none).</summary>
         public Material material
         {
             get
             {
-                if (!m_Instanced && m_SharedMaterial != null)
+                if (!m_Instanced)
                 {
-                    m_SharedMaterial = new Material(m_SharedMaterial) { name = m_SharedMaterial.name + " (Instance)" };
+                    m_SharedMaterial = m_SharedMaterial != null ? new Material(m_SharedMaterial) { name = m_SharedMaterial.name + " (Instance)" }
+                        : new Material(Shader.Find("Standard")) { name = "Default-Material (Instance)" };
                     m_Instanced = true;
                 }
                 return m_SharedMaterial;
@@ -76,7 +77,7 @@ namespace UnityEngine
 
         public Material[] materials
         {
-            get => material != null ? new[] { material } : new Material[0];
+            get => m_SharedMaterial != null ? new[] { material } : new Material[0];
             set => material = value != null && value.Length > 0 ? value[0] : null;
         }
 

@@ -368,6 +368,7 @@ namespace UnityEngine.StandIn
         /// <summary>Runs one frame of the player loop.</summary>
         public static void Step()
         {
+            s_Stepping = true;
             Time.Advance();
             Input.BeginFrame();
 
@@ -383,6 +384,7 @@ namespace UnityEngine.StandIn
 
             Broadcast(behaviours, "FixedUpdate");
             StepCoroutines(behaviours, Phase.FixedUpdate);
+            Physics.Simulate(Time.deltaTime);
             Camera.SendMouseEvents();
             Broadcast(behaviours, "Update");
             RunInvokes(behaviours);
@@ -405,6 +407,8 @@ namespace UnityEngine.StandIn
                 LoadSceneNow(name, mode);
             }
             Input.EndFrame();
+            s_Stepping = false;
+            if (QuitRequested && !s_QuitSent) SendQuit();
         }
 
         static void RunInvokes(List<MonoBehaviour> behaviours)
@@ -487,6 +491,15 @@ namespace UnityEngine.StandIn
         {
             if (QuitRequested) return;
             QuitRequested = true;
+            // As the engine does, a quit asked for during a frame waits for the frame's end.
+            if (!s_Stepping) SendQuit();
+        }
+
+        static bool s_Stepping, s_QuitSent;
+
+        static void SendQuit()
+        {
+            s_QuitSent = true;
             foreach (MonoBehaviour mb in RunningBehaviours()) Send(mb, "OnApplicationQuit", null);
         }
 
@@ -562,7 +575,7 @@ namespace UnityEngine.StandIn
         /// <summary>Unloads the current scenes (but the objects kept across loads) and builds the named one.</summary>
         public static void LoadSceneNow(string name, LoadSceneMode mode = LoadSceneMode.Single)
         {
-            if (!s_SceneBuilders.TryGetValue(name, out Action build))
+            if (name == null || !s_SceneBuilders.TryGetValue(name, out Action build))
             {
                 Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
                 return;
@@ -606,7 +619,7 @@ namespace UnityEngine.StandIn
             if (s_ActiveScene == data && s_Scenes.Count > 0) s_ActiveScene = s_Scenes[0];
         }
 
-        /// <summary>Puts the engine back as it was at start: no objects, no scenes, time zero.</summary>
+        /// <summary>Puts the engine back as it was at start: no objects, no scenes, time zero, random numbers from seed 0.</summary>
         public static void Reset()
         {
             UnloadObjects(s_Objects.Where(g => !g.m_Destroyed && g.transform.parent == null).ToArray());
@@ -621,7 +634,7 @@ namespace UnityEngine.StandIn
             Draws.Clear();
             OpenedUrls.Clear();
             Errors.Clear();
-            QuitRequested = false;
+            QuitRequested = s_QuitSent = s_Stepping = false;
             Time.Reset();
             Random.InitState(0);
             Input.Reset();

@@ -91,7 +91,13 @@ namespace UnityEngine
         public static string productName { get; set; } = "Geometry";
         public static string companyName { get; set; } = "TalreLin";
         public static bool runInBackground { get; set; }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        static SystemLanguage? s_SystemLanguage;
+        /// <summary>The machine's language, from the user's culture (LANG/LC_ALL), as the engine reads the OS's; a host may set it.</summary>
+        public static SystemLanguage systemLanguage
+        {
+            get => s_SystemLanguage ?? Locale.SystemLanguageOf(System.Globalization.CultureInfo.CurrentUICulture);
+            set => s_SystemLanguage = value;
+        }
 
         public static string loadedLevelName => SceneManagement.SceneManager.GetActiveScene().name;
 
@@ -183,9 +189,10 @@ namespace UnityEngine
         public static bool anyKeyDown => m_KeysDown.Count > 0 || s_Down[0] || s_Down[1] || s_Down[2];
         public static string inputString => m_Character == '\0' ? "" : m_Character.ToString();
 
-        public static bool GetButton(string buttonName) => false;
-        public static bool GetButtonDown(string buttonName) => false;
-        public static bool GetButtonUp(string buttonName) => false;
+        // The default input manager's "Fire1": the left mouse button or the left control key.
+        public static bool GetButton(string buttonName) => buttonName == "Fire1" && (s_Held[0] || GetKey(KeyCode.LeftControl));
+        public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" && (s_Down[0] || GetKeyDown(KeyCode.LeftControl));
+        public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && (s_Up[0] || GetKeyUp(KeyCode.LeftControl));
 
         public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? s_Scroll : 0f;
 

@@ -90,6 +90,9 @@ namespace TalreLin.Geometry.Core.Elements.Characters
 
         public void Update()
         {
+            // A board character sent to the HUD (InitHUD, when a level is won) joins the HUD ones.
+            m_LHUDCharacter.AddRange(m_LCharacter.FindAll(c => c.IsHUD()));
+            m_LCharacter.RemoveAll(c => c.IsHUD());
             // Copies, since a behaviour may add or remove characters while it runs.
             List<ElementCharacterBase> lChar = new List<ElementCharacterBase>(m_LCharacter);
             lChar.AddRange(m_LHUDCharacter);
