@@ -41,8 +41,8 @@ namespace Tests
         static void OpenChapter3(int openc, string level)
         {
             Play.Start();
-            Script.Run("wait 2", "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300",
-                       "click 600 743", "type openc " + openc, "click 927 760", "wait 2", "click 512 438", "wait 100",
+            Play.Console("openc " + openc);
+            Script.Run("click 512 438", "wait 100",
                        "drag 512 200 512 500 5", "wait 30", "drag 512 200 512 500 5", "wait 100", level, "wait 60");
             Assert.Equal("ScPlayLevel", Play.Scene);
             // The goals' bubbles come in, then the input is let go.

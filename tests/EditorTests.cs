@@ -47,8 +47,7 @@ namespace Tests
         /// <summary>From the title: the console's tap sequence, "prod", then a developer menu button.</summary>
         static void OpenFromDevMenu(string button)
         {
-            Script.Run("wait 2", "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300",
-                       "click 600 743", "type prod", "click 927 760", "wait 2");
+            Play.Console("prod");
             Assert.Contains("ScEditor", Play.Texts);
             Script.Run(button, "wait 100");
         }

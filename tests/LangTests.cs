@@ -29,7 +29,7 @@ namespace Tests
     /// </summary>
     public class LangTests : IDisposable
     {
-        const string PlayButton = "click 512 438", SkipIntro = "click 922 714", Level1 = "click 206 515", Tick = "click 927 760";
+        const string PlayButton = "click 512 438", SkipIntro = "click 922 714", Level1 = "click 206 515";
 
         readonly CultureInfo m_Culture = CultureInfo.CurrentUICulture;
         readonly string m_Dir = Directory.GetCurrentDirectory();
@@ -55,11 +55,6 @@ namespace Tests
             Script.Run("wait 2");
             return data;
         }
-
-        /// <summary>Opens the console with its taps (left, right, left, right, centre, centre), types the code (after erasing what the field holds) and validates it.</summary>
-        static void Console(string code, int erase = 0) =>
-            Script.Run(new[] { "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300", "click 600 743" }
-                .Concat(Enumerable.Repeat("key Backspace", erase)).Concat(new[] { "type " + code, Tick, "wait 2" }).ToArray());
 
         static string[] Sounds => ScreenText.Sounds().ToArray();
 
@@ -177,13 +172,13 @@ namespace Tests
         public void ConsoleCodesOpenChaptersAndWinALevelAWrongOneDoesNothing()
         {
             Start();
-            Console("nosuch");
+            Play.Console("nosuch");
             Assert.Contains(m_Log, l => l == "Warning invalid command nosuch");
             Assert.Equal(-1, ScWorldMap.m_ChapMinHack);
             Assert.DoesNotContain(Runtime.Draws, d => d.kind == "TextField");
 
             // Chapter 0 counted as won: no intro, its levels finished, the next chapter open.
-            Console("openc 0", 6);
+            Play.Console("openc 0", 6);
             Script.Run(PlayButton, "wait 100");
             Assert.Equal("ScWorldMap", Play.Scene);
             BT_Level[] buttons = UnityEngine.Object.FindObjectsOfType<BT_Level>();
@@ -191,7 +186,7 @@ namespace Tests
             Assert.Equal(BT_Level.LvState.Open, buttons.Single(b => b.m_LvlStat.id == "L4").m_State);
 
             Script.Run(Level1, "wait 60");
-            Console("winner");
+            Play.Console("winner");
             Script.Run("wait 30");
             Assert.Equal(LevelController.State.Won, LevelController.instance.state);
         }
@@ -200,12 +195,12 @@ namespace Tests
         public void DebugPanelListsTheCodesAndChangesTheBook()
         {
             Start();
-            Console("help");
+            Play.Console("help");
             Assert.Contains("openc : OpenC [n] : Open until Chap N", Play.Texts);
             Script.Run("click 25 743", "wait 2");
             Assert.DoesNotContain("Command list", Play.Texts);
 
-            Console("debug", 4);
+            Play.Console("debug", 4);
             Assert.True(ScBase.m_ScBaseInst.m_IsFrozen);
             Script.Run(new[] { "click 202 179" }.Concat(Enumerable.Repeat("key Backspace", 7)).Concat(new[] { "type Easy", "click 327 179", "wait 2" }).ToArray());
             Assert.Equal("Easy", LevelManager.Instance.currentBook.name);
@@ -225,7 +220,7 @@ namespace Tests
             Script.Run("key Z", "key D");
             Assert.DoesNotContain("Last Mouse events:", Play.Texts);
 
-            Console("prod");
+            Play.Console("prod");
             Assert.False(AppStatusManager.m_ProdVersion);
             Script.Run("key D", "wait 2");
             Assert.Contains("Last Mouse events:", Play.Texts);
@@ -244,7 +239,7 @@ namespace Tests
         {
             Application.isEditor = true;
             Start();
-            Console("prod");
+            Play.Console("prod");
             Script.Run("click 150 230", "wait 60");
             Assert.Equal("ScTest", Play.Scene);
             Assert.Contains("30 fps", Play.Texts);
@@ -265,7 +260,7 @@ namespace Tests
             Directory.SetCurrentDirectory(dir);
             Application.isEditor = true;
             Start();
-            Console("prod");
+            Play.Console("prod");
             Script.Run("click 150 590");
             Assert.True(Game.Run(() => Play.Texts.Contains("ScreenShoot END "), 20000));
             Assert.False(Runtime.QuitRequested);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Host;
 using TalreLin.Geometry.App;
@@ -31,6 +32,14 @@ namespace Tests
             Game.Start(data);
             return data;
         }
+
+        /// <summary>
+        /// The debug console opened by its taps (left, right, left, right, centre, centre), the code typed
+        /// (after erasing what the field holds) and validated with the tick.
+        /// </summary>
+        public static void Console(string code, int erase = 0) =>
+            Script.Run(new[] { "wait 2", "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300", "click 600 743" }
+                .Concat(Enumerable.Repeat("key Backspace", erase)).Concat(new[] { "type " + code, "click 927 760", "wait 2" }).ToArray());
 
         public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 

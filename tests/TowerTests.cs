@@ -59,8 +59,8 @@ namespace Tests
         static void WinFloorLevel(int openc, int floor)
         {
             Play.Start();
-            Script.Run("wait 2", "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300",
-                       "click 600 743", "type openc " + openc, "click 927 760", "wait 2", "click 512 438", "wait 100");
+            Play.Console("openc " + openc);
+            Script.Run("click 512 438", "wait 100");
             for (int i = 0; i < floor; i++) Script.Run("drag 512 200 512 500 5", "wait 30");
             Script.Run("wait 70", FloorLevel, "wait 60");
             Assert.Equal("ScPlayLevel", Play.Scene);

@@ -180,8 +180,8 @@ namespace Tests
             Application.isEditor = true;
             Play.Start(OldSave(10, L3ForTwenty));
             // The developer menu's "Proof Normal": the chapter menu of the normal book.
-            Script.Run("wait 2", "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300",
-                       "click 600 743", "type prod", "click 927 760", "wait 2", "click 150 470", "wait 60");
+            Play.Console("prod");
+            Script.Run("click 150 470", "wait 60");
             Assert.Equal("ScMenuChapter", Play.Scene);
             Script.Run(MenuChapter1, "wait 60");
             Assert.Equal("ScMenuLevel", Play.Scene);
