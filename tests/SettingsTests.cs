@@ -1,6 +1,5 @@
 using System.Linq;
 using Host;
-using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Menus.World;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -85,9 +84,8 @@ namespace Tests
         public void AboutScrollsTheCreditsPausesWhilePressedAndOpensItsLinks()
         {
             Play.Start();
-            // Only the tower's about button opens it, and nothing here builds the tower: loaded as that button does.
-            ScBase.m_ScBaseInst.LoadLevel("ScAbout");
-            Script.Run("wait 40");
+            // Only the tower's about button opens it; no code of the game loads the tower, the engine's scene list does.
+            Script.Run("scene ScTower", "wait 30", "click 966 51", "wait 40");
             Assert.Equal("ScAbout", Play.Scene);
             float Top() => Runtime.Draws.First(d => d.text == "created by").rect.y;
             float y = Top();
