@@ -8,7 +8,6 @@ using TalreLin.Geometry.Core.Elements.Shapes;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Menus.Play;
-using TalreLin.Geometry.Menus.World;
 using UnityEngine;
 using Xunit;
 using static TalreLin.Geometry.Core.Combos.ComboGoalManager;
@@ -20,7 +19,7 @@ namespace Tests
     /// the title, two swipes up the tower, a level button. L6 teaches drawing a triangle; L7 asks
     /// for a triangle drawn and then turned equilateral by tapping its three 60° angles.
     /// </summary>
-    public class ComboTests : IDisposable
+    public class ComboTests
     {
         // GUI positions: the level buttons of the third floor, the help button, the back and restart
         // popups' answers, the angles of L7's triangle.
@@ -31,11 +30,6 @@ namespace Tests
         /// <summary>L6's triangle and L7's, each drawn round from its first corner.</summary>
         static readonly string[] Triangle6 = Stroke((362, 450), (662, 450), (462, 250), (362, 450));
         static readonly string[] Triangle7 = Stroke((412, 300), (612, 300), (512, 473), (412, 300));
-
-        public void Dispose()
-        {
-            ScWorldMap.m_ChapMinHack = -1;
-        }
 
         /// <summary>The console opened by its tap sequence on the title, "openc N", Play, then two swipes up to the third floor.</summary>
         static void OpenChapter3(int openc, string level)

@@ -41,7 +41,6 @@ namespace Tests
             Directory.SetCurrentDirectory(m_Dir);
             Application.isEditor = false;
             AppStatusManager.m_ProdVersion = true;
-            ScWorldMap.m_ChapMinHack = -1;
             DebugManager.m_ShowDebug = DebugManager.ShowDebugStatus.Nothing;
             ScPlayLevel.levelNameSize = 1;
             LogManager.UnityLogging = true;

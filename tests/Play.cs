@@ -6,6 +6,8 @@ using System.Reflection;
 using Host;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.Audio;
+using TalreLin.Geometry.Menus.Tower;
+using TalreLin.Geometry.Menus.World;
 using TalreLin.Geometry.Utilities;
 using Xunit;
 
@@ -29,6 +31,10 @@ namespace Tests
             // and the view as it starts, unzoomed on the reference screen's centre.
             GUIUtility.zoomFactor = 1f;
             GUIUtility.zoomPosition = new UnityEngine.Vector2(512, 384);
+            // and the screens the menus and the console set for the next visit: the map, the tower's start.
+            ScWorldMap.EnableWorldMap = true;
+            ScWorldMap.m_ChapMinHack = -1;
+            ScTower.m_ModeToLoad = ScTower.Mode.Start;
             Game.Start(data);
             return data;
         }

@@ -11,12 +11,18 @@ namespace Tests
     /// <summary>The rule classes building on a level's graph, by name, as the help player runs them.</summary>
     public class RuleTests
     {
-        [Fact]
-        public void SegmentMiddleAndPerpendicularRulesBuildOnTheGraph()
+        /// <summary>The first level, from the title as a player opens it.</summary>
+        static LevelController OpenFirstLevel()
         {
             Play.Start();
             Script.Run("click 512 438", "wait 100", "click 922 714", "wait 30", "click 206 515", "wait 60");
-            LevelController level = LevelController.instance;
+            return LevelController.instance;
+        }
+
+        [Fact]
+        public void SegmentMiddleAndPerpendicularRulesBuildOnTheGraph()
+        {
+            LevelController level = OpenFirstLevel();
             ElementGraphManager graph = level.elementGraphManager;
             List<ElementPoint> starters = graph.GetLPoint();
             Assert.Equal(2, starters.Count);
@@ -38,6 +44,32 @@ namespace Tests
             Assert.Equal(512f, perpendicular.m_P1.x, 2);
             Assert.Equal(512f, perpendicular.m_P2.x, 2);
             Assert.NotEqual(perpendicular.m_P1.y, perpendicular.m_P2.y);
+        }
+
+        [Fact]
+        public void MediatriceCrossesTheSegmentAtItsMiddleAndAParallelKeepsItsDirection()
+        {
+            LevelController level = OpenFirstLevel();
+            ElementGraphManager graph = level.elementGraphManager;
+            List<ElementPoint> starters = graph.GetLPoint();
+            level.ruleManager.GetRuleByName("RlLineSegment").ExecuteRule(graph, new List<ElementBase> { starters[0], starters[1] });
+
+            // The mediatrice of the two points is the vertical through (512, 384); where it crosses
+            // the segment the graph adds their intersection point.
+            Assert.True(level.ruleManager.GetRuleByName("RlLineMed").ExecuteRule(graph, new List<ElementBase> { starters[0], starters[1] }));
+            var mediatrice = graph.GetFullElements().OfType<ElementLine>().Single();
+            Assert.Equal(512f, mediatrice.m_P1.x, 2);
+            Assert.Equal(512f, mediatrice.m_P2.x, 2);
+            Assert.Contains(graph.GetLPoint(), p => Vector2.Distance(p.m_Pos, new Vector2(512, 384)) < 0.01f);
+
+            // The parallel to it through the first point is the vertical through that point, which
+            // never crosses the mediatrice.
+            int points = graph.GetLPoint().Count;
+            Assert.True(level.ruleManager.GetRuleByName("RlLinePara").ExecuteRule(graph, new List<ElementBase> { mediatrice, starters[0] }));
+            var parallel = graph.GetFullElements().OfType<ElementLine>().Single(l => l != mediatrice);
+            Assert.Equal(362f, parallel.m_P1.x, 2);
+            Assert.Equal(362f, parallel.m_P2.x, 2);
+            Assert.Equal(points, graph.GetLPoint().Count);
         }
     }
 }

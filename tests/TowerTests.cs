@@ -24,23 +24,13 @@ namespace Tests
     /// party game, and after the last chapter the end video. Then the scenes no code loads, from
     /// the script's scene command: the chapter victory, the tower and its door, the door column.
     /// </summary>
-    public class TowerTests : IDisposable
+    public class TowerTests
     {
         // GUI positions: the one level button of floors 4 to 6, the Next button at the end of a chapter.
         const string FloorLevel = "click 446 428", Next = "click 512 614";
 
         /// <summary>The triangle of T5 to T7, drawn round from its first corner.</summary>
         static readonly string[] Triangle = Stroke((412, 484), (612, 484), (512, 284), (412, 484));
-
-        /// <summary>The statics a new process starts with, which the level menu and the console change.</summary>
-        public TowerTests() => Dispose();
-
-        public void Dispose()
-        {
-            ScWorldMap.m_ChapMinHack = -1;
-            ScWorldMap.EnableWorldMap = true;
-            ScTower.m_ModeToLoad = ScTower.Mode.Start;
-        }
 
         static string[] Stroke(params (float x, float y)[] pts)
         {

@@ -44,7 +44,6 @@ namespace Tests
 
         public void Dispose()
         {
-            ScWorldMap.EnableWorldMap = true;
             Application.isEditor = false;
             AppStatusManager.m_ProdVersion = true;
         }

@@ -10,8 +10,9 @@ namespace TalreLin.Geometry.Core.Elements
     {
         /// <summary>
         /// New points, in the state of _Elt, where the line or circle _Elt crosses the lines and
-        /// circles of the graph (or of _Filtre when it is given). Targets cross nothing. A crossing
-        /// counts only within the extent of both elements; each position is given once.
+        /// circles of the graph, the segments its cargo lines hold included (or of _Filtre when it is
+        /// given). Targets cross nothing. A crossing counts only within the extent of both
+        /// elements; each position is given once.
         /// </summary>
         public static List<ElementBase> DetectIntersect(ElementGraphManager _Graph, ElementBase _Elt, List<ElementBase> _Filtre)
         {
@@ -19,7 +20,7 @@ namespace TalreLin.Geometry.Core.Elements
             if (!(_Elt is ElementLineBase || _Elt is ElementCircle))
                 return lRes;
 
-            List<ElementBase> lOthers = new List<ElementBase>(_Filtre ?? _Graph.GetFullElements(false));
+            List<ElementBase> lOthers = new List<ElementBase>(_Filtre ?? _Graph.GetFullElements());
             List<Vector2> lPos = new List<Vector2>();
             for (int i = 0; i < lOthers.Count; i++)
             {
