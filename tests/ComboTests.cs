@@ -28,8 +28,8 @@ namespace Tests
         static readonly string[] Angles = { "click 442 318", "wait 5", "click 582 318", "wait 5", "click 512 438", "wait 60" };
 
         /// <summary>L6's triangle and L7's, each drawn round from its first corner.</summary>
-        static readonly string[] Triangle6 = Stroke((362, 450), (662, 450), (462, 250), (362, 450));
-        static readonly string[] Triangle7 = Stroke((412, 300), (612, 300), (512, 473), (412, 300));
+        static readonly string[] Triangle6 = Play.Stroke((362, 450), (662, 450), (462, 250), (362, 450));
+        static readonly string[] Triangle7 = Play.Stroke((412, 300), (612, 300), (512, 473), (412, 300));
 
         /// <summary>The console opened by its tap sequence on the title, "openc N", Play, then two swipes up to the third floor.</summary>
         static void OpenChapter3(int openc, string level)
@@ -41,20 +41,6 @@ namespace Tests
             Assert.Equal("ScPlayLevel", Play.Scene);
             // The goals' bubbles come in, then the input is let go.
             Until(() => !ComboManager.instance.inputManager.blockInput);
-        }
-
-        /// <summary>A finger stroke through the points, in moves of about 25 pixels.</summary>
-        static string[] Stroke(params (float x, float y)[] pts)
-        {
-            var lines = new List<string> { $"down {pts[0].x} {pts[0].y}" };
-            for (int i = 1; i < pts.Length; i++)
-            {
-                var (a, b) = (pts[i - 1], pts[i]);
-                int n = Math.Max(1, (int)(Math.Sqrt((b.x - a.x) * (b.x - a.x) + (b.y - a.y) * (b.y - a.y)) / 25));
-                for (int k = 1; k <= n; k++) lines.Add($"move {Math.Round(a.x + (b.x - a.x) * k / n)} {Math.Round(a.y + (b.y - a.y) * k / n)}");
-            }
-            lines.Add($"up {pts[^1].x} {pts[^1].y}");
-            return lines.ToArray();
         }
 
         static LevelController Level => LevelController.instance;

@@ -47,6 +47,20 @@ namespace Tests
             Script.Run(new[] { "wait 2", "click 100 384", "click 920 384", "click 100 384", "click 920 384", "click 512 300", "click 512 300", "click 600 743" }
                 .Concat(Enumerable.Repeat("key Backspace", erase)).Concat(new[] { "type " + code, "click 927 760", "wait 2" }).ToArray());
 
+        /// <summary>A finger stroke through the points, in moves of about 25 pixels.</summary>
+        public static string[] Stroke(params (float x, float y)[] pts)
+        {
+            var lines = new List<string> { $"down {pts[0].x} {pts[0].y}" };
+            for (int i = 1; i < pts.Length; i++)
+            {
+                var (a, b) = (pts[i - 1], pts[i]);
+                int n = Math.Max(1, (int)(Math.Sqrt((b.x - a.x) * (b.x - a.x) + (b.y - a.y) * (b.y - a.y)) / 25));
+                for (int k = 1; k <= n; k++) lines.Add($"move {Math.Round(a.x + (b.x - a.x) * k / n)} {Math.Round(a.y + (b.y - a.y) * k / n)}");
+            }
+            lines.Add($"up {pts[^1].x} {pts[^1].y}");
+            return lines.ToArray();
+        }
+
         public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
         public static List<string> Texts => ScreenText.Texts();

@@ -30,20 +30,7 @@ namespace Tests
         const string FloorLevel = "click 446 428", Next = "click 512 614";
 
         /// <summary>The triangle of T5 to T7, drawn round from its first corner.</summary>
-        static readonly string[] Triangle = Stroke((412, 484), (612, 484), (512, 284), (412, 484));
-
-        static string[] Stroke(params (float x, float y)[] pts)
-        {
-            var lines = new List<string> { $"down {pts[0].x} {pts[0].y}" };
-            for (int i = 1; i < pts.Length; i++)
-            {
-                var (a, b) = (pts[i - 1], pts[i]);
-                int n = Math.Max(1, (int)(Math.Sqrt((b.x - a.x) * (b.x - a.x) + (b.y - a.y) * (b.y - a.y)) / 25));
-                for (int k = 1; k <= n; k++) lines.Add($"move {Math.Round(a.x + (b.x - a.x) * k / n)} {Math.Round(a.y + (b.y - a.y) * k / n)}");
-            }
-            lines.Add($"up {pts[^1].x} {pts[^1].y}");
-            return lines.Append("wait 60").ToArray();
-        }
+        static readonly string[] Triangle = Play.Stroke((412, 484), (612, 484), (512, 284), (412, 484)).Append("wait 60").ToArray();
 
         /// <summary>From the title: "openc N" in the console, Play, a swipe up a floor at a time, then the floor's level, won by its triangle.</summary>
         static void WinFloorLevel(int openc, int floor)
