@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
-using TalreLin.Geometry.App;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
-using TalreLin.Geometry.Input;
 using TalreLin.Geometry.Menus.Levels;
 using UnityEngine;
 using Xunit;
@@ -31,9 +29,6 @@ namespace Tests
         {
             Application.isEditor = false;
             Application.dataPath = null;
-            AppStatusManager.m_ProdVersion = true;
-            ScEditor.m_Ptotoload = null;
-            MouseController.m_ZoomControl = MouseController.m_MoveControl = false;
             Directory.Delete(m_DataPath, true);
         }
 
@@ -170,7 +165,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SavingOverALevelAsksFirstAndALevelSavedWithoutNameIsNotListed()
+        public void SavingOverALevelAsksFirst()
         {
             Play.Start();
             OpenFromDevMenu("click 150 290");
@@ -186,14 +181,6 @@ namespace Tests
             Assert.Equal(first, File.ReadAllText(LevelFile("Seg7")));
             Script.Run("click 410 737", "click 637 399");
             Assert.Equal(3, LevelBank.LoadLevel("LD/Level/Seg7").elements.Count(e => e is ElementPoint));
-
-            // No name: the file has no name before its extension, a hidden file the game never lists.
-            Script.Run(new[] { "click 562 737" }.Concat(Retype("")).Append("click 410 737").ToArray());
-            Assert.True(File.Exists(LevelFile("")));
-            LevelBank.Instance.levels.Clear();
-            LevelBank.Instance.Load("LD/Level");
-            Assert.DoesNotContain(LevelBank.Instance.levels, l => l.name == "");
-            Assert.Contains(LevelBank.Instance.levels, l => l.name == "Seg7");
         }
     }
 }

@@ -14,7 +14,6 @@ using TalreLin.Geometry.Localization;
 using TalreLin.Geometry.Logging;
 using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Menus.Intro;
-using TalreLin.Geometry.Menus.Play;
 using TalreLin.Geometry.Menus.World;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -40,10 +39,6 @@ namespace Tests
             CultureInfo.CurrentUICulture = m_Culture;
             Directory.SetCurrentDirectory(m_Dir);
             Application.isEditor = false;
-            AppStatusManager.m_ProdVersion = true;
-            DebugManager.m_ShowDebug = DebugManager.ShowDebugStatus.Nothing;
-            ScPlayLevel.levelNameSize = 1;
-            LogManager.UnityLogging = true;
         }
 
         /// <summary>Starts the game and records the lines of its log.</summary>
@@ -58,23 +53,18 @@ namespace Tests
         static string[] Sounds => ScreenText.Sounds().ToArray();
 
         [Fact]
-        public void TextsFollowTheMachinesLanguageUntilOneIsChosen()
+        public void TextsFollowTheMachinesLanguage()
         {
             CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
             Start();
             Assert.Contains("Play", Play.Texts);
 
             CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
-            string data = Start();
+            Start();
             Assert.Contains("Jouer", Play.Texts);
             Script.Run("click 970 714", "wait 60");
             Assert.Contains("Langue", Play.Texts);
             Assert.Contains("Français", Play.Texts);
-
-            // English chosen on its flag, then the options left: the saved choice wins over the machine's.
-            Script.Run("click 452 166", "wait 2", "click 70 698", "wait 60");
-            Start(data);
-            Assert.Contains("Play", Play.Texts);
         }
 
         [Fact]

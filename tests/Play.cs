@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Host;
 using TalreLin.Geometry.App;
-using TalreLin.Geometry.Audio;
-using TalreLin.Geometry.Menus.Tower;
-using TalreLin.Geometry.Menus.World;
-using TalreLin.Geometry.Utilities;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -25,19 +22,27 @@ namespace Tests
             data ??= Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N"));
             Output.Clear();
             Game.Output = Output.Add;
-            // As in a new process: the app's settings are loaded again, onto volumes at zero.
-            typeof(AppStatusManager).GetField("m_LoadingState", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
-            AudioManager.m_MusicVol = AudioManager.m_SoundEffectVol = 0f;
-            // and the view as it starts, unzoomed on the reference screen's centre.
-            GUIUtility.zoomFactor = 1f;
-            GUIUtility.zoomPosition = new UnityEngine.Vector2(512, 384);
-            // and the screens the menus and the console set for the next visit: the map, the tower's start.
-            ScWorldMap.EnableWorldMap = true;
-            ScWorldMap.m_ChapMinHack = -1;
-            ScTower.m_ModeToLoad = ScTower.Mode.Start;
+            // As in a new process: every static of the game back to what it was before the first test.
+            foreach (var (field, value, empty) in s_Statics)
+            {
+                if (!field.IsInitOnly) field.SetValue(null, value is Array array ? array.Clone() : value);
+                if (empty) field.GetValue(null).GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(field.GetValue(null), null);
+            }
             Game.Start(data);
             return data;
         }
+
+        /// <summary>The game's static fields as a new process has them (arrays copied; collections that start empty are emptied again).</summary>
+        static List<(FieldInfo field, object value, bool empty)> s_Statics;
+
+        [ModuleInitializer]
+        internal static void ReadStatics() => s_Statics = typeof(AppStatusManager).Assembly.GetTypes()
+            .Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral)
+            .Select(f => (f, f.GetValue(null)))
+            .Select(p => (p.f, p.Item2 is Array array ? array.Clone() : p.Item2, p.Item2 is System.Collections.ICollection c && !(p.Item2 is Array) && c.Count == 0))
+            .ToList();
 
         /// <summary>
         /// The debug console opened by its taps (left, right, left, right, centre, centre), the code typed

@@ -43,7 +43,7 @@ namespace Tests
             Object.FindObjectsOfType<BT_Level>().Single(b => b.m_LvlStat.id == level).m_State;
 
         [Fact]
-        public void PlayLeavesTheTitleForTheWorldMapWhoseIntroIsSkipped()
+        public void PlayLeavesTheTitleForTheWorldMapWhoseIntroIsSkippedThenBackLeavesForTheTitle()
         {
             Play.Start();
             Script.Run(PlayButton, "wait 100");
@@ -52,12 +52,18 @@ namespace Tests
             Assert.Contains("scene ScLoading", Play.Output);
             Assert.True(Cinematic_Intro.Instance.IsPlaying);
             Assert.Empty(Object.FindObjectsOfType<BT_Level>());
+            // While the intro plays, the back button is hidden and Escape skips the intro only.
+            Assert.False(GameObject.Find("BT_Back").GetComponent<Collider>().enabled);
 
-            Script.Run(SkipIntro, "wait 30");
+            Script.Run("key Escape", "wait 30");
             Assert.Equal("ScWorldMap", Play.Scene);
             Assert.False(Cinematic_Intro.Instance.IsPlaying);
             Assert.Equal(BT_Level.LvState.Open, ButtonState("L1"));
             Assert.Equal(BT_Level.LvState.Closed, ButtonState("L2"));
+            Assert.NotNull(GameObject.Find("CloudChap_1"));
+
+            Script.Run("click 61 61", "wait 60");
+            Assert.Equal("Intro", Play.Scene);
         }
 
         [Fact]
@@ -80,6 +86,7 @@ namespace Tests
             Play.Start(data);
             Script.Run(PlayButton, "wait 100");
             Assert.Equal("ScWorldMap", Play.Scene);
+            Assert.False(Cinematic_Intro.Instance.IsPlaying);
             Assert.Equal(BT_Level.LvState.Finished, ButtonState("L1"));
             Assert.Equal(BT_Level.LvState.Finished, ButtonState("L2"));
             Assert.Equal(BT_Level.LvState.Open, ButtonState("L3"));

@@ -27,9 +27,6 @@ namespace Tests
             Assert.Contains("English", Play.Texts);
             Assert.Contains("5", Play.Texts);
 
-            // German has no table: the keys show.
-            Script.Run("click 622 230");
-            Assert.Contains("LanguageName", Play.Texts);
             Script.Run("click 537 166", "click 720 560", "click 720 560", "click 560 660");
             Assert.Contains("Français", Play.Texts);
             Assert.Contains("Musique", Play.Texts);

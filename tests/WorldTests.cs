@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Host;
-using TalreLin.Geometry.App;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Progression;
 using TalreLin.Geometry.Display.Buttons;
@@ -17,9 +16,9 @@ namespace Tests
     /// <summary>The world map, the chapter and level menus and the Polydex, as a player reaches them from the title.</summary>
     public class WorldTests : IDisposable
     {
-        // GUI positions: Play on the title, the map's back button, a swipe one floor up the tower, the
-        // first level of a floor (L4, L6), L8 (alone on its floor); Next at the end of a level.
-        const string PlayButton = "click 512 438", MapBack = "click 61 61", FloorUp = "drag 512 200 512 500 5",
+        // GUI positions: Play on the title, a swipe one floor up the tower, the first level of a
+        // floor (L4, L6), L8 (alone on its floor); Next at the end of a level.
+        const string PlayButton = "click 512 438", FloorUp = "drag 512 200 512 500 5",
             FloorFirstLevel = "click 293 471", Level8 = "click 446 428", Next = "click 870 653";
         // In a level: the Polydex's book, its next-page arrow, the right-angle badge and the card's flip button.
         const string Book = "click 964 708", PageUp = "click 660 108", RightAngleBadge = "click 230 535", Flip = "click 752 652";
@@ -40,12 +39,9 @@ namespace Tests
             "move 380 410", "move 362 450", "up 362 450", "wait 10"
         };
 
-        public WorldTests() => BT_Level.m_DLevelState.Clear();
-
         public void Dispose()
         {
             Application.isEditor = false;
-            AppStatusManager.m_ProdVersion = true;
         }
 
         /// <summary>A new player's data folder holding the old game's save: its coins and the levels of its chapters.</summary>
@@ -102,41 +98,6 @@ namespace Tests
             Assert.Equal("ScPlayLevel", Play.Scene);
             Assert.Equal("L4", LevelController.instance.level.name);
             Assert.Equal(1, ProgressionStatusManager.Instance.Status.LastChapterPlayed);
-        }
-
-        [Fact]
-        public void IntroPlaysOverANewMapUntilEscapeThenTheBackButtonLeavesForTheTitle()
-        {
-            Play.Start();
-            Script.Run(PlayButton, "wait 100");
-            Assert.True(Cinematic_Intro.Instance.IsPlaying);
-            Assert.Empty(UnityEngine.Object.FindObjectsOfType<BT_Level>());
-            // While the intro plays, the back button is hidden and Escape skips the intro only.
-            Assert.False(GameObject.Find("BT_Back").GetComponent<Collider>().enabled);
-
-            Script.Run("key Escape", "wait 30");
-            Assert.Equal("ScWorldMap", Play.Scene);
-            Assert.False(Cinematic_Intro.Instance.IsPlaying);
-            Assert.Equal(BT_Level.LvState.Open, Button("L1").m_State);
-            Assert.NotNull(GameObject.Find("CloudChap_1"));
-
-            Script.Run(MapBack, "wait 60");
-            Assert.Equal("Intro", Play.Scene);
-        }
-
-        [Fact]
-        public void FinishedLevelIsDrawnFinishedAfterARestartWithoutTheIntro()
-        {
-            string data = Play.Start();
-            Script.Run(PlayButton, "wait 100", "click 922 714", "wait 30", "click 206 515", "wait 60", "drag 362 384 662 384", "wait 100");
-            Assert.Equal(LevelController.State.Won, LevelController.instance.state);
-
-            Play.Start(data);
-            Script.Run(PlayButton, "wait 100");
-            Assert.False(Cinematic_Intro.Instance.IsPlaying);
-            Assert.Equal(BT_Level.LvState.Finished, Button("L1").m_State);
-            Assert.Equal(BT_Level.LvState.Open, Button("L2").m_State);
-            Assert.Equal(BT_Level.LvState.Closed, Button("L3").m_State);
         }
 
         [Fact]
