@@ -25,6 +25,8 @@ namespace Host
                 Script.Run(reader);
             }
             if (UnityEngine.StandIn.Runtime.QuitRequested) Game.Output("quit");
+            // The end of the script closes the game's window.
+            UnityEngine.Application.Quit();
             return 0;
         }
     }

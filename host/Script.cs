@@ -1,7 +1,9 @@
 // Plays an input script, one event a line, in GUI pixels (origin at the top left):
 //   click X Y | down X Y | move X Y | up X Y | drag X1 Y1 X2 Y2 [FRAMES] | key NAME | type TEXT | wait N | screen | quit
 //   scene NAME: loads a scene of the build settings by name, as the engine's entry point does (for
-//   the scenes no code of the game loads: ScTower, ScLevelPorte, ScChapVictory).
+//   the scenes the game's code never reaches: ScLevelPorte and ScChapVictory, which nothing loads,
+//   and ScTower, which only ScChapVictory's AmuletVictory loads).
+//   quit, and the end of the script: the game's window closed.
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Globalization;
@@ -86,6 +88,8 @@ namespace Host
                     Game.Output(ScreenText.Describe());
                     break;
                 case "quit":
+                    // As the player closing the game's window.
+                    Application.Quit();
                     return false;
                 default:
                     Game.Output("unknown command: " + line);

@@ -59,6 +59,11 @@ namespace Tests
             Play.Start();
             OpenFromDevMenu("click 150 290");
             Assert.Equal("ScEditor", Play.Scene);
+            // The help button opens its popup, then closes it.
+            Script.Run("click 512 38", "wait 10");
+            Assert.Contains("Next rule", Play.Texts);
+            Script.Run("click 512 38", "wait 10");
+            Assert.DoesNotContain("Next rule", Play.Texts);
 
             DrawSegment();
             // A stray point, every element a starter, the segment a target, the stray point deleted.

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Host;
 using TalreLin.Geometry.Menus.World;
@@ -35,7 +36,9 @@ namespace Tests
             Script.Run("click 70 698", "wait 40");
             Assert.Equal("Intro", Play.Scene);
             Assert.Contains("Jouer", Play.Texts);
-            Quit();
+            // The window closed as a player closes it: the choices are written.
+            Script.Run("quit");
+            Assert.Contains("\\\"languageName\\\":\\\"French\\\"", File.ReadAllText(Path.Combine(data, "data", "app.json")));
 
             Play.Start(data);
             Script.Run("wait 2");

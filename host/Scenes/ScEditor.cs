@@ -1,5 +1,6 @@
 // The level editor: the editor script and the "GUI" object its GUIKeeper button shows and hides;
-// a level tried from the editor is played with the profile's Polydex, so its camera and text too.
+// a level tried from the editor is played with the profile's Polydex, so its camera and text too,
+// and the help button's popup.
 using TalreLin.Geometry.Menus.Levels;
 using UnityEngine;
 using static Host.Builder;
@@ -20,6 +21,8 @@ namespace Host
             Camera cam = Prefabs.OtherCamera("CamPolyDex");
             Text("PolydexGoaText", cam.transform, 0, 300).gameObject.layer = PolydexLayer;
             Obj("ScEditor").Add<ScEditor>();
+            // After the editor's script, as in the level screen: it starts once the level controller is made.
+            LevelHelpPopup();
         }
     }
 }

@@ -49,7 +49,8 @@ namespace UnityEngine
     public partial class Renderer : Component
     {
         Material m_SharedMaterial;
-        bool m_Instanced;
+        // Not copied by Instantiate: a clone shares the original's material until it asks for its own.
+        [System.NonSerialized] bool m_Instanced;
 
         public bool enabled { get; set; } = true;
 
@@ -94,12 +95,29 @@ namespace UnityEngine
 
     public partial class MeshFilter : Component
     {
-        public Mesh sharedMesh { get; set; }
+        Mesh m_SharedMesh;
+        // Not copied by Instantiate: a clone shares the original's mesh until it asks for its own.
+        [System.NonSerialized] bool m_Instanced;
 
+        public Mesh sharedMesh
+        {
+            get => m_SharedMesh;
+            set { m_SharedMesh = value; m_Instanced = false; }
+        }
+
+        /// <summary>The filter's own copy of its mesh, made on first use as Unity does (a new empty one when it has none).</summary>
         public Mesh mesh
         {
-            get => sharedMesh ?? (sharedMesh = new Mesh { name = name });
-            set => sharedMesh = value;
+            get
+            {
+                if (!m_Instanced)
+                {
+                    m_SharedMesh = m_SharedMesh != null ? Instantiate(m_SharedMesh) : new Mesh { name = name };
+                    m_Instanced = true;
+                }
+                return m_SharedMesh;
+            }
+            set { m_SharedMesh = value; m_Instanced = true; }
         }
     }
 }

@@ -260,8 +260,8 @@ namespace UnityEngine.StandIn
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    // Engine components keep all their state; scripts keep what Unity serializes.
-                    if (t.Assembly == typeof(Object).Assembly ? f.IsInitOnly : !IsSerialized(f)) continue;
+                    // Engine components keep their state but what is marked NonSerialized; scripts keep what Unity serializes.
+                    if (t.Assembly == typeof(Object).Assembly ? f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) : !IsSerialized(f)) continue;
                     f.SetValue(dst, CopyValue(f.GetValue(src), map));
                 }
             }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Rigidbody: the body's settings as the game sets them; no physics step moves it.
+// Stand-in for UnityEngine.Rigidbody: the body's settings as the game sets them; Physics' step moves it.
 namespace UnityEngine
 {
     public partial class Rigidbody : Component
