@@ -31,9 +31,11 @@ namespace Host
         /// persistent data path) and runs the frames until the title screen (or the layer's sign-in
         /// or profile menu) is up.
         /// </summary>
-        public static void Start(string persistentDataPath = null, bool log = false)
+        public static void Start(string persistentDataPath = null, bool log = false, string cloud = null)
         {
             Runtime.Reset();
+            // The folder standing for the cloud copy of the profiles' states: the data folder's own, or one shared with another.
+            Kahoot.Profiles.Synchronization.State.ProfileStateSynchronizer.CloudFolder = cloud;
             // A start is a new process: no profile, nor load under way, nor level, of an earlier start in this one is left.
             TalreLin.Geometry.Core.Progression.ProgressionStatusManager.Instance?.Dispose();
             ProfileContext.Instance = null;
@@ -101,8 +103,12 @@ namespace Host
                      .Set("dataStorageManagerScriptableProxy", StorageProxy);
             var context = go.AddComponent<ProjectContext>();
             context.ScriptableObjectInstallers.Add(installer);
-            // The account build's project context also holds the account kit's installer.
-            if (Layer == ServiceLayer.TalreLin) context.ScriptableObjectInstallers.Add(Scenes.AccountKit());
+            // The account build's project context also holds the account kit's installer and the game's profile-state installer.
+            if (Layer == ServiceLayer.TalreLin)
+            {
+                context.ScriptableObjectInstallers.Add(Scenes.AccountKit());
+                context.ScriptableObjectInstallers.Add(ScriptableObject.CreateInstance<TalreLin.Geometry.App.Synchronization.ProfileStateManagerInstaller>());
+            }
             return go;
         }
     }

@@ -8,18 +8,19 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            string script = null, data = null;
+            string script = null, data = null, cloud = null;
             bool log = false;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else if (args[i] == "--cloud" && i + 1 < args.Length) cloud = args[++i];
                 else if (args[i] == "--log") log = true;
                 else if (args[i] == "--layer" && i + 1 < args.Length) Game.Layer = Enum.Parse<TalreLin.Geometry.App.ServiceLayer>(args[++i], true);
                 else if (args[i] == "--editor") UnityEngine.Application.isEditor = true;
                 else if (args[i] == "--datapath" && i + 1 < args.Length) Game.UseDataPath(args[++i]);
                 else script = args[i];
             }
-            Game.Start(data, log);
+            Game.Start(data, log, cloud);
             using (TextReader reader = script != null ? File.OpenText(script) : Console.In)
             {
                 Script.Run(reader);

@@ -20,7 +20,7 @@ namespace Tests
     {
         public static readonly List<string> Output = new List<string>();
 
-        public static string Start(string data = null)
+        public static string Start(string data = null, string cloud = null)
         {
             data ??= Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N"));
             Output.Clear();
@@ -35,7 +35,7 @@ namespace Tests
             ScWorldMap.EnableWorldMap = true;
             ScWorldMap.m_ChapMinHack = -1;
             ScTower.m_ModeToLoad = ScTower.Mode.Start;
-            Game.Start(data);
+            Game.Start(data, cloud: cloud);
             return data;
         }
 

@@ -1,9 +1,12 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
+using Newtonsoft.Json.Linq;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.App.Synchronization;
 using TalreLin.Geometry.Core.Progression;
+using TalreLin.Geometry.Menus.World;
 using VALROVIA.Persistence;
 using Xunit;
 
@@ -28,15 +31,16 @@ namespace Tests
             "PlayerStatus_" + name + "_" + slot + "\tstring\t{\"m_NbCoins\":" + coins + ",\"m_ChoiceDifficulty\":\"Hard\"}",
             "Players/" + name + "/Book1/C1\tstring\t{\"LevelsStatus\":[" + levels + "]}");
 
+        const string L1Open = "{\"ID\":\"L1\",\"Locked\":false}";
         const string TwoWon = "{\"ID\":\"L1\",\"Locked\":false,\"Won\":true},{\"ID\":\"L2\",\"Locked\":false,\"Won\":true},{\"ID\":\"L3\",\"Locked\":true}";
 
         static PlayerStatus Saved(string data, string profile) =>
             new FileBaseDataStorage(new ObjectFileStorer(new JsonUtilitySerializor(), Path.Combine(data, "data", "profile_" + profile + ".json"))).Get<PlayerStatus>("progression");
 
-        static void Start(ServiceLayer layer, string data = null)
+        static void Start(ServiceLayer layer, string data = null, string cloud = null)
         {
             Game.Layer = layer;
-            Play.Start(data);
+            Play.Start(data, cloud);
             Script.Run("wait 1");
         }
 
@@ -122,6 +126,47 @@ namespace Tests
             ProfileContext.Instance.dataStorageManager.PersistChanges();
             Script.Run("click 90 54", "wait 5", "wait 1");
             Assert.Contains("Ann (3 levels)", Play.Texts);
+        }
+
+        /// <summary>Two devices (data folders) share one cloud: B's older profile takes A's when it is entered, and gives A's nothing back.</summary>
+        [Theory]
+        [InlineData(ServiceLayer.TalreLin, "click 512 345", "student")]
+        [InlineData(ServiceLayer.Kahoot, "click 512 285", "ann")]
+        public void AnOlderDeviceTakesTheProgressionWonOnAnotherThroughTheCloud(ServiceLayer layer, string enter, string profile)
+        {
+            string cloud = Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N")), a = OldPrefs(Slot(0, profile, 12, L1Open)), b = OldPrefs(Slot(0, profile, 7, L1Open));
+            Start(layer, a, cloud);
+            Script.Run(enter, "wait 5", "click 512 438", "wait 100", "click 922 714", "wait 30", "click 206 515", "wait 60", "drag 362 384 662 384", "wait 100");
+            Assert.Equal(1, Saved(a, profile).TotalCompletedLevels);
+            string saveA = File.ReadAllText(Path.Combine(a, "data", "profile_" + profile + ".json"));
+
+            Start(layer, b, cloud);
+            Script.Run(enter, "wait 5");
+            Assert.Contains("x 12", Play.Texts);
+            Script.Run("click 512 438", "wait 100");
+            Assert.Equal(BT_Level.LvState.Finished, UnityEngine.Object.FindObjectsOfType<BT_Level>().Single(l => l.m_LvlStat.id == "L1").m_State);
+            Assert.Equal(saveA, File.ReadAllText(Path.Combine(b, "data", "profile_" + profile + ".json")));
+            var stored = JObject.Parse(File.ReadAllText(Path.Combine(cloud, "profile_" + profile + ".json")));
+            Assert.Equal("{\"totalCompletedLevels\":1}", (string)stored["metadata"]["progression"]);
+        }
+
+        /// <summary>A higher commit that reaches the cloud while the profile plays (another device's reset) is not put back then, nor overwritten.</summary>
+        [Fact]
+        public void TheCloudCommitIsNotRestoredWhileTheProfilePlays()
+        {
+            string cloud = Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N")), store = Path.Combine(cloud, "profile_student.json");
+            Start(ServiceLayer.TalreLin, OldPrefs(), cloud);
+            Script.Run("click 512 345", "wait 5", "click 574 19", "wait 10");
+            string reset = File.ReadAllText(store);
+            File.Delete(store);
+
+            string b = OldPrefs(Slot(0, "student", 7, L1Open));
+            Start(ServiceLayer.TalreLin, b, cloud);
+            Script.Run("click 512 345", "wait 5", "click 512 438", "wait 100", "click 922 714", "wait 30", "click 206 515", "wait 60");
+            File.WriteAllText(store, reset);
+            Script.Run("drag 362 384 662 384", "wait 100");
+            Assert.Equal(1, Saved(b, "student").TotalCompletedLevels);
+            Assert.Equal(reset, File.ReadAllText(store));
         }
 
         [Fact]

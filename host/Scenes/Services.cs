@@ -6,8 +6,10 @@ using Kahoot.Family;
 using Kahoot.Profiles;
 using Kahoot.Profiles.Session;
 using Kahoot.Profiles.Synchronization.State;
+using Kahoot.Synchronization;
 using KahootFamily.Profiles;
 using TalreLin.AccountServices.Login.Controllers;
+using TalreLin.AccountServices.Storage;
 using TalreLin.Commands;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.App.Services.TalreLinAccount;
@@ -134,7 +136,9 @@ namespace Host
 
     /// <summary>
     /// Stand-in for the account kit's project installer: the account type, the profile sessions
-    /// (entering a profile runs the game's start command), the scene-context loader and the locale.
+    /// (entering a profile runs the game's start command), the scene-context loader, the locale and
+    /// the profile-state sync with its triggers (the project context also holds the game's
+    /// ProfileStateManagerInstaller).
     /// </summary>
     public class AccountKitInstaller : ScriptableObjectInstaller
     {
@@ -146,7 +150,13 @@ namespace Host
             Container.BindInterfacesAndSelfTo<UserTypeManager>().AsSingle();
             Container.BindInterfacesTo<SceneContextLoader>().AsSingle();
             Container.Bind<LocaleManager>().AsSingle();
-            Container.BindInterfacesAndSelfTo<ProfileSessionManager>().FromInstance(new ProfileSessionManager(session => profileStartCommand.Execute()));
+            var sessions = new ProfileSessionManager(session => profileStartCommand.Execute());
+            Container.BindInterfacesAndSelfTo<ProfileSessionManager>().FromInstance(sessions);
+            Container.BindInterfacesAndSelfTo<ProfileStateSynchronizer>().AsSingle().WithArguments(new List<ISynchronizationTrigger>
+            {
+                new ProfileSyncStorageOnStateChanged(sessions),
+                new ProfileSyncStorageOnResume(null, sessions, new ProfileSyncStorageOnResume.Settings())
+            });
         }
     }
 
@@ -222,15 +232,15 @@ namespace Host
     }
 
     /// <summary>
-    /// The family hub's profile system stand-in: the family's profiles, and the game's profile-state
-    /// managers for them, made by the factory the game's profile system installer gives.
+    /// The family hub's profile system stand-in: the family's profiles, and the sync of their states
+    /// with the factory and triggers the game's profile system installer gives.
     /// </summary>
     public class FamilyHub : MonoBehaviour
     {
         public FamilyProfileSystemInstaller profileSystemInstaller;
         public List<IProfile> profiles;
-        readonly Dictionary<string, IProfileStateManager> m_States = new Dictionary<string, IProfileStateManager>();
         ProfileSystemManager m_Manager;
+        ProfileStateSynchronizer m_Sync;
 
         public static FamilyHub Instance { get; private set; }
 
@@ -242,19 +252,15 @@ namespace Host
             DontDestroyOnLoad(gameObject);
             m_Manager = new ProfileSystemManager(Sessions, null);
             profileSystemInstaller.Install(m_Manager);
+            m_Sync = new ProfileStateSynchronizer(m_Manager.ProfileStateManagerFactory, m_Manager.SynchronizationTriggers);
         }
 
-        /// <summary>The profile's saved state as the hub would sync it.</summary>
-        public ProfileStateManager.Commit State(IProfile profile)
-        {
-            if (!m_States.TryGetValue(profile.Id, out IProfileStateManager state))
-                m_States[profile.Id] = state = m_Manager.ProfileStateManagerFactory.Create(profile);
-            return new ProfileStateManager.Commit(state.GetState());
-        }
+        /// <summary>The profile's saved state as the hub syncs it.</summary>
+        public ProfileStateManager.Commit State(IProfile profile) => new ProfileStateManager.Commit(m_Sync.State(profile).GetState());
 
         void OnDestroy()
         {
-            foreach (IProfileStateManager state in m_States.Values) ((ProfileStateManager)state).Dispose();
+            m_Sync.Dispose();
             if (Instance == this) Instance = null;
         }
     }

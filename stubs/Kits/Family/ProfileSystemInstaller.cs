@@ -1,4 +1,4 @@
-// Stand-in for the studio family hub's profile-system installer: hands the hub's profile system the game's state-manager factory and sync triggers (no cloud sync runs here).
+// Stand-in for the studio family hub's profile-system installer: hands the hub's profile system the game's state-manager factory and sync triggers, with which the host's hub syncs.
 using System.Collections.Generic;
 using System.Linq;
 using Kahoot.Profiles;

@@ -24,6 +24,9 @@ namespace Kahoot.Profiles.Session
     {
         IProfileSession GetCurrent();
         IProfileSession GetOrCreate(IProfile profile);
+
+        /// <summary>Raised as a profile's session is entered (again), before its play session opens.</summary>
+        event Action<IProfileSession> Resuming;
     }
 
     public class PlaySession : IPlaySession
@@ -74,13 +77,21 @@ namespace Kahoot.Profiles.Session
             m_Enter = enter;
         }
 
+        public event Action<IProfileSession> Resuming;
+
         public IProfileSession GetCurrent() => m_Current;
 
         public IProfileSession GetOrCreate(IProfile profile)
         {
             if (!m_Sessions.TryGetValue(profile.Id, out ProfileSession session))
-                m_Sessions[profile.Id] = session = new ProfileSession(profile, m_Enter);
+                m_Sessions[profile.Id] = session = new ProfileSession(profile, Enter);
             return session;
+        }
+
+        UniTask Enter(IProfileSession session)
+        {
+            Resuming?.Invoke(session);
+            return m_Enter != null ? m_Enter(session) : UniTask.CompletedTask;
         }
 
         /// <summary>Makes the profile's session the current one and starts playing it.</summary>

@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Kahoot.Profiles;
+using Kahoot.Profiles.Synchronization.State;
 
 namespace Kahoot.Synchronization
 {
@@ -12,9 +14,12 @@ namespace Kahoot.Synchronization
         IDictionary<string, string> Metadata { get; }
     }
 
-    /// <summary>Marks what starts a synchronization; the game only hands them over.</summary>
+    /// <summary>Starts the synchronization of a profile: the synchronizer shows it each profile's state manager and listens to Fired.</summary>
     public interface ISynchronizationTrigger
     {
+        event Action<IProfile> Fired;
+
+        void Watch(IProfileStateManager state);
     }
 
     public class Commit : ICommit
