@@ -17,7 +17,7 @@ namespace Tests
     {
         public static readonly List<string> Output = new List<string>();
 
-        public static string Start(string data = null)
+        public static string Start(string data = null, string cloud = null)
         {
             data ??= Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N"));
             Output.Clear();
@@ -28,7 +28,7 @@ namespace Tests
                 if (!field.IsInitOnly) field.SetValue(null, value is Array array ? array.Clone() : value);
                 if (empty) field.GetValue(null).GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(field.GetValue(null), null);
             }
-            Game.Start(data);
+            Game.Start(data, cloud: cloud);
             return data;
         }
 
