@@ -99,8 +99,9 @@ namespace Tests
             Assert.True(Top() < y - 40);
 
             Play.Output.Clear();
-            Script.Run("click 256 180", "click 256 360", "click 256 450");
-            Assert.Equal(new[] { "url http://edugame.example/", "url http://edugame.example/privacy-policy", "url http://edugame.example/privacy-policy" }, Play.Output);
+            Script.Run("click 256 180", "click 256 360", "click 256 450", "click 256 620");
+            Assert.Equal(new[] { "url http://edugame.example/", "url http://edugame.example/privacy-policy", "url http://edugame.example/privacy-policy",
+                "url https://www.facebook.com/dialog/feed?app_id=YOUR_FACEBOOK_APP_ID&link=http%3A%2F%2Fedugameapp.example%2F&redirect_uri=http%3A%2F%2Fwww.edugameapp.example%2Ffbresponse.php" }, Play.Output);
             Script.Run("click 70 698", "wait 40");
             Assert.Equal("Intro", Play.Scene);
         }

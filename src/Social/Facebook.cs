@@ -9,12 +9,11 @@ namespace TalreLin.Geometry.Social
 	public static class Facebook
 	{
 		/// <summary>
-		/// Whether the share button is offered. The school version never shares, and no build
-		/// here ships a share service, so the answer is no.
+		/// Whether the share button is offered: always, but in the school version.
 		/// </summary>
 		public static bool CanFeatureFacebookShare(bool _IsSchoolVersion)
 		{
-			return false;
+			return !_IsSchoolVersion;
 		}
 
 		/// <summary>
