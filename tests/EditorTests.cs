@@ -77,12 +77,13 @@ namespace Tests
             Assert.Equal(0, Controller.elementGraphManager.GetEltCount());
             Script.Run("click 880 57");
             Assert.Equal(2, Controller.elementGraphManager.GetLPoint().Count);
-            // Back to Rule mode, the Segment tool on, the level named and saved.
-            Script.Run(new[] { "click 461 449", "click 323 38", "click 323 158", "click 323 38", "click 562 737" }
+            // Back to Rule mode, the Segment tool and the Tri combo on, the level named and saved.
+            Script.Run(new[] { "click 461 449", "click 323 38", "click 323 158", "click 323 38", "click 863 38", "click 863 158", "click 863 38", "click 562 737" }
                        .Concat(Retype("Seg7")).Append("click 410 737").ToArray());
 
             Level saved = LevelBank.LoadLevel("LD/Level/Seg7");
             Assert.Equal(new List<string> { "Segment" }, saved.tools);
+            Assert.Equal(new List<string> { "Tri" }, saved.combos);
             Assert.Equal(LevelController.InputMode.Rule, saved.inputMode);
             Assert.Equal(new[] { ElementBase.State.Starter, ElementBase.State.Starter, ElementBase.State.Starter },
                          saved.elements.Select(e => e.GetState()));
@@ -100,6 +101,11 @@ namespace Tests
             Script.Run("click 1000 645", "wait 10");
             Assert.Equal(LevelController.Mode.Editor, Controller.mode);
             Assert.Equal(3, Controller.elementGraphManager.GetEltCount());
+            // Saved again after the test, over the file: the toggles are still those of the level.
+            Script.Run("click 410 737", "click 637 399");
+            saved = LevelBank.LoadLevel("LD/Level/Seg7");
+            Assert.Equal(new List<string> { "Segment" }, saved.tools);
+            Assert.Equal(new List<string> { "Tri" }, saved.combos);
             Script.Run("click 984 40", "wait 10");
             Assert.Equal("ScChapterEdition", Play.Scene);
             Assert.Contains("Seg7", Play.Texts);

@@ -480,11 +480,11 @@ namespace TalreLin.Geometry.Menus.Levels
             levelController.level = LevelBank.levelEditor;
             levelController.Load(levelController.level);
 
-            ResetRulesSelector();
-            // MTemp2 was filled by TestLevel with the unfiltered elements, so feeding it back
-            // through InitWithPto restores the scene as it was before testing. This expects
-            // TestLevel to have run first.
+            // MTemp2 was filled by TestLevel with the unfiltered elements and the toggled lists, so
+            // the toggles are made from it and feeding it back through InitWithPto restores the
+            // scene as it was before testing. This expects TestLevel to have run first.
             m_Ptotoload = MTemp2;
+            ResetRulesSelector();
             InitWithPto();
 
             levelController.level.tools.Clear();
@@ -591,6 +591,8 @@ namespace TalreLin.Geometry.Menus.Levels
             // the constructed elements so Edit can rebuild the full editing scene from it.
             MTemp2.elements = new List<ElementBase>(levelController.elementGraphManager.GetAllElementsNoCargo());
             MTemp2.tools.AddRange(MTemp.tools);
+            MTemp2.combos.AddRange(MTemp.combos);
+            MTemp2.theorems.AddRange(MTemp.theorems);
 
             for (int i = 0; i < MTemp.elements.Count; i++)
             {
@@ -733,10 +735,10 @@ namespace TalreLin.Geometry.Menus.Levels
                 // this.
                 m_DActivatedRules.Add(_Name, _Activated);
             }
-            // Combo toggles cover every ComboType value below Length, and theorem toggles every
-            // Theorem value below Nb. Both are keyed by the enum names, which are the strings
+            // Combo toggles cover every ComboType value below NbType, and theorem toggles every
+            // Theorem value below NbMax. Both are keyed by the enum names, which are the strings
             // stored in the level.
-            for (int i = 0; i < (int)ComboGoalManager.ComboType.Length; i++)
+            for (int i = 0; i < (int)ComboGoalManager.ComboType.NbType; i++)
             {
                 string _Name = ((ComboGoalManager.ComboType)i).ToString();
                 bool _Activated = false;
