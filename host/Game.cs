@@ -54,6 +54,8 @@ namespace Host
             Runtime.OnSceneLoaded = name => Output("scene " + name);
             Runtime.OnUrlOpened = url => Output("url " + url);
             Runtime.RegisterPrefab("ProjectContext", ProjectContextPrefab);
+            // The game's prefabs are in Resources for every scene, as in the engine, not only for those that build them.
+            Prefabs.Register();
             StorageProxy = ScriptableObject.CreateInstance<DataStorageManagerScriptableProxy>();
             Scenes.Register();
             Runtime.LoadSceneNow(FirstScene);

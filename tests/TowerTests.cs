@@ -153,6 +153,15 @@ namespace Tests
             Script.Run("click 512 700", "wait 100");
             Assert.Equal("ScMenuLevel", Play.Scene);
             Assert.Equal("C8", LevelManager.Instance.currentChapter.name);
+
+            // Its level from the menu: won, Next offered, the win saved; the book opens.
+            Script.Run("click 199 249", "wait 60");
+            Assert.True(Game.Run(() => !ComboManager.instance.inputManager.blockInput, 300));
+            Script.Run(Triangle);
+            Assert.True(Game.Run(() => ButtonManager.Instance.GetButton("PlayNext") != null, 300));
+            Assert.True(ProgressionStatusManager.Instance.Status.chapters.Single(c => c.id == "C8").levels.Single().isWon);
+            Script.Run("click 964 708", "wait 30");
+            Assert.True(LevelController.instance.Polydex.IsOpened());
         }
 
         [Fact]

@@ -18,7 +18,7 @@ namespace TalreLin.Geometry.Core.Levels {
         private string chaptersPath;
         private string booksPath;
         private string levelsPath;
-        public List<string> levelsCompletedInAnotherDifficultyLevel;
+        public List<string> levelsCompletedInAnotherDifficultyLevel = new List<string>();
 
         public Book     currentBook;
         public Chapter  currentChapter;
@@ -151,7 +151,7 @@ namespace TalreLin.Geometry.Core.Levels {
         }
 
         /// <summary>
-        /// levelsCompletedInAnotherDifficultyLevel must be assigned before this is called, and it
+        /// levelsCompletedInAnotherDifficultyLevel is empty until the world map fills it, and it
         /// must hold roots rather than full names, because only the root is looked up.
         /// </summary>
         public bool LevelIsDoneWithOtherDifficulty(string _name){

@@ -193,6 +193,8 @@ namespace TalreLin.Geometry.Menus.Levels
                 lvlBack.GetComponent<GUITextureReplacement>().pixelInset =
                     new Rect(-Screen.width / 2, -Screen.height / 2, Screen.width, Screen.height);
             }
+
+            polydex.Init();
         }
 
         private List<LevelButton> levelButtons;
