@@ -12,7 +12,6 @@ namespace Host
         [Scene("ScEditor")]
         static void Editor()
         {
-            Prefabs.Register();
             Context();
             // The Polydex's layer is shown by its own camera only.
             Camera().cullingMask = ~(1 << PolydexLayer);

@@ -12,7 +12,6 @@ namespace Host
         [Scene("ScLevelPorte")]
         static void LevelPorte()
         {
-            Prefabs.Register();
             DoorLevels();
             Context();
             Camera().cullingMask = ~(1 << PolydexLayer);

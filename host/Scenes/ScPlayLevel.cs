@@ -18,7 +18,6 @@ namespace Host
         [Scene("ScPlayLevel")]
         static void PlayLevel()
         {
-            Prefabs.Register();
             PlayExtras();
             Context();
             // The Polydex's layer is shown by its own camera only.

@@ -12,7 +12,6 @@ namespace Host
         static void ScreenShot()
         {
             // The Polydex's card, which the tool's start loads for the levels.
-            Prefabs.Register();
             Context();
             Camera();
             Systems();

@@ -12,7 +12,6 @@ namespace Host
         [Scene("ScTower")]
         static void Tower()
         {
-            Prefabs.Register();
             DoorLevels();
             Context();
             Camera().cullingMask = ~(1 << PolydexLayer);

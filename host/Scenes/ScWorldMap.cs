@@ -32,7 +32,6 @@ namespace Host
         [Scene("ScWorldMap")]
         static void WorldMap()
         {
-            Prefabs.Register();
             Context();
             GameObject camGo = Obj("Main Camera", null, 0, MapFloorY(0), MapZ);
             camGo.tag = "MainCamera";
