@@ -5,7 +5,6 @@ using System.Linq;
 using Host;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
-using TalreLin.Geometry.Menus.Levels;
 using UnityEngine;
 using Xunit;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Host;
+using Kahoot.Family;
 using Newtonsoft.Json.Linq;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.App.Synchronization;

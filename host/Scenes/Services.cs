@@ -1,24 +1,17 @@
 // The service layers' builds: the first scene of the account kit's and of the family hub's build,
-// and their stand-in screens (sign-in, teacher's menu, the hub's profile menu, the kits' in-game bar).
+// and the scenes that hold the kits' screens (stubs/Kits/Accounts, stubs/Kits/Family).
 using System.Collections.Generic;
-using Cysharp.Threading.Tasks;
 using Kahoot.Family;
 using Kahoot.Profiles;
-using Kahoot.Profiles.Session;
-using Kahoot.Profiles.Synchronization.State;
 using Kahoot.Synchronization;
 using KahootFamily.Profiles;
-using TalreLin.AccountServices.Login.Controllers;
-using TalreLin.AccountServices.Storage;
+using TalreLin.AccountServices;
 using TalreLin.Commands;
 using TalreLin.Geometry.App;
 using TalreLin.Geometry.App.Services.TalreLinAccount;
-using TalreLin.Geometry.App.Synchronization;
 using TalreLin.Numbers.App.ServiceLayers.RalvaniaFamily;
 using TalreLin.SceneFieldUtility;
-using TalreLin.Zenject.SceneContextHierarchy;
 using UnityEngine;
-using VALROVIA.Glocalization;
 using Zenject;
 using static Host.Builder;
 using FamilyProfileQuitCommand = TalreLin.Geometry.App.Services.KahootFamily.ProfileQuitCommand;
@@ -125,162 +118,6 @@ namespace Host
             Context();
             Camera();
             Obj("KahootProfiles").Add<FamilyProfileMenu>(m => m.clearGameData = ScriptableObject.CreateInstance<ClearGameDataCommandScriptableObject>());
-        }
-    }
-
-    /// <summary>The signed-in school account's type, which the sign-in sets.</summary>
-    public class UserTypeManager : IUserTypeManager
-    {
-        public UserType UserType { get; set; }
-    }
-
-    /// <summary>
-    /// Stand-in for the account kit's project installer: the account type, the profile sessions
-    /// (entering a profile runs the game's start command), the scene-context loader, the locale and
-    /// the profile-state sync with its triggers (the project context also holds the game's
-    /// ProfileStateManagerInstaller).
-    /// </summary>
-    public class AccountKitInstaller : ScriptableObjectInstaller
-    {
-        public ProfileStartCommand profileStartCommand;
-
-        public override void InstallBindings()
-        {
-            Container.QueueForInject(profileStartCommand);
-            Container.BindInterfacesAndSelfTo<UserTypeManager>().AsSingle();
-            Container.BindInterfacesTo<SceneContextLoader>().AsSingle();
-            Container.Bind<LocaleManager>().AsSingle();
-            var sessions = new ProfileSessionManager(session => profileStartCommand.Execute());
-            Container.BindInterfacesAndSelfTo<ProfileSessionManager>().FromInstance(sessions);
-            Container.BindInterfacesAndSelfTo<ProfileStateSynchronizer>().AsSingle().WithArguments(new List<ISynchronizationTrigger>
-            {
-                new ProfileSyncStorageOnStateChanged(sessions),
-                new ProfileSyncStorageOnResume(null, sessions, new ProfileSyncStorageOnResume.Settings())
-            });
-        }
-    }
-
-    /// <summary>The account kit's sign-in stand-in: no server, the player says who they are.</summary>
-    public class SignIn : MonoBehaviour
-    {
-        [Inject] UserTypeManager users = null;
-        [Inject] ProfileSessionManager sessions = null;
-
-        void OnGUI()
-        {
-            GUI.Label(new Rect(412, 250, 200, 40), "Sign in");
-            if (GUI.Button(new Rect(412, 320, 200, 50), "Student")) Enter(UserType.Student, new Profile("student", "Student"));
-            if (GUI.Button(new Rect(412, 400, 200, 50), "Teacher")) Enter(UserType.Teacher, new Profile("teacher", "Teacher"));
-        }
-
-        void Enter(UserType type, IProfile profile)
-        {
-            users.UserType = type;
-            sessions.Play(profile).Forget();
-        }
-    }
-
-    /// <summary>The account kit's teacher menu stand-in: plays the teacher's profile again.</summary>
-    public class TeacherMenu : MonoBehaviour
-    {
-        [Inject] ProfileSessionManager sessions = null;
-
-        void OnGUI()
-        {
-            GUI.Label(new Rect(412, 250, 200, 40), "Teacher");
-            if (GUI.Button(new Rect(412, 320, 200, 50), "Play")) sessions.Play(sessions.GetCurrent().Profile).Forget();
-        }
-    }
-
-    /// <summary>
-    /// The account kit's bar over the game while a profile plays: it quits the profile or resets its
-    /// progression with the game's commands (nothing in the game runs them).
-    /// </summary>
-    public class ProfileBar : MonoBehaviour
-    {
-        public ProfileQuitCommand quit;
-        public GeometryResetProgressionCommand reset;
-        [Inject] ProfileSessionManager sessions = null;
-
-        void Awake()
-        {
-            DontDestroyOnLoad(gameObject);
-        }
-
-        void OnGUI()
-        {
-            if (ProfileContext.Instance == null || sessions.GetCurrent() == null) return;
-            if (GUI.Button(new Rect(392, 4, 116, 30), "Quit profile")) Quit().Forget();
-            if (GUI.Button(new Rect(516, 4, 116, 30), "Reset progress")) ResetProgression().Forget();
-        }
-
-        async UniTask Quit()
-        {
-            ProjectContext.Instance.Container.Inject(quit);
-            await quit.Execute();
-            sessions.Stop();
-        }
-
-        /// <summary>The reset command is the playing profile's: it is given that profile's session.</summary>
-        UniTask ResetProgression()
-        {
-            var profile = new DiContainer(ProjectContext.Instance.Container);
-            profile.BindInstance<IProfileSession>(sessions.GetCurrent());
-            profile.Inject(reset);
-            return reset.Execute();
-        }
-    }
-
-    /// <summary>
-    /// The family hub's profile system stand-in: the family's profiles, and the sync of their states
-    /// with the factory and triggers the game's profile system installer gives.
-    /// </summary>
-    public class FamilyHub : MonoBehaviour
-    {
-        public FamilyProfileSystemInstaller profileSystemInstaller;
-        public List<IProfile> profiles;
-        ProfileSystemManager m_Manager;
-        ProfileStateSynchronizer m_Sync;
-
-        public static FamilyHub Instance { get; private set; }
-
-        public ProfileSessionManager Sessions => (ProfileSessionManager)GetComponent<KahootFamilyManager>().ProfileSessionManager;
-
-        void Awake()
-        {
-            Instance = this;
-            DontDestroyOnLoad(gameObject);
-            m_Manager = new ProfileSystemManager(Sessions, null);
-            profileSystemInstaller.Install(m_Manager);
-            m_Sync = new ProfileStateSynchronizer(m_Manager.ProfileStateManagerFactory, m_Manager.SynchronizationTriggers);
-        }
-
-        /// <summary>The profile's saved state as the hub syncs it.</summary>
-        public ProfileStateManager.Commit State(IProfile profile) => new ProfileStateManager.Commit(m_Sync.State(profile).GetState());
-
-        void OnDestroy()
-        {
-            m_Sync.Dispose();
-            if (Instance == this) Instance = null;
-        }
-    }
-
-    /// <summary>The family hub's profile menu stand-in: pick who plays; the parents may clear the old game data.</summary>
-    public class FamilyProfileMenu : MonoBehaviour
-    {
-        public CommandScriptableObject clearGameData;
-
-        void OnGUI()
-        {
-            FamilyHub hub = FamilyHub.Instance;
-            GUI.Label(new Rect(412, 200, 200, 40), "Who is playing?");
-            for (int i = 0; i < hub.profiles.Count; i++)
-            {
-                IProfile profile = hub.profiles[i];
-                string text = profile.Nickname + " (" + hub.State(profile).Progression.totalCompletedLevels + " levels)";
-                if (GUI.Button(new Rect(412, 260 + i * 70, 200, 50), text)) hub.Sessions.Play(profile).Forget();
-            }
-            if (GUI.Button(new Rect(412, 660, 200, 40), "Clear game data")) clearGameData.Execute().Forget();
         }
     }
 }

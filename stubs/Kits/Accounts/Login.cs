@@ -11,4 +11,10 @@ namespace TalreLin.AccountServices.Login.Controllers
     {
         UserType UserType { get; }
     }
+
+    /// <summary>The signed-in school account's type, which the sign-in sets.</summary>
+    public class UserTypeManager : IUserTypeManager
+    {
+        public UserType UserType { get; set; }
+    }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Kahoot.CloudStorage.Utilities;
-using Kahoot.Profiles;
 using Kahoot.Synchronization;
 using Newtonsoft.Json;
 using UnityEngine;
