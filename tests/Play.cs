@@ -31,9 +31,10 @@ namespace Tests
             // and the view as it starts, unzoomed on the reference screen's centre.
             GUIUtility.zoomFactor = 1f;
             GUIUtility.zoomPosition = new UnityEngine.Vector2(512, 384);
-            // and the screens the menus and the console set for the next visit: the map, the tower's start.
+            // and the screens the menus and the console set for the next visit: the map, the tower's start, no party game.
             ScWorldMap.EnableWorldMap = true;
             ScWorldMap.m_ChapMinHack = -1;
+            PartyGame.isRunning = false;
             ScTower.m_ModeToLoad = ScTower.Mode.Start;
             Game.Start(data);
             return data;
