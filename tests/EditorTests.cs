@@ -73,8 +73,9 @@ namespace Tests
             // The info layer; Combo mode shows the goals (one added, then removed); Button mode the undo buttons.
             Script.Run("click 65 307", "click 65 337", "click 65 307", "click 461 449", "click 985 535");
             Assert.Contains("1 Length -1", Play.Texts);
+            // Undo takes the deletion back: the stray point returns.
             Script.Run("click 910 535", "click 461 449", "click 790 57");
-            Assert.Equal(0, Controller.elementGraphManager.GetEltCount());
+            Assert.Equal(3, Controller.elementGraphManager.GetLPoint().Count);
             Script.Run("click 880 57");
             Assert.Equal(2, Controller.elementGraphManager.GetLPoint().Count);
             // Back to Rule mode, the Segment tool on, the level named and saved.
@@ -153,20 +154,23 @@ namespace Tests
             Delete(2);
             undo.Undo();
             Assert.Equal(3, graph.GetLPoint().Count);
+            // Each point drawn is a step too: past the deletions, undo takes the last one drawn away.
             undo.Undo();
             undo.Undo();
+            Assert.Equal(3, graph.GetLPoint().Count);
+            for (int i = 0; i < 4; i++) undo.Undo();
             // Past the first step the board stays as the editor opened it.
             Assert.Equal(0, undo.m_CurrentIndex);
             Assert.Equal(0, graph.GetEltCount());
             undo.Redo();
-            Assert.Equal(3, graph.GetLPoint().Count);
+            Assert.Equal(1, graph.GetLPoint().Count);
 
             // A new action after an undo drops the undone step: redo has nothing left to do.
             Delete(0);
             undo.Redo();
-            Assert.Equal(2, graph.GetLPoint().Count);
+            Assert.Equal(0, graph.GetLPoint().Count);
             undo.Undo();
-            Assert.Equal(3, graph.GetLPoint().Count);
+            Assert.Equal(1, graph.GetLPoint().Count);
         }
 
         [Fact]

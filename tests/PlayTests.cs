@@ -29,6 +29,13 @@ namespace Tests
             "move 610 410", "move 603 435", "move 592 459", "move 577 480", "up 577 480", "wait 100"
         };
 
+        /// <summary>L2's extra move: the same circle the other way, round the other point.</summary>
+        static readonly string[] OtherCircle =
+        {
+            "down 612 384", "move 574 384", "move 534 384", "move 494 384", "move 462 384", "move 462 384",
+            "move 464 410", "move 471 435", "move 482 459", "move 497 480", "up 497 480", "wait 100"
+        };
+
         static string StartFirstLevel()
         {
             string data = Play.Start();
@@ -125,20 +132,26 @@ namespace Tests
         public void StarsComeFromTheMoveCountAndAreKeptOnAWorseReplay()
         {
             StartFirstLevel();
-            // L1 asks for 1 move for three stars, 2 for two.
-            LevelController.instance.moveCounter = 2;
+            // L1 and L2 ask for 1 move for three stars, 2 for two: L1 won in one move.
             Script.Run(Segment);
+            Assert.Equal(3, Runtime.Draws.Count(d => d.texture == "Star"));
+
+            // L2 with the other circle first: 2 moves, two stars.
+            Script.Run(Next, "wait 60");
+            Script.Run(OtherCircle.Concat(Circle).ToArray());
             Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "Star"));
+            Assert.Contains("2 / 2", Play.Texts);
             LevelStatus status = ProgressionStatusManager.Instance.currentLevel;
             Assert.True(status.star2 && !status.star3);
 
-            // Replay with 3 moves: one star this time, the second one earned before stays.
-            Script.Run("click 992 40", "wait 30", "click 772 180", "wait 60");
-            LevelController.instance.moveCounter = 3;
-            Script.Run(Segment);
-            Assert.Equal(1, Runtime.Draws.Count(d => d.texture == "Star"));
+            // Replayed in one move, then in two again: the third star, once earned, stays.
+            string[] restart = { "click 992 40", "wait 30", "click 772 180", "wait 60" };
+            Script.Run(restart.Concat(Circle).ToArray());
+            Assert.Equal(3, Runtime.Draws.Count(d => d.texture == "Star"));
+            Script.Run(restart.Concat(OtherCircle).Concat(Circle).ToArray());
+            Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "Star"));
             status = ProgressionStatusManager.Instance.currentLevel;
-            Assert.True(status.star1 && status.star2 && !status.star3);
+            Assert.True(status.star1 && status.star2 && status.star3);
         }
 
         static ElementPoint Point(float x, float y) => new ElementPoint(new Vector2(x, y), ElementBase.State.Constructed);

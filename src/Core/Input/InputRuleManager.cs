@@ -126,6 +126,9 @@ namespace TalreLin.Geometry.Core.Input
             {
                 levelController.ruleManager.GetRuleByName("RlLineSegment").ExecuteRule(levelController.elementGraphManager, anchorElements);
             }
+            // Each element drawn is an undo step and, while the level is started, a move. A
+            // stroke that changed nothing records none.
+            levelController.undoManager.AddNewEvent();
         }
 
         void RemoveElement(ElementBase element)

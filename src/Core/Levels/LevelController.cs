@@ -359,7 +359,7 @@ namespace TalreLin.Geometry.Core.Levels
             // Links that need the whole graph are resolved only after every element has been
             // added. The initial undo snapshot is then taken from the finished graph.
             elementGraphManager.DeserializeSecondPass();
-            List<ElementBase> lElement = undoManager.GetLEltFromGraph(elementGraphManager);
+            List<ElementBase> lElement = undoManager.CloneLEltFromGraph(elementGraphManager);
             undoManager.m_LLElt.Add(lElement);
 
             if (this.mode == Mode.Play || this.mode == Mode.Porte)
