@@ -143,9 +143,12 @@ namespace Tests
             Script.Run(Segment);
             Assert.Equal(3, Runtime.Draws.Count(d => d.texture == "Star"));
 
-            // L2 with the other circle first: 2 moves, two stars.
+            // L2 with the other circle first: 2 moves, two stars. Each circle is shown at its own place.
             Script.Run(Next, "wait 60");
-            Script.Run(OtherCircle.Concat(Circle).ToArray());
+            Script.Run(OtherCircle);
+            Assert.Contains("ElementCircle2 (462,384)", ScreenText.Describe());
+            Assert.Contains("ElementCircle3 (612,384)", ScreenText.Describe());
+            Script.Run(Circle);
             Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "Star"));
             Assert.Contains("2 / 2", Play.Texts);
             LevelStatus status = ProgressionStatusManager.Instance.currentLevel;
