@@ -1,10 +1,12 @@
 using System.IO;
 using System.Linq;
 using Host;
+using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Progression;
 using TalreLin.Geometry.Core.Rules;
+using TalreLin.Geometry.Display.Buttons;
 using TalreLin.Geometry.Menus.World;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -18,6 +20,8 @@ namespace Tests
         // GUI positions: Play on the title, Skip on the intro, the first floor's level buttons,
         // the Next button of the end of a level; the levels' points are where their data puts them.
         const string PlayButton = "click 512 438", SkipIntro = "click 922 714", Level1 = "click 206 515", Next = "click 870 653";
+        // L3's button on the map, and Next at the end of a chapter.
+        const string Level3 = "click 709 450", ChapterNext = "click 512 614";
 
         /// <summary>L1: the segment between its two points.</summary>
         static readonly string[] Segment = { "drag 362 384 662 384", "wait 100" };
@@ -28,6 +32,9 @@ namespace Tests
             "down 462 384", "move 500 384", "move 540 384", "move 580 384", "move 612 384", "move 612 384",
             "move 610 410", "move 603 435", "move 592 459", "move 577 480", "up 577 480", "wait 100"
         };
+
+        /// <summary>L3: its triangle, drawn round from its first corner.</summary>
+        static readonly string[] Triangle3 = Play.Stroke((412, 484), (612, 484), (512, 284), (412, 484));
 
         static string StartFirstLevel()
         {
@@ -61,7 +68,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FirstLevelsAreWonTheNextUnlockedAndTheProgressionKeptAfterARestart()
+        public void FirstLevelsAreWonTheNextUnlockedTheProgressionKeptAfterARestartAndTheChapterEndsOnItsPartyGame()
         {
             string data = StartFirstLevel();
             // Mistakes first: drags that start or end on no point draw nothing.
@@ -86,6 +93,16 @@ namespace Tests
             LevelStatus l2 = ProgressionStatusManager.Instance.Status.chapters.Single(c => c.id == "C1").levels.Single(l => l.id == "L2");
             Assert.True(l2.isWon && l2.star3);
             Assert.Contains("\\\"isWon\\\":true", File.ReadAllText(Path.Combine(data, "data", "profile_auto.json")));
+
+            // L3, the chapter's last level, from the map: its triangle drawn, Next leads to the chapter's party game.
+            Script.Run(Level3, "wait 60");
+            Assert.True(Game.Run(() => !ComboManager.instance.inputManager.blockInput, 300));
+            Script.Run(Triangle3);
+            Assert.True(Game.Run(() => ButtonManager.Instance.GetButton("PlayNext") != null, 300));
+            Script.Run(ChapterNext, "wait 100");
+            Assert.Equal("ScWorldMap", Play.Scene);
+            Assert.True(Game.Run(() => PartyGame.isRunning, 600));
+            Assert.Equal(1, PartyGame.Instance.m_ChapterToActive);
         }
 
         [Fact]
