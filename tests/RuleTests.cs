@@ -8,7 +8,10 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The rule classes building on a level's graph, by name, as the help player runs them.</summary>
+    /// <summary>
+    /// The rules building on a level's graph: a toolbar rule as the player picks it, the others by
+    /// name, as the help player runs them.
+    /// </summary>
     public class RuleTests
     {
         /// <summary>The first level, from the title as a player opens it.</summary>
@@ -17,6 +20,24 @@ namespace Tests
             Play.Start();
             Script.Run("click 512 438", "wait 100", "click 922 714", "wait 30", "click 206 515", "wait 60");
             return LevelController.instance;
+        }
+
+        [Fact]
+        public void ToolbarLevelIsWonWithTheEquilateralTriangleToolOnItsTwoPoints()
+        {
+            // EquilTool, chapter 2's second level, reached as a tester does: "openc 1", Play, a swipe up a floor.
+            Play.Start();
+            Play.Console("openc 1");
+            Script.Run("click 512 438", "wait 100", "drag 512 200 512 500 5", "wait 100", "click 457 395", "wait 60");
+            LevelController level = LevelController.instance;
+            Assert.Equal("EquilTool", level.level.name);
+            // The toolbar shows the level's toolbar rules; the equilateral triangle is the last one.
+            Assert.Equal(new[] { "Tool5Off", "Tool6Off", "Tool7Off", "Tool8Off" },
+                         UnityEngine.StandIn.Runtime.Draws.Select(d => d.texture).Where(t => t != null && t.StartsWith("Tool")));
+
+            Script.Run("click 698 691", "wait 10", "click 412 300", "wait 10", "click 612 300", "wait 100");
+            Assert.Equal(LevelController.State.Won, level.state);
+            Assert.Contains(level.elementGraphManager.GetLPoint(), p => Vector2.Distance(p.m_Pos, new Vector2(512, 473.2f)) < 0.01f);
         }
 
         [Fact]

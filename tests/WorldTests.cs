@@ -168,7 +168,7 @@ namespace Tests
             Script.Run("click 32 54", "wait 10", "click 133 195", "wait 60", MenuBack, "wait 60");
             Assert.Equal("ScMenuChapter", Play.Scene);
             Assert.Contains("C1   2/3", Play.Texts);
-            Assert.Contains("C2   0/2", Play.Texts);
+            Assert.Contains("C2   0/3", Play.Texts);
             Script.Run(MenuBack, "wait 60", PlayButton, "wait 60");
             Assert.Equal("ScMenuChapter", Play.Scene);
         }

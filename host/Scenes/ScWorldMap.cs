@@ -19,7 +19,7 @@ namespace Host
         static readonly Dictionary<int, (string id, float x, float y)[]> MapLevelMarkers = new Dictionary<int, (string, float, float)[]>
         {
             { 0, new[] { ("L1", -28f, -12f), ("L2", -6f, 4f), ("L3", 18f, -6f) } },
-            { 1, new[] { ("L4", -20f, -8f), ("L5", 10f, 6f) } },
+            { 1, new[] { ("L4", -20f, -8f), ("EquilTool", -5f, -1f), ("L5", 10f, 6f) } },
             { 2, new[] { ("L6", -20f, -8f), ("L7", 10f, 6f) } },
             { 3, new[] { ("L8", -6f, -4f) } },
             { 4, new[] { ("T5", -6f, -4f) } },

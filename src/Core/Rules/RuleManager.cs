@@ -151,6 +151,9 @@ namespace TalreLin.Geometry.Core.Rules
 				PixelInset = new Vector2(326, 0),
 				Orientation = ButtonMenu.ORIENTATION.HORI
 			};
+			// The toolbar is the player's; the editor picks its rules from its own menu.
+			if (LevelController.instance.mode != LevelController.Mode.Editor)
+				MonoSingleton<ButtonManager>.Instance.AddButton(toolbarMenuButton);
 
 			actionManager.Start();
 		}
