@@ -16,14 +16,14 @@ namespace Tests
 {
     /// <summary>
     /// Chapter 3's combo levels, played as a tester reaches them: the debug console's "openc" code on
-    /// the title, two swipes up the tower, a level button. L6 teaches drawing a triangle; L7 asks
-    /// for a triangle drawn and then turned equilateral by tapping its three 60° angles.
+    /// the title, two swipes up the tower, a level button. L6 teaches drawing a triangle; EquilAngle
+    /// teaches turning a triangle equilateral by tapping its three 60° angles; L7 asks for both.
     /// </summary>
     public class ComboTests
     {
         // GUI positions: the level buttons of the third floor, the help button, the back and restart
         // popups' answers, the angles of L7's triangle.
-        const string Level6 = "click 293 472", Level7 = "click 621 318", Help = "click 512 38", NextRule = "click 391 169";
+        const string Level6 = "click 293 472", EquilAngle = "click 457 395", Level7 = "click 621 318", Help = "click 512 38", NextRule = "click 391 169";
         const string Back = "click 32 54", BackNo = "click 252 194", Restart = "click 992 40", RestartYes = "click 772 180";
         static readonly string[] Angles = { "click 442 318", "wait 5", "click 582 318", "wait 5", "click 512 438", "wait 60" };
 
@@ -81,6 +81,28 @@ namespace Tests
         }
 
         [Fact]
+        public void SecondTutorialTapsTheAnglesThenThePlayerSelectsTheTriangleTapsThemAndWins()
+        {
+            OpenChapter3(2, EquilAngle);
+            Assert.Equal("EquilAngle", Level.level.name);
+
+            // The demonstration taps the triangle's angles itself, which turns it equilateral, then
+            // puts the plain triangle back.
+            var tutorial = ((ScPlayLevel)ScBase.m_ScBaseInst).tutorialManager;
+            Until(() => tutorial.currentTutorial != null && !tutorial.currentTutorial.CanBeInterrupted());
+            Assert.True(ComboManager.instance.inputManager.blockInput);
+            Until(() => Shapes.Any(s => s is ElementShapeTriEquil), 600);
+            Until(() => Play.Texts.Contains("Your turn!"), 600);
+            Assert.IsType<ElementShapeTriBase>(Assert.Single(Shapes));
+            Assert.Equal(LevelController.State.Started, Level.state);
+
+            Script.Run(new[] { "wait 60", "click 512 358", "wait 10" }.Concat(Angles).ToArray());
+            Until(() => Level.state == LevelController.State.Won);
+            Assert.IsType<ElementShapeTriEquil>(Assert.Single(Shapes));
+            Assert.Equal(GoalState.Won, Goal(ComboType.TriEquil).m_State);
+        }
+
+        [Fact]
         public void ComboLevelIsWonByDrawingItsTriangleThenTappingTheThreeAngles()
         {
             OpenChapter3(2, Level7);
@@ -108,9 +130,12 @@ namespace Tests
             Script.Run("key Escape", "wait 10");
             Assert.False(Level.Polydex.IsOpened());
 
-            // The triangle drawn, its step is done: the record goes on to the equilateral from the angles.
+            // The triangle drawn, its step is done: the record goes on to the equilateral from the
+            // angles, whose card EquilAngle's tutorial put in the book.
             DrawTriangle7();
             Assert.Equal("Equil_Angle", Level.helpManager.player.GetNextRuleName());
+            Script.Run(Help, "wait 10", NextRule, "wait 30");
+            Assert.Contains("Equilateral from 3 angles", Play.Texts);
         }
 
         [Fact]
