@@ -31,10 +31,12 @@ namespace Tests
             // and the view as it starts, unzoomed on the reference screen's centre.
             GUIUtility.zoomFactor = 1f;
             GUIUtility.zoomPosition = new UnityEngine.Vector2(512, 384);
-            // and the screens the menus and the console set for the next visit: the map, the tower's start.
+            // and the screens the menus and the console set for the next visit: the map, the tower's start;
+            // and no chapter end nor party game under way, which hide the title's buttons.
             ScWorldMap.EnableWorldMap = true;
             ScWorldMap.m_ChapMinHack = -1;
             ScTower.m_ModeToLoad = ScTower.Mode.Start;
+            ScWorldMap.JustFinishChapter = PartyGame.isRunning = false;
             Game.Start(data);
             return data;
         }
