@@ -106,7 +106,7 @@ namespace Tests
         }
 
         [Fact]
-        public void ChapterEditionSavesAChapterHoldingTheLevelAndABookHoldingTheChapter()
+        public void ChapterEditionSavesAChapterAndBooksHoldingItWhichTheNextStartPlays()
         {
             File.WriteAllText(LevelFile("Seg7"), File.ReadAllText(LevelFile("L1")).Replace("\"L1\"", "\"Seg7\""));
             Play.Start();
@@ -134,8 +134,22 @@ namespace Tests
             Assert.Equal("Seg7", level.name);
             Assert.Equal(3, level.elements.Count);
 
+            // The shipped Normal book, the chapter added at its end, applied: its own file is rewritten.
+            Script.Run(new[] { "click 302 222", "click 410 422", "click 410 647", "click 560 647" }.Concat(Retype("Cap7"))
+                       .Concat(new[] { "click 710 647", "wait 2", "click 768 653", "wait 2" }).ToArray());
+            Assert.Equal(new[] { "Book4", "Classic", "Easy", "Hard", "Normal" },
+                         Directory.GetFiles(Path.Combine(m_DataPath, "Resources", "LD", "Book")).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n));
+            Assert.EndsWith("\"C8\",\"Cap7\"]}", File.ReadAllText(Path.Combine(m_DataPath, "Resources", "LD", "Book", "Normal.txt")));
+
             Script.Run("click 40 40", "wait 200");
             Assert.Equal("Intro", Play.Scene);
+
+            // The next start plays it: the title's Play takes book 1, the Normal one, now ending on Cap7.
+            Play.Start();
+            Script.Run("click 512 438", "wait 100");
+            Assert.Equal("ScWorldMap", Play.Scene);
+            Assert.Equal("Normal", LevelManager.Instance.currentBook.name);
+            Assert.Equal("Cap7", LevelManager.Instance.currentBook.chapterNames.Last());
         }
 
         [Fact]
