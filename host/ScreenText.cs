@@ -35,7 +35,7 @@ namespace Host
         /// <summary>The sounds playing: each playing source's clip, volume and whether it loops.</summary>
         public static IEnumerable<string> Sounds() =>
             Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying).Select(a => string.Format(CultureInfo.InvariantCulture,
-                "sound {0} vol {1:0.00}{2}", a.clip != null ? a.clip.name : "(one-shot)", a.volume, a.loop ? " loop" : ""));
+                "sound {0} vol {1:0.00}{2}", a.clip.name, a.volume, a.loop ? " loop" : ""));
 
         static IEnumerable<GameObject> VisibleObjects()
         {

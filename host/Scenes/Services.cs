@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using Kahoot.Family;
 using Kahoot.Profiles;
-using Kahoot.Synchronization;
 using KahootFamily.Profiles;
 using TalreLin.AccountServices;
 using TalreLin.Commands;

@@ -46,8 +46,6 @@ namespace PreviewLabs
 
         public static void SetString(string key, string value) => PlayPrefsHashtable[key] = value;
 
-        public static void SetInt(string key, int value) => PlayPrefsHashtable[key] = value;
-
         public static void DeleteKey(string key) => PlayPrefsHashtable.Remove(key);
 
         public static void DeleteAll() => PlayPrefsHashtable.Clear();

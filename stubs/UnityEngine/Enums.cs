@@ -1,5 +1,4 @@
 // Stand-in for Unity's enums (KeyCode, TextAnchor, RuntimePlatform, SystemLanguage, ...).
-using System;
 
 namespace UnityEngine
 {
@@ -182,12 +181,6 @@ namespace UnityEngine
         Used = 12,
     }
 
-    public enum SendMessageOptions
-    {
-        RequireReceiver = 0,
-        DontRequireReceiver = 1,
-    }
-
     public enum TouchPhase
     {
         Began = 0,
@@ -195,19 +188,5 @@ namespace UnityEngine
         Stationary = 2,
         Ended = 3,
         Canceled = 4,
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61,
     }
 }

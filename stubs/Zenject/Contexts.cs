@@ -47,8 +47,6 @@ namespace Zenject
     {
         static ProjectContext s_Instance;
 
-        public static bool HasInstance => s_Instance != null;
-
         /// <summary>
         /// The project context; the first time it is asked for, it is made from the "ProjectContext" prefab in
         /// Resources with the installers that prefab holds, or empty when there is none.

@@ -70,8 +70,6 @@ namespace Zenject
         public ConcreteIdBinderGeneric<TContract> Bind<TContract>() =>
             new ConcreteIdBinderGeneric<TContract>(Add(typeof(TContract), new[] { typeof(TContract) }));
 
-        public FromBinderNonGeneric Bind(Type type) => new FromBinderNonGeneric(Add(type, new[] { type }));
-
         public ConcreteIdBinderGeneric<TContract> BindInstance<TContract>(TContract instance) => Bind<TContract>().FromInstance(instance);
 
         public FromBinderNonGeneric BindInterfacesTo<T>() => new FromBinderNonGeneric(Add(typeof(T), typeof(T).GetInterfaces()));
@@ -93,14 +91,11 @@ namespace Zenject
         // ---------------------------------------------------------------- resolving
 
         public T Resolve<T>() => (T)Resolve(typeof(T), null);
-        public T ResolveId<T>(object id) => (T)Resolve(typeof(T), id);
         public object Resolve(Type contract, object id = null)
         {
             if (!TryResolve(contract, id, out object value)) throw new ZenjectException("Unable to resolve " + Describe(contract, id));
             return value;
         }
-
-        public T TryResolve<T>() where T : class => TryResolve(typeof(T), null, out object value) ? (T)value : null;
 
         /// <summary>Looks for a binding of the contract (and id) here, then in the parents.</summary>
         public bool TryResolve(Type contract, object id, out object value)

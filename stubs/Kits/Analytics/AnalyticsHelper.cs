@@ -6,8 +6,6 @@ namespace TalreLin.Analytics
 {
     public interface IAnalytics
     {
-        void LogEvent(string eventName, Dictionary<string, object> parameters);
-        void SetUserProperties(Dictionary<string, object> properties);
     }
 
     public class AnalyticsEvent
@@ -39,8 +37,6 @@ namespace TalreLin.Analytics
 
         class RecordingAnalytics : IAnalytics
         {
-            public void LogEvent(string eventName, Dictionary<string, object> parameters) => AnalyticsHelper.LogEvent(eventName, parameters);
-            public void SetUserProperties(Dictionary<string, object> properties) => AnalyticsHelper.SetUserProperties(properties);
         }
     }
 }

@@ -7,7 +7,6 @@ namespace Kahoot.Profiles.Session
 {
     public interface IPlaySession
     {
-        DateTime StartTime { get; }
     }
 
     public interface IProfileSession
@@ -31,7 +30,6 @@ namespace Kahoot.Profiles.Session
 
     public class PlaySession : IPlaySession
     {
-        public DateTime StartTime { get; } = DateTime.Now;
     }
 
     public class ProfileSession : IProfileSession

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animation, AnimationClip's wrap mode and AnimationCurve: which clip plays and for how long, over Time.time; the clips' curves are not applied.
+// Stand-in for UnityEngine.Animation and AnimationClip's wrap mode: which clip plays and for how long, over Time.time; the clips' curves are not applied.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         public WrapMode wrapMode { get; set; }
     }
-
-    /// <summary>A curve over time; the game only passes it around.</summary>
-    public class AnimationCurve { }
 
     public partial class Animation : Behaviour
     {
@@ -39,10 +36,6 @@ namespace UnityEngine
 
         public AnimationClip GetClip(string name) => m_Clips.Find(c => c.name == name).clip;
 
-        public int GetClipCount() => m_Clips.Count;
-
-        public bool Play() => clip != null && Play(clip.name);
-
         /// <summary>Starts the named clip from its beginning; false when there is no clip of that name.</summary>
         public bool Play(string animation)
         {
@@ -55,13 +48,6 @@ namespace UnityEngine
             m_Playing = animation;
             m_PlayedAt = Time.time;
             return true;
-        }
-
-        public void Stop() => m_Playing = null;
-
-        public void Stop(string name)
-        {
-            if (m_Playing == name) m_Playing = null;
         }
 
         /// <summary>True from Play until Stop or until the clip's length has passed (never, for a looping clip); a disabled component plays nothing.</summary>

@@ -81,14 +81,6 @@ namespace UnityEngine
             get => m_SharedMaterial != null ? new[] { material } : new Material[0];
             set => material = value != null && value.Length > 0 ? value[0] : null;
         }
-
-        public Material[] sharedMaterials
-        {
-            get => m_SharedMaterial != null ? new[] { m_SharedMaterial } : new Material[0];
-            set => sharedMaterial = value != null && value.Length > 0 ? value[0] : null;
-        }
-
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
     }
 
     public partial class MeshRenderer : Renderer { }

@@ -26,13 +26,9 @@ namespace UnityEngine
         }
 
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-        public int pixelWidth => (int)pixelRect.width;
-        public int pixelHeight => (int)pixelRect.height;
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main => AllEnabled().FirstOrDefault(c => c.CompareTag("MainCamera"));
-
-        public static Camera[] allCameras => AllEnabled().ToArray();
 
         static IEnumerable<Camera> AllEnabled() =>
             Runtime.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>()).Where(c => c.enabled);
@@ -55,12 +51,6 @@ namespace UnityEngine
         public Vector3 ViewportToWorldPoint(Vector3 position) =>
             ScreenToWorldPoint(new Vector3(pixelRect.x + position.x * pixelRect.width, pixelRect.y + position.y * pixelRect.height, position.z));
 
-        public Vector3 ViewportToScreenPoint(Vector3 position) =>
-            new Vector3(pixelRect.x + position.x * pixelRect.width, pixelRect.y + position.y * pixelRect.height, position.z);
-
-        public Vector3 ScreenToViewportPoint(Vector3 position) =>
-            new Vector3((position.x - pixelRect.x) / pixelRect.width, (position.y - pixelRect.y) / pixelRect.height, position.z);
-
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
@@ -69,8 +59,6 @@ namespace UnityEngine
             return new Vector3(r.x + (local.x / (halfH * aspect) + 1f) * 0.5f * r.width,
                                r.y + (local.y / halfH + 1f) * 0.5f * r.height, local.z);
         }
-
-        public Vector3 WorldToViewportPoint(Vector3 position) => ScreenToViewportPoint(WorldToScreenPoint(position));
 
         public Ray ScreenPointToRay(Vector3 position)
         {

@@ -30,18 +30,12 @@ namespace UnityEngine
         }
 
         public bool CompareTag(string t) => m_GameObject.tag == t;
-
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
         public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
     }
 
     public partial class Behaviour : Component
@@ -63,9 +57,6 @@ namespace UnityEngine
     public partial class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
-        internal readonly List<Runtime.Invocation> m_Invokes = new List<Runtime.Invocation>();
-
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -81,49 +72,13 @@ namespace UnityEngine
         {
             object result = Runtime.Send(this, methodName, value);
             if (!(result is IEnumerator e)) return null;
-            Coroutine co = StartCoroutine(e);
-            co.m_MethodName = methodName;
-            return co;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.m_Done = true;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in m_Coroutines)
-                if (co.m_Root == routine) co.m_Done = true;
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine co in m_Coroutines)
-                if (co.m_MethodName == methodName) co.m_Done = true;
+            return StartCoroutine(e);
         }
 
         public void StopAllCoroutines()
         {
             foreach (Coroutine co in m_Coroutines) co.m_Done = true;
         }
-
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            m_Invokes.Add(new Runtime.Invocation { method = methodName, due = Time.time + time, repeat = repeatRate });
-        }
-
-        public void CancelInvoke() => m_Invokes.Clear();
-
-        public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(i => i.method == methodName);
-
-        public bool IsInvoking(string methodName) => m_Invokes.Exists(i => i.method == methodName);
-
-        public bool IsInvoking() => m_Invokes.Count > 0;
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public partial class ScriptableObject : Object

@@ -25,16 +25,10 @@ namespace UnityEngine
             Runtime.Register(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
 
         public SceneManagement.Scene scene => Runtime.SceneOf(this);
 
@@ -166,13 +160,6 @@ namespace UnityEngine
                     if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
                 }
             }
-            return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Runtime.LiveObjects())
-                if (go.activeInHierarchy && go.tag == tag) return go;
             return null;
         }
 

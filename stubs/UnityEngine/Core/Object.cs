@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; } = "";
 
-        public int GetInstanceID() => m_InstanceId;
-
         public override string ToString() => name + " (" + GetType().Name + ")";
 
         static bool IsAlive(Object o) => !ReferenceEquals(o, null) && !o.m_Destroyed;
@@ -71,14 +69,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)Instantiate((Object)original, position, rotation);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T copy = Instantiate(original);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            t?.SetParent(parent, false);
-            return copy;
-        }
 
         public static Object Instantiate(Object original)
         {

@@ -14,7 +14,6 @@ namespace UnityEngine
         public TextAsset() { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; internal set; } = "";
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public static class Resources
@@ -140,8 +139,5 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-
-        public static void UnloadUnusedAssets() { }
-        public static void UnloadAsset(Object asset) { }
     }
 }

@@ -13,13 +13,6 @@ namespace UnityEngine.StandIn
     {
         public enum Phase { Start, FixedUpdate, Update, EndOfFrame }
 
-        internal class Invocation
-        {
-            public string method;
-            public float due;
-            public float repeat;
-        }
-
         internal class SceneData
         {
             public string name;
@@ -196,7 +189,6 @@ namespace UnityEngine.StandIn
                 if (active && c.m_Enabled) Send(c, "OnDisable", null);
                 Send(c, "OnDestroy", null);
                 mb.m_Coroutines.Clear();
-                mb.m_Invokes.Clear();
             }
             c.m_Destroyed = true;
             c.OnEngineDestroy();
@@ -387,7 +379,6 @@ namespace UnityEngine.StandIn
             Physics.Simulate(Time.deltaTime);
             Camera.SendMouseEvents();
             Broadcast(behaviours, "Update");
-            RunInvokes(behaviours);
             StepCoroutines(behaviours, Phase.Update);
             foreach (AsyncOperation op in s_AsyncOps.ToArray())
             {
@@ -409,21 +400,6 @@ namespace UnityEngine.StandIn
             Input.EndFrame();
             s_Stepping = false;
             if (QuitRequested && !s_QuitSent) SendQuit();
-        }
-
-        static void RunInvokes(List<MonoBehaviour> behaviours)
-        {
-            foreach (MonoBehaviour mb in behaviours)
-            {
-                if (mb.m_Invokes.Count == 0 || !Running(mb)) continue;
-                foreach (Invocation inv in mb.m_Invokes.ToArray())
-                {
-                    if (Time.time < inv.due) continue;
-                    if (inv.repeat > 0f) inv.due += inv.repeat;
-                    else mb.m_Invokes.Remove(inv);
-                    Send(mb, inv.method, null);
-                }
-            }
         }
 
         static void RunGUI()
@@ -538,16 +514,6 @@ namespace UnityEngine.StandIn
             return new Scene(data ?? new SceneData { name = name, handle = 0, buildIndex = s_SceneOrder.IndexOf(name), loaded = false });
         }
 
-        internal static IEnumerable<Scene> LoadedScenes => s_Scenes.Select(s => new Scene(s));
-
-        internal static bool SetActiveScene(Scene scene)
-        {
-            SceneData data = s_Scenes.FirstOrDefault(s => s.handle == scene.handle);
-            if (data == null) return false;
-            s_ActiveScene = data;
-            return true;
-        }
-
         /// <summary>Queues a scene load for the end of the frame, as Unity does.</summary>
         internal static void QueueLoad(string name, LoadSceneMode mode) => s_PendingLoads.Add((name, mode));
 
@@ -590,7 +556,6 @@ namespace UnityEngine.StandIn
             var scene = new SceneData { name = name, handle = s_NextSceneHandle++, buildIndex = s_SceneOrder.IndexOf(name), loaded = true };
             s_Scenes.Add(scene);
             if (mode == LoadSceneMode.Single || s_Scenes.Count == 1) s_ActiveScene = scene;
-            Time.OnSceneLoaded();
             s_DeferAwake++;
             SceneData outer = s_Building;
             s_Building = scene;
@@ -607,16 +572,6 @@ namespace UnityEngine.StandIn
             }
             SceneManager.RaiseSceneLoaded(new Scene(scene), mode);
             OnSceneLoaded?.Invoke(name);
-        }
-
-        internal static void Unload(string name)
-        {
-            SceneData data = s_Scenes.LastOrDefault(s => s.name == name);
-            if (data == null) return;
-            UnloadObjects(RootsOf(data.handle));
-            data.loaded = false;
-            s_Scenes.Remove(data);
-            if (s_ActiveScene == data && s_Scenes.Count > 0) s_ActiveScene = s_Scenes[0];
         }
 
         /// <summary>Puts the engine back as it was at start: no objects, no scenes, time zero, random numbers from seed 0.</summary>

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are built by functions the host registers.
 using System;
-using System.Linq;
 using UnityEngine.StandIn;
 
 namespace UnityEngine.SceneManagement
@@ -15,9 +14,7 @@ namespace UnityEngine.SceneManagement
 
         public string name => m_Data?.name ?? "";
         public int handle => m_Data?.handle ?? 0;
-        public int buildIndex => m_Data?.buildIndex ?? -1;
         public bool isLoaded => m_Data != null && m_Data.loaded;
-        public bool IsValid() => m_Data != null && m_Data.handle != 0;
         public GameObject[] GetRootGameObjects() => m_Data == null ? new GameObject[0] : Runtime.RootsOf(m_Data.handle);
 
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
@@ -32,25 +29,11 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
 
-        public static int sceneCount => Runtime.LoadedScenes.Count();
-
         public static Scene GetActiveScene() => Runtime.ActiveScene;
-        public static bool SetActiveScene(Scene scene) => Runtime.SetActiveScene(scene);
         public static Scene GetSceneByName(string name) => Runtime.GetSceneByName(name);
-        public static Scene GetSceneAt(int index) => Runtime.LoadedScenes.ElementAt(index);
 
         public static void LoadScene(string sceneName) => Runtime.QueueLoad(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Runtime.QueueLoad(sceneName, mode);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => Runtime.LoadAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Runtime.LoadAsync(sceneName, mode);
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            Runtime.Unload(sceneName);
-            var op = new AsyncOperation();
-            op.m_IsDone = true;
-            return op;
-        }
     }
 }

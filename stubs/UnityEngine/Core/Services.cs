@@ -11,16 +11,13 @@ namespace UnityEngine
 
     public static class Time
     {
-        static float s_Time, s_Unscaled, s_LevelLoad;
+        static float s_Time, s_Unscaled;
 
         public static float timeScale { get; set; } = 1f;
         public static float unscaledDeltaTime => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
         public static float deltaTime => unscaledDeltaTime * timeScale;
-        public static float smoothDeltaTime => deltaTime;
         public static float time => s_Time;
-        public static float unscaledTime => s_Unscaled;
         public static float realtimeSinceStartup => s_Unscaled;
-        public static float timeSinceLevelLoad => s_Time - s_LevelLoad;
         public static float fixedTime => s_Time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
@@ -32,11 +29,9 @@ namespace UnityEngine
             s_Unscaled += unscaledDeltaTime;
         }
 
-        internal static void OnSceneLoaded() => s_LevelLoad = s_Time;
-
         internal static void Reset()
         {
-            s_Time = s_Unscaled = s_LevelLoad = 0f;
+            s_Time = s_Unscaled = 0f;
             frameCount = 0;
             timeScale = 1f;
         }
@@ -46,11 +41,8 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1024;
         public static int height { get; internal set; } = 768;
-        public static float dpi => 96f;
         public static Rect safeArea => new Rect(0, 0, width, height);
-        public static ScreenOrientation orientation { get; set; }
         public static bool fullScreen { get; set; }
-        public static int sleepTimeout { get; set; }
 
         /// <summary>Sets the size of the screen the host plays.</summary>
         public static void SetResolution(int w, int h, bool fullscreen)
@@ -79,18 +71,10 @@ namespace UnityEngine
                 ?? Path.Combine(AppContext.BaseDirectory, "persistent");
             set => s_PersistentDataPath = value;
         }
-
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.Combine(Path.GetTempPath(), "geometry-cache");
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor { get; set; }
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static int targetFrameRate { get; set; } = 30;
         public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "Geometry";
-        public static string companyName { get; set; } = "TalreLin";
-        public static bool runInBackground { get; set; }
         static SystemLanguage? s_SystemLanguage;
         /// <summary>The machine's language, from the user's culture (LANG/LC_ALL), as the engine reads the OS's; a host may set it.</summary>
         public static SystemLanguage systemLanguage
@@ -98,8 +82,6 @@ namespace UnityEngine
             get => s_SystemLanguage ?? Locale.SystemLanguageOf(System.Globalization.CultureInfo.CurrentUICulture);
             set => s_SystemLanguage = value;
         }
-
-        public static string loadedLevelName => SceneManagement.SceneManager.GetActiveScene().name;
 
         public static void LoadLevel(string name) => Runtime.QueueLoad(name, SceneManagement.LoadSceneMode.Single);
 
@@ -113,42 +95,18 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
-
         public static void Log(object message) => Runtime.Log(LogType.Log, message?.ToString() ?? "Null");
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Runtime.Log(LogType.Warning, message?.ToString() ?? "Null");
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Runtime.Log(LogType.Error, message?.ToString() ?? "Null");
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception) => Runtime.Log(LogType.Exception, exception.ToString());
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-
-        public static void Assert(bool condition)
-        {
-            if (!condition) Runtime.Log(LogType.Assert, "Assertion failed");
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition) Runtime.Log(LogType.Assert, "Assertion failed: " + message);
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     /// <summary>Input as the host's script feeds it: one mouse (button 0..2) and the keyboard.</summary>
@@ -163,20 +121,14 @@ namespace UnityEngine
         static readonly Queue<(KeyCode key, bool down, char c)> s_KeyQueue = new Queue<(KeyCode, bool, char)>();
         /// <summary>The character typed this frame ('\0': none).</summary>
         internal static char m_Character;
-        static float s_Scroll, s_PendingScroll;
 
         /// <summary>Mouse position in screen pixels, origin at the bottom left as Unity has it.</summary>
         public static Vector3 mousePosition => new Vector3(s_Mouse.x, s_Mouse.y, 0f);
 
         /// <summary>Mouse position in GUI pixels, origin at the top left.</summary>
         internal static Vector2 GuiMousePosition => new Vector2(s_Mouse.x, Screen.height - s_Mouse.y);
-
-        public static bool mousePresent => true;
-        public static bool multiTouchEnabled { get; set; }
-        public static bool simulateMouseWithTouches { get; set; } = true;
         public static Touch[] touches => new Touch[0];
         public static int touchCount => 0;
-        public static Touch GetTouch(int index) => touches[index];
 
         public static bool GetMouseButton(int button) => s_Held[button];
         public static bool GetMouseButtonDown(int button) => s_Down[button];
@@ -187,14 +139,10 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => s_KeysUp.Contains(key);
         public static bool anyKey => s_KeysHeld.Count > 0 || s_Held[0] || s_Held[1] || s_Held[2];
         public static bool anyKeyDown => m_KeysDown.Count > 0 || s_Down[0] || s_Down[1] || s_Down[2];
-        public static string inputString => m_Character == '\0' ? "" : m_Character.ToString();
-
-        // The default input manager's "Fire1": the left mouse button or the left control key.
-        public static bool GetButton(string buttonName) => buttonName == "Fire1" && (s_Held[0] || GetKey(KeyCode.LeftControl));
-        public static bool GetButtonDown(string buttonName) => buttonName == "Fire1" && (s_Down[0] || GetKeyDown(KeyCode.LeftControl));
         public static bool GetButtonUp(string buttonName) => buttonName == "Fire1" && (s_Up[0] || GetKeyUp(KeyCode.LeftControl));
 
-        public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? s_Scroll : 0f;
+        // No wheel nor other axis is fed.
+        public static float GetAxis(string axisName) => 0f;
 
         // ---- fed by the host
 
@@ -216,16 +164,12 @@ namespace UnityEngine
             s_KeyQueue.Enqueue((key, false, '\0'));
         }
 
-        public static void SimulateScroll(float amount) => s_PendingScroll = amount;
-
         /// <summary>True while input events wait for their frame.</summary>
         public static bool SimulationPending => s_ButtonQueue.Count > 0 || s_KeyQueue.Count > 0;
 
         internal static void BeginFrame()
         {
             s_Mouse = s_PendingMouse;
-            s_Scroll = s_PendingScroll;
-            s_PendingScroll = 0f;
             if (s_ButtonQueue.Count > 0)
             {
                 var (button, down) = s_ButtonQueue.Dequeue();
@@ -273,10 +217,6 @@ namespace UnityEngine
         public Vector2 mousePosition { get; set; }
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
-        public int button { get; set; }
-        public int clickCount { get; set; } = 1;
-        public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag;
-        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
 
         public void Use() => type = EventType.Used;
     }

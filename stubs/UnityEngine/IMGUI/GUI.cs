@@ -84,14 +84,6 @@ namespace UnityEngine
             return Clicked(position);
         }
 
-        public static bool Button(Rect position, Texture image) => Button(position, image, GUIStyle.Named("button"));
-
-        public static bool Button(Rect position, Texture image, GUIStyle style)
-        {
-            Record("Button", position, null, image);
-            return Clicked(position);
-        }
-
         /// <summary>The text field that has the keyboard, known by its place on screen (null: none).</summary>
         static Rect? s_Focus;
 

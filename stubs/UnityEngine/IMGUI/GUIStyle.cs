@@ -5,13 +5,10 @@ namespace UnityEngine
 {
     public class GUIContent
     {
-        public GUIContent() : this("") { }
         public GUIContent(string text) { this.text = text; }
-        public GUIContent(Texture image) { this.image = image; text = ""; }
 
         public string text { get; set; }
         public Texture image { get; set; }
-        public string tooltip { get; set; } = "";
     }
 
     public class GUIStyleState
@@ -106,21 +103,6 @@ namespace UnityEngine
                 lines.Add(line);
             }
             return lines;
-        }
-
-        /// <summary>The size the content needs on one line per paragraph, padding included.</summary>
-        public Vector2 CalcSize(GUIContent content)
-        {
-            List<string> lines = Lines(content.text, 0f);
-            int longest = 0;
-            foreach (string line in lines) longest = Mathf.Max(longest, line.Length);
-            float w = longest * Advance, h = lines.Count * LineHeight;
-            if (content.image != null)
-            {
-                w += content.image.width;
-                h = Mathf.Max(h, content.image.height);
-            }
-            return new Vector2(Mathf.Ceil(w) + padding.horizontal, h + padding.vertical);
         }
 
         /// <summary>The height the content needs when shown at that width, wrapped if wordWrap is on.</summary>

@@ -71,8 +71,6 @@ namespace UnityEngine
             return Overwrite(json, obj);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) => Overwrite(json, objectToOverwrite);
-
         static object Overwrite(string json, object obj)
         {
             using (var reader = new JsonTextReader(new StringReader(json)))

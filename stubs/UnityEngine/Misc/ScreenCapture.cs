@@ -7,8 +7,6 @@ namespace UnityEngine
 {
     public static class ScreenCapture
     {
-        public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 1);
-
         /// <summary>Saves the screen, superSize times larger, to the file (relative paths from the working folder).</summary>
         public static void CaptureScreenshot(string filename, int superSize)
         {

@@ -8,10 +8,6 @@ namespace UnityEngine
         // A new line renderer has two points, as in Unity.
         Vector3[] m_Positions = { Vector3.zero, new Vector3(0f, 0f, 1f) };
 
-        public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-
         public int positionCount
         {
             get => m_Positions.Length;
@@ -22,12 +18,6 @@ namespace UnityEngine
         {
             if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             m_Positions[index] = position;
-        }
-
-        public Vector3 GetPosition(int index)
-        {
-            if (index < 0 || index >= m_Positions.Length) { Debug.LogError("LineRenderer.GetPosition index out of bounds!"); return Vector3.zero; }
-            return m_Positions[index];
         }
     }
 

@@ -26,21 +26,5 @@ namespace UnityEngine
             m_Playing = true;
             m_Paused = false;
         }
-
-        public void Pause()
-        {
-            if (!isPlaying) return;
-            m_Paused = true;
-            m_PausedAt = Time.time;
-        }
-
-        public void Stop()
-        {
-            m_Playing = false;
-            m_Paused = false;
-        }
-
-        /// <summary>Removes the live particles: none are simulated, so there is nothing to remove.</summary>
-        public void Clear() { }
     }
 }
