@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using Host;
-using TalreLin.Geometry.Core.Combos;
 using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Progression;
@@ -40,8 +39,11 @@ namespace Tests
             "move 464 410", "move 471 435", "move 482 459", "move 497 480", "up 497 480", "wait 100"
         };
 
-        /// <summary>L3: its triangle, drawn round from its first corner.</summary>
-        static readonly string[] Triangle3 = Play.Stroke((412, 484), (612, 484), (512, 284), (412, 484));
+        /// <summary>L3: its two lines, each drawn from beyond one of its points to beyond the other.</summary>
+        static readonly string[] Lines = { "drag 320 384 704 384 20", "wait 30", "drag 512 200 512 568 20", "wait 100" };
+
+        /// <summary>The chapter's last level: its triangle, drawn round from its first corner.</summary>
+        static readonly string[] Triangle = Play.Stroke((412, 484), (612, 484), (512, 284), (412, 484));
 
         static string StartFirstLevel()
         {
@@ -108,10 +110,14 @@ namespace Tests
             Assert.True(l2.isWon && l2.star3);
             Assert.Contains("\\\"isWon\\\":true", File.ReadAllText(Path.Combine(data, "data", "profile_auto.json")));
 
-            // L3, the chapter's last level, from the map: its triangle drawn, Next leads to the chapter's party game.
+            // L3 from the map, won with its two lines; then the chapter's last level: its triangle drawn,
+            // Next leads to the chapter's party game.
             Script.Run(Level3, "wait 60");
-            Assert.True(Game.Run(() => !ComboManager.instance.inputManager.blockInput, 300));
-            Script.Run(Triangle3);
+            Script.Run(Lines);
+            Assert.Equal(LevelController.State.Won, State);
+            Script.Run(Next, "wait 200"); // until its goal is shown
+            Assert.Equal("Triangle", LevelController.instance.level.name);
+            Script.Run(Triangle);
             Assert.True(Game.Run(() => ButtonManager.Instance.GetButton("PlayNext") != null, 300));
             Script.Run(ChapterNext, "wait 100");
             Assert.Equal("ScWorldMap", Play.Scene);

@@ -128,7 +128,7 @@ namespace Tests
             // Back from the level goes to the menus, and the title's Play now opens the chapter menu.
             Script.Run("click 32 54", "wait 10", "click 133 195", "wait 60", MenuBack, "wait 60");
             Assert.Equal("ScMenuChapter", Play.Scene);
-            Assert.Contains("C1   2/3", Play.Texts);
+            Assert.Contains("C1   2/4", Play.Texts);
             Assert.Contains("C2   0/3", Play.Texts);
             Script.Run(MenuBack, "wait 60", PlayButton, "wait 60");
             Assert.Equal("ScMenuChapter", Play.Scene);

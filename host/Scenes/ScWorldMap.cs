@@ -18,7 +18,7 @@ namespace Host
         /// <summary>Where each level's button goes on its floor, relative to the floor's centre: "NNN#levelId" markers of Chapter_c.</summary>
         static readonly Dictionary<int, (string id, float x, float y)[]> MapLevelMarkers = new Dictionary<int, (string, float, float)[]>
         {
-            { 0, new[] { ("L1", -28f, -12f), ("L2", -6f, 4f), ("L3", 18f, -6f) } },
+            { 0, new[] { ("L1", -28f, -12f), ("L2", -6f, 4f), ("L3", 18f, -6f), ("Triangle", 36f, 6f) } },
             { 1, new[] { ("L4", -20f, -8f), ("EquilTool", -5f, -1f), ("L5", 10f, 6f) } },
             { 2, new[] { ("L6", -20f, -8f), ("EquilAngle", -5f, -1f), ("L7", 10f, 6f) } },
             { 3, new[] { ("L8", -6f, -4f) } },
