@@ -77,9 +77,13 @@ namespace Tests
             Assert.Equal(3, Controller.elementGraphManager.GetLPoint().Count);
             Script.Run("click 880 57");
             Assert.Equal(2, Controller.elementGraphManager.GetLPoint().Count);
-            // Back to Rule mode, the Segment tool and the Tri combo on, the level named and saved.
-            Script.Run(new[] { "click 461 449", "click 323 38", "click 323 158", "click 323 38", "click 863 38", "click 863 158", "click 863 38", "click 562 737" }
-                       .Concat(Retype("Seg7")).Append("click 410 737").ToArray());
+            // Back to Rule mode, the Segment tool and the Tri combo on; tried, it starts at no move.
+            Script.Run("click 461 449", "click 323 38", "click 323 158", "click 323 38", "click 863 38", "click 863 158", "click 863 38", "click 1000 645", "wait 10");
+            Assert.Contains("0 / 1", Play.Texts);
+            Script.Run("drag 400 400 600 400 20", "wait 60");
+            Assert.Contains("1 / 1", Play.Texts);
+            // Back to the editor, the level named and saved.
+            Script.Run(new[] { "click 1000 645", "wait 10", "click 562 737" }.Concat(Retype("Seg7")).Append("click 410 737").ToArray());
 
             Level saved = LevelBank.LoadLevel("LD/Level/Seg7");
             Assert.Equal(new List<string> { "Segment" }, saved.tools);

@@ -311,7 +311,8 @@ namespace TalreLin.Geometry.Core.Levels
             this.level = level;
 
             state = LevelController.State.Started;
-            // Resets the level state to Started and timestamps it with Time.time.
+            moveCounter = 0;
+            // Resets the level state to Started, with no move made, and timestamps it with Time.time.
             stateTime = Time.time;
             ruleManager.Start(mouseManager);
             ruleManager.SetActiveRules(this.level.tools, this.level.ruleSpells);

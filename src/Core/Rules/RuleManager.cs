@@ -450,9 +450,11 @@ namespace TalreLin.Geometry.Core.Rules
 				}
 
 				// A finished rule is reset and dropped, so the player must choose the tool again
-				// for the next triangle.
+				// for the next triangle. What it built is one undo step and, while the level is
+				// started, one move, as a drawn element is.
 				if(currentRule.m_State == RlBase.State.JustFinished)
 				{
+					LevelController.instance.undoManager.AddNewEvent();
 					currentRule.Abort();
 					currentRule=null;
 				}
