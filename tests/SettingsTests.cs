@@ -36,16 +36,18 @@ namespace Tests
             Script.Run("click 70 698", "wait 40");
             Assert.Equal("Intro", Play.Scene);
             Assert.Contains("Jouer", Play.Texts);
-            // The window closed as a player closes it: the choices are written.
-            Script.Run("quit");
-            Assert.Contains("\\\"languageName\\\":\\\"French\\\"", File.ReadAllText(Path.Combine(data, "data", "app.json")));
+            // The window closed as a player closes it, the options screen open again with the sound lowered once more: the choices are written.
+            Script.Run("click 970 714", "wait 40", "click 560 660", "quit");
+            string app = File.ReadAllText(Path.Combine(data, "data", "app.json"));
+            Assert.Contains("\\\"languageName\\\":\\\"French\\\"", app);
+            Assert.Contains("\\\"soundEffectVol\\\":0.3", app);
 
             Play.Start(data);
             Script.Run("wait 2");
             Assert.Contains("Jouer", Play.Texts);
             Script.Run("click 970 714", "wait 40");
             Assert.Contains("Français", Play.Texts);
-            Assert.Equal(new[] { "7", "4" }, Runtime.Draws.Where(d => d.kind == "Label").Select(d => d.text));
+            Assert.Equal(new[] { "7", "3" }, Runtime.Draws.Where(d => d.kind == "Label").Select(d => d.text));
         }
 
         [Fact]

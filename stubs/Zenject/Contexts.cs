@@ -83,15 +83,11 @@ namespace Zenject
 
         protected override IEnumerable<MonoBehaviour> InjectableMonoBehaviours() => GetComponentsInChildren<MonoBehaviour>(true);
 
-        void OnApplicationQuit()
-        {
-            foreach (SceneContext scene in SceneContext.s_Live.ToArray().Reverse()) scene.DisposeContainer();
-            DisposeContainer();
-        }
-
         void OnDestroy()
         {
             if (ReferenceEquals(s_Instance, this)) s_Instance = null;
+            // The scene contexts' containers (those kept across loads too) are disposed before the project context's.
+            foreach (SceneContext scene in SceneContext.s_Live.ToArray().Reverse()) scene.DisposeContainer();
             DisposeContainer();
         }
     }

@@ -477,6 +477,9 @@ namespace UnityEngine.StandIn
         {
             s_QuitSent = true;
             foreach (MonoBehaviour mb in RunningBehaviours()) Send(mb, "OnApplicationQuit", null);
+            // Then every object still loaded is unloaded as a scene is: the scenes' objects, then those kept across loads.
+            UnloadObjects(s_Objects.Where(g => g.m_Scene != DontDestroyScene && g.transform.parent == null).ToArray());
+            UnloadObjects(s_Objects.Where(g => g.m_Scene == DontDestroyScene && g.transform.parent == null).ToArray());
         }
 
         // ---------------------------------------------------------------- scenes and prefabs
