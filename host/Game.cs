@@ -36,11 +36,6 @@ namespace Host
             Runtime.Reset();
             // The folder standing for the cloud copy of the profiles' states: the data folder's own, or one shared with another.
             Kahoot.Profiles.Synchronization.State.ProfileStateSynchronizer.CloudFolder = cloud;
-            // A start is a new process: no profile, nor load under way, nor level, of an earlier start in this one is left.
-            TalreLin.Geometry.Core.Progression.ProgressionStatusManager.Instance?.Dispose();
-            ProfileContext.Instance = null;
-            TalreLin.Geometry.Menus.Loading.GOLoader.m_IsLoading = false;
-            TalreLin.Geometry.Core.Levels.LevelController.instance = null;
             // Exceptions always show; the game's own log lines only when asked for.
             Runtime.LogHandler = (type, message) =>
             {

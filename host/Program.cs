@@ -23,10 +23,12 @@ namespace Host
             Game.Start(data, log, cloud);
             using (TextReader reader = script != null ? File.OpenText(script) : Console.In)
             {
-                Script.Run(reader);
+                // The script's quit stops it here, so that only the game's own quit is told.
+                string line;
+                while ((line = reader.ReadLine()) != null && line.Trim().Split()[0] != "quit" && Script.Do(line)) { }
             }
             if (UnityEngine.StandIn.Runtime.QuitRequested) Game.Output("quit");
-            // The end of the script closes the game's window.
+            // The script's quit, or its end, closes the game's window.
             UnityEngine.Application.Quit();
             return 0;
         }

@@ -81,7 +81,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SecondTutorialTapsTheAnglesThenThePlayerSelectsTheTriangleTapsThemAndWins()
+        public void SecondTutorialTapsTheAnglesThenPutsThePlainTriangleBackForThePlayer()
         {
             OpenChapter3(2, EquilAngle);
             Assert.Equal("EquilAngle", Level.level.name);
@@ -95,11 +95,6 @@ namespace Tests
             Until(() => Play.Texts.Contains("Your turn!"), 600);
             Assert.IsType<ElementShapeTriBase>(Assert.Single(Shapes));
             Assert.Equal(LevelController.State.Started, Level.state);
-
-            Script.Run(new[] { "wait 60", "click 512 358", "wait 10" }.Concat(Angles).ToArray());
-            Until(() => Level.state == LevelController.State.Won);
-            Assert.IsType<ElementShapeTriEquil>(Assert.Single(Shapes));
-            Assert.Equal(GoalState.Won, Goal(ComboType.TriEquil).m_State);
         }
 
         [Fact]
@@ -129,13 +124,6 @@ namespace Tests
             Assert.Contains("Triangle of 3 points", Play.Texts);
             Script.Run("key Escape", "wait 10");
             Assert.False(Level.Polydex.IsOpened());
-
-            // The triangle drawn, its step is done: the record goes on to the equilateral from the
-            // angles, whose card EquilAngle's tutorial put in the book.
-            DrawTriangle7();
-            Assert.Equal("Equil_Angle", Level.helpManager.player.GetNextRuleName());
-            Script.Run(Help, "wait 10", NextRule, "wait 30");
-            Assert.Contains("Equilateral from 3 angles", Play.Texts);
         }
 
         [Fact]

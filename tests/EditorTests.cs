@@ -78,7 +78,7 @@ namespace Tests
             Script.Run("click 880 57");
             Assert.Equal(2, Controller.elementGraphManager.GetLPoint().Count);
             // Back to Rule mode, the Segment tool and the Tri combo on, the level named and saved.
-            Script.Run(new[] { "click 461 449", "click 323 38", "click 323 158", "click 323 38", "click 863 38", "click 863 158", "click 863 38", "click 562 737" }
+            Script.Run(new[] { "click 461 449", "click 323 38", "click 323 128", "click 323 38", "click 863 38", "click 863 158", "click 863 38", "click 562 737" }
                        .Concat(Retype("Seg7")).Append("click 410 737").ToArray());
 
             Level saved = LevelBank.LoadLevel("LD/Level/Seg7");
@@ -140,21 +140,21 @@ namespace Tests
             Assert.Equal("Seg7", level.name);
             Assert.Equal(3, level.elements.Count);
 
-            // The shipped Normal book, the chapter added at its end, applied: its own file is rewritten.
+            // The shipped book 1 (Normal), the chapter added at its end, applied: its own file is rewritten.
             Script.Run(new[] { "click 302 222", "click 410 422", "click 410 647", "click 560 647" }.Concat(Retype("Cap7"))
                        .Concat(new[] { "click 710 647", "wait 2", "click 768 653", "wait 2" }).ToArray());
-            Assert.Equal(new[] { "Book4", "Classic", "Easy", "Hard", "Normal" },
+            Assert.Equal(new[] { "Book0", "Book1", "Book2", "Book3", "Book4" },
                          Directory.GetFiles(Path.Combine(m_DataPath, "Resources", "LD", "Book")).Select(Path.GetFileNameWithoutExtension).OrderBy(n => n));
-            Assert.EndsWith("\"C8\",\"Cap7\"]}", File.ReadAllText(Path.Combine(m_DataPath, "Resources", "LD", "Book", "Normal.txt")));
+            Assert.EndsWith("\"C8\",\"Cap7\"]}", File.ReadAllText(Path.Combine(m_DataPath, "Resources", "LD", "Book", "Book1.txt")));
 
             Script.Run("click 40 40", "wait 200");
             Assert.Equal("Intro", Play.Scene);
 
-            // The next start plays it: the title's Play takes book 1, the Normal one, now ending on Cap7.
+            // The next start plays it: the title's Play takes book 1, now ending on Cap7.
             Play.Start();
             Script.Run("click 512 438", "wait 100");
             Assert.Equal("ScWorldMap", Play.Scene);
-            Assert.Equal("Normal", LevelManager.Instance.currentBook.name);
+            Assert.Equal("Book1", LevelManager.Instance.currentBook.name);
             Assert.Equal("Cap7", LevelManager.Instance.currentBook.chapterNames.Last());
         }
 

@@ -191,11 +191,11 @@ namespace Tests
 
             Play.Console("debug", 4);
             Assert.True(ScBase.m_ScBaseInst.m_IsFrozen);
-            Script.Run(new[] { "click 202 179" }.Concat(Enumerable.Repeat("key Backspace", 7)).Concat(new[] { "type Easy", "click 327 179", "wait 2" }).ToArray());
-            Assert.Equal("Easy", LevelManager.Instance.currentBook.name);
+            Script.Run(new[] { "click 202 179" }.Concat(Enumerable.Repeat("key Backspace", 7)).Concat(new[] { "type Book2", "click 327 179", "wait 2" }).ToArray());
+            Assert.Equal("Book2", LevelManager.Instance.currentBook.name);
             // An unknown book leaves it.
-            Script.Run(new[] { "click 202 179" }.Concat(Enumerable.Repeat("key Backspace", 4)).Concat(new[] { "type Nope", "click 327 179", "wait 2" }).ToArray());
-            Assert.Equal("Easy", LevelManager.Instance.currentBook.name);
+            Script.Run(new[] { "click 202 179" }.Concat(Enumerable.Repeat("key Backspace", 5)).Concat(new[] { "type Nope", "click 327 179", "wait 2" }).ToArray());
+            Assert.Equal("Book2", LevelManager.Instance.currentBook.name);
 
             Script.Run("click 25 743", "wait 2");
             Assert.False(ScBase.m_ScBaseInst.m_IsFrozen);

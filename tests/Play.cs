@@ -22,6 +22,8 @@ namespace Tests
             data ??= Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N"));
             Output.Clear();
             Game.Output = Output.Add;
+            // The former test's objects go first, so their teardown cannot write over what is restored.
+            UnityEngine.StandIn.Runtime.Reset();
             // As in a new process: every static of the game back to what it was before the first test.
             foreach (var (field, value, empty) in s_Statics)
             {

@@ -5,7 +5,6 @@ using TalreLin.Geometry.Core.Elements;
 using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Core.Progression;
 using TalreLin.Geometry.Core.Rules;
-using TalreLin.Geometry.Display.Buttons;
 using TalreLin.Geometry.Menus.World;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -19,8 +18,8 @@ namespace Tests
         // GUI positions: Play on the title, Skip on the intro, the first floor's level buttons,
         // the Next button of the end of a level; the levels' points are where their data puts them.
         const string PlayButton = "click 512 438", SkipIntro = "click 922 714", Level1 = "click 206 515", Next = "click 870 653";
-        // L3's button on the map, and Next at the end of a chapter.
-        const string Level3 = "click 709 450", ChapterNext = "click 512 614";
+        // L3's button on the map.
+        const string Level3 = "click 709 450";
 
         /// <summary>L1: the segment between its two points.</summary>
         static readonly string[] Segment = { "drag 362 384 662 384", "wait 100" };
@@ -41,9 +40,6 @@ namespace Tests
 
         /// <summary>L3: its two lines, each drawn from beyond one of its points to beyond the other.</summary>
         static readonly string[] Lines = { "drag 320 384 704 384 20", "wait 30", "drag 512 200 512 568 20", "wait 100" };
-
-        /// <summary>The chapter's last level: its triangle, drawn round from its first corner.</summary>
-        static readonly string[] Triangle = Play.Stroke((412, 484), (612, 484), (512, 284), (412, 484));
 
         static string StartFirstLevel()
         {
@@ -83,7 +79,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FirstLevelsAreWonTheNextUnlockedTheProgressionKeptAfterARestartAndTheChapterEndsOnItsPartyGame()
+        public void FirstLevelsAreWonTheNextUnlockedAndTheProgressionKeptAfterARestart()
         {
             string data = StartFirstLevel();
             // Mistakes first: drags that start or end on no point draw nothing.
@@ -110,19 +106,10 @@ namespace Tests
             Assert.True(l2.isWon && l2.star3);
             Assert.Contains("\\\"isWon\\\":true", File.ReadAllText(Path.Combine(data, "data", "profile_auto.json")));
 
-            // L3 from the map, won with its two lines; then the chapter's last level: its triangle drawn,
-            // Next leads to the chapter's party game.
+            // L3 from the map, won with its two lines.
             Script.Run(Level3, "wait 60");
             Script.Run(Lines);
             Assert.Equal(LevelController.State.Won, State);
-            Script.Run(Next, "wait 200"); // until its goal is shown
-            Assert.Equal("Triangle", LevelController.instance.level.name);
-            Script.Run(Triangle);
-            Assert.True(Game.Run(() => ButtonManager.Instance.GetButton("PlayNext") != null, 300));
-            Script.Run(ChapterNext, "wait 100");
-            Assert.Equal("ScWorldMap", Play.Scene);
-            Assert.True(Game.Run(() => PartyGame.isRunning, 600));
-            Assert.Equal(1, PartyGame.Instance.m_ChapterToActive);
         }
 
         [Fact]
@@ -166,11 +153,9 @@ namespace Tests
             Script.Run(Segment);
             Assert.Equal(3, Runtime.Draws.Count(d => d.texture == "Star"));
 
-            // L2 with the other circle first: 2 moves, two stars. Each circle is shown at its own place.
+            // L2 with the other circle first: 2 moves, two stars.
             Script.Run(Next, "wait 60");
             Script.Run(OtherCircle);
-            Assert.Contains("ElementCircle2 (462,384)", ScreenText.Describe());
-            Assert.Contains("ElementCircle3 (612,384)", ScreenText.Describe());
             Script.Run(Circle);
             Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "Star"));
             Assert.Contains("2 / 2", Play.Texts);

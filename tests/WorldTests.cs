@@ -135,10 +135,10 @@ namespace Tests
         }
 
         [Fact]
-        public void CoinLockedLevelStaysLockedWithoutEnoughCoinsAndAnOpenOneIsWonFromTheMenu()
+        public void CoinLockedLevelStaysLockedWithoutEnoughCoins()
         {
             Application.isEditor = true;
-            string data = Play.Start(OldSave(10, L3ForTwenty));
+            Play.Start(OldSave(10, L3ForTwenty));
             // The developer menu's "Proof Normal": the chapter menu of the normal book.
             Play.Console("prod");
             Script.Run("click 150 470", "wait 60");
@@ -152,15 +152,6 @@ namespace Tests
             Assert.Contains("x 10", Play.Texts);
             Assert.True(Status("C1", "L3").locked);
             Assert.Equal(10, ProgressionStatusManager.Instance.Status.Coins);
-
-            // L2 from the menu: its win shows the victory, offers Next and is saved.
-            Script.Run("click 261 249", "wait 60");
-            Script.Run(Circle);
-            Assert.Contains("Level complete", Play.Texts);
-            Assert.NotNull(ButtonManager.Instance.GetButton("PlayNext"));
-            Script.Run(Book, "wait 30");
-            Assert.True(Polydex.IsOpened());
-            Assert.Contains("\\\"id\\\":\\\"L2\\\",\\\"difficulty\\\":0,\\\"coins\\\":0,\\\"locked\\\":false,\\\"isWon\\\":true", File.ReadAllText(Path.Combine(data, "data", "profile_auto.json")));
         }
 
         [Fact]

@@ -16,13 +16,6 @@ namespace TalreLin.Geometry.Core.Levels
 
         public List<Book> Books { get; }
 
-        /// <summary>
-        /// The shipped books in the order LevelManager.LoadBook(i) takes them by index (the title's
-        /// developer menu: 1 Normal, 2 Easy, 3 Hard). Their files are named after them, so the
-        /// directory lists them by name; any other book comes after these.
-        /// </summary>
-        private static readonly List<string> shippedBookOrder = new List<string> { "Classic", "Normal", "Easy", "Hard" };
-
         private BookBank()
         {
             Books = new List<Book>();
@@ -48,7 +41,7 @@ namespace TalreLin.Geometry.Core.Levels
             var books = new List<Book>();
             books = FileUtility.LoadJsonDirectory(new Book(), directoryPath, isInternal);
 
-            Books.AddRange(books.OrderBy(b => shippedBookOrder.Contains(b.name) ? shippedBookOrder.IndexOf(b.name) : shippedBookOrder.Count));
+            Books.AddRange(books);
         }
 
         /// <summary>

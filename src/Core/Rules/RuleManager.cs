@@ -109,20 +109,8 @@ namespace TalreLin.Geometry.Core.Rules
 			//RlEraser
 			eraserRule=new RlEraser();
 			rules.Add(eraserRule);
-			//Constructions and shapes
-			rules.Add(new RlPointMiddle());
-			rules.Add(new RlLineMed());
-			rules.Add(new RlLinePerp());
-			rules.Add(new RlLinePara());
-			rules.Add(new RlLineBisector());
-			rules.Add(new RlAngleOpposite());
-			rules.Add(new RlTriangle());
+			//RlTriEquil
 			rules.Add(new RlTriEquil());
-			rules.Add(new RlTriangleIso());
-			rules.Add(new RlTriangleRect());
-			rules.Add(new RlQuadRect());
-			rules.Add(new RlQuadSquare());
-			rules.Add(new RlQuadPara());
 
 			// Sets the order of the toolbar buttons. Entries are compared with type names.
 			toolbarRulesOrder.Add("RlCreateAngle"); 

@@ -19,7 +19,7 @@ namespace TalreLin.Analytics
         public static readonly List<AnalyticsEvent> Events = new List<AnalyticsEvent>();
         public static readonly Dictionary<string, object> UserProperties = new Dictionary<string, object>();
 
-        /// <summary>What the static helpers record to; an IAnalytics for a container.</summary>
+        /// <summary>An IAnalytics for a container.</summary>
         public static readonly IAnalytics Recorder = new RecordingAnalytics();
 
         public static void LogEvent(string eventName, Dictionary<string, object> parameters)

@@ -1,25 +1,14 @@
-// Stand-in for UnityEngine.Animation and AnimationClip's wrap mode: which clip plays and for how long, over Time.time; the clips' curves are not applied.
+// Stand-in for UnityEngine.Animation: which clip plays and for how long, over Time.time; the clips' curves are not applied.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-
-    public partial class AnimationClip
-    {
-        public WrapMode wrapMode { get; set; }
-    }
-
     public partial class Animation : Behaviour
     {
         // The clips by the names they play under (a list, so that Instantiate copies it).
         List<(string name, AnimationClip clip)> m_Clips = new List<(string, AnimationClip)>();
         string m_Playing;
         float m_PlayedAt;
-
-        /// <summary>The default clip, played by Play().</summary>
-        public AnimationClip clip { get; set; }
-        public WrapMode wrapMode { get; set; }
 
         public void AddClip(AnimationClip clip, string newName)
         {
@@ -39,7 +28,6 @@ namespace UnityEngine
         /// <summary>Starts the named clip from its beginning; false when there is no clip of that name.</summary>
         public bool Play(string animation)
         {
-            if (GetClip(animation) == null && clip != null && clip.name == animation) m_Clips.Add((animation, clip));
             if (GetClip(animation) == null)
             {
                 Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!\nPlease attach an animation clip with the name '" + animation + "' or call this function only for existing animations.");
@@ -50,15 +38,14 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>True from Play until Stop or until the clip's length has passed (never, for a looping clip); a disabled component plays nothing.</summary>
+        /// <summary>True from Play until the clip's length has passed; a disabled component plays nothing.</summary>
         public bool isPlaying => m_Playing != null && IsPlaying(m_Playing);
 
         public bool IsPlaying(string name)
         {
             AnimationClip c = GetClip(name);
             if (m_Playing != name || !isActiveAndEnabled || c == null) return false;
-            WrapMode mode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode;
-            return mode == WrapMode.Loop || mode == WrapMode.PingPong || mode == WrapMode.ClampForever || Time.time - m_PlayedAt < c.length;
+            return Time.time - m_PlayedAt < c.length;
         }
     }
 }

@@ -8,12 +8,11 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
 
         /// <summary>True from Play until Stop or until the clip has played through (never, when looping); a disabled source plays nothing.</summary>
         public bool isPlaying =>
-            isActiveAndEnabled && m_Playing && clip != null && (loop || (Time.time - m_PlayedAt) * Mathf.Abs(pitch) < clip.length);
+            isActiveAndEnabled && m_Playing && clip != null && (loop || Time.time - m_PlayedAt < clip.length);
 
         public void Play()
         {

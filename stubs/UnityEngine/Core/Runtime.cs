@@ -58,9 +58,6 @@ namespace UnityEngine.StandIn
         /// <summary>What the GUI drew in the last repaint pass.</summary>
         public static readonly List<DrawRecord> Draws = new List<DrawRecord>();
 
-        /// <summary>Every URL the game opened, in order.</summary>
-        public static readonly List<string> OpenedUrls = new List<string>();
-
         /// <summary>Errors and exceptions logged through Debug, in order.</summary>
         public static readonly List<string> Errors = new List<string>();
 
@@ -459,7 +456,6 @@ namespace UnityEngine.StandIn
 
         internal static void OpenURL(string url)
         {
-            OpenedUrls.Add(url);
             OnUrlOpened?.Invoke(url);
         }
 
@@ -570,7 +566,6 @@ namespace UnityEngine.StandIn
             {
                 foreach (MonoBehaviour mb in RunningBehaviours()) Send(mb, "OnLevelWasLoaded", scene.buildIndex);
             }
-            SceneManager.RaiseSceneLoaded(new Scene(scene), mode);
             OnSceneLoaded?.Invoke(name);
         }
 
@@ -587,7 +582,6 @@ namespace UnityEngine.StandIn
             s_Prefabs.Clear();
             s_ActiveScene = new SceneData { name = "", handle = 0, loaded = true };
             Draws.Clear();
-            OpenedUrls.Clear();
             Errors.Clear();
             QuitRequested = s_QuitSent = s_Stepping = false;
             Time.Reset();

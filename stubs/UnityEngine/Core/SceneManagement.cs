@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are built by functions the host registers.
-using System;
 using UnityEngine.StandIn;
 
 namespace UnityEngine.SceneManagement
@@ -25,10 +24,6 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-
-        internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
-
         public static Scene GetActiveScene() => Runtime.ActiveScene;
         public static Scene GetSceneByName(string name) => Runtime.GetSceneByName(name);
 

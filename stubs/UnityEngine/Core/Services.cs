@@ -13,9 +13,8 @@ namespace UnityEngine
     {
         static float s_Time, s_Unscaled;
 
-        public static float timeScale { get; set; } = 1f;
         public static float unscaledDeltaTime => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
-        public static float deltaTime => unscaledDeltaTime * timeScale;
+        public static float deltaTime => unscaledDeltaTime;
         public static float time => s_Time;
         public static float realtimeSinceStartup => s_Unscaled;
         public static float fixedTime => s_Time;
@@ -33,7 +32,6 @@ namespace UnityEngine
         {
             s_Time = s_Unscaled = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 
@@ -42,14 +40,12 @@ namespace UnityEngine
         public static int width { get; internal set; } = 1024;
         public static int height { get; internal set; } = 768;
         public static Rect safeArea => new Rect(0, 0, width, height);
-        public static bool fullScreen { get; set; }
 
         /// <summary>Sets the size of the screen the host plays.</summary>
         public static void SetResolution(int w, int h, bool fullscreen)
         {
             width = w;
             height = h;
-            fullScreen = fullscreen;
         }
     }
 

@@ -15,14 +15,12 @@ namespace UnityEngine
         static void ResetState()
         {
             matrix = Matrix4x4.identity;
-            color = backgroundColor = contentColor = Color.white;
+            color = Color.white;
             enabled = true;
             depth = 0;
         }
 
         public static Color color { get; set; }
-        public static Color backgroundColor { get; set; }
-        public static Color contentColor { get; set; }
         public static Matrix4x4 matrix { get; set; }
         public static bool enabled { get; set; }
 

@@ -11,13 +11,12 @@ namespace UnityEngine
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        /// <summary>One physics step: free bodies fall and move; new trigger contacts (a trigger and a collider, one of them on a rigidbody, boxes overlapping) are told to both objects.</summary>
+        /// <summary>One physics step: bodies fall and move; new trigger contacts (a trigger and a collider, one of them on a rigidbody, boxes overlapping) are told to both objects.</summary>
         internal static void Simulate(float step)
         {
             GameObject[] live = Runtime.LiveObjects().Where(g => g.activeInHierarchy).ToArray();
             foreach (Rigidbody body in live.SelectMany(g => g.GetComponents<Rigidbody>()).ToArray())
             {
-                if (body.isKinematic) continue;
                 if (body.useGravity) body.velocity += gravity * step;
                 if (body.velocity != Vector3.zero) body.position += body.velocity * step;
             }
