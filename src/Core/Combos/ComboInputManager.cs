@@ -40,6 +40,13 @@ namespace TalreLin.Geometry.Core.Combos
         {
             public ElementBase element;
             public ActCombo.ActCbSelectBase actionSelect;
+
+            /// <summary>The tapped element pulses as selected; the combos restart that pulse.</summary>
+            public void Select()
+            {
+                actionSelect = new ActCombo.ActCbSelectLength(element, 1.5f);
+                LevelController.instance.actionManager.Add(actionSelect);
+            }
         }
 
         private readonly List<Theorem> enabledTheorems = new List<Theorem>();
@@ -518,9 +525,7 @@ namespace TalreLin.Geometry.Core.Combos
                     // still runs with the unchanged list.
                     if (inputCombos.Count <= 0 || inputCombos[inputCombos.Count - 1].element != Elt)
                     {
-                        // The tapped element pulses as selected; the combos restart that pulse.
-                        node.actionSelect = new ActCombo.ActCbSelectLength(Elt, 1.5f);
-                        LevelController.instance.actionManager.Add(node.actionSelect);
+                        node.Select();
                         inputCombos.Add(node);
                         nodeHistory.Add(node);
                     }

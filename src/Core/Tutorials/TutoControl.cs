@@ -585,9 +585,7 @@ namespace TalreLin.Geometry.Core.Tutorials
 		{
 			ComboInputManager.ComboNode cn = new ComboInputManager.ComboNode();
 			cn.element = element;
-			// The tapped element pulses as selected; the combos restart that pulse.
-			cn.actionSelect = new ActCbSelectLength(element, 1.5f);
-			LevelController.instance.actionManager.Add(cn.actionSelect);
+			cn.Select();
 			m_LNode.Add( cn );
 
 			LevelController.instance.comboManager.inputManager.NewEvent( m_LNode );
