@@ -33,7 +33,6 @@ namespace Host
         /// </summary>
         public static void Start(string persistentDataPath = null, bool log = false, string cloud = null)
         {
-            Runtime.Reset();
             // The folder standing for the cloud copy of the profiles' states: the data folder's own, or one shared with another.
             Kahoot.Profiles.Synchronization.State.ProfileStateSynchronizer.CloudFolder = cloud;
             // Exceptions always show; the game's own log lines only when asked for.
