@@ -76,11 +76,7 @@ namespace UnityEngine
             set { m_SharedMaterial = value; m_Instanced = true; }
         }
 
-        public Material[] materials
-        {
-            get => m_SharedMaterial != null ? new[] { material } : new Material[0];
-            set => material = value != null && value.Length > 0 ? value[0] : null;
-        }
+        public Material[] materials => m_SharedMaterial != null ? new[] { material } : new Material[0];
     }
 
     public partial class MeshRenderer : Renderer { }

@@ -15,7 +15,6 @@ namespace UnityEngine.StandIn
                 case "zh": return culture.Name.Contains("Hant") || culture.Name.EndsWith("TW") || culture.Name.EndsWith("HK") || culture.Name.EndsWith("MO")
                     ? SystemLanguage.ChineseTraditional : SystemLanguage.ChineseSimplified;
                 case "hr": case "sr": case "bs": return SystemLanguage.SerboCroatian;
-                case "iv": return SystemLanguage.Unknown;
             }
             CultureInfo neutral = culture.IsNeutralCulture || culture.Parent == CultureInfo.InvariantCulture ? culture : culture.Parent;
             return Enum.TryParse(neutral.EnglishName, out SystemLanguage language) && Enum.IsDefined(language) ? language : SystemLanguage.Unknown;

@@ -1,5 +1,5 @@
 // The engine stand-in's runtime: it keeps the live objects and the loaded scenes, calls the
-// scripts' messages in Unity's order frame by frame, runs coroutines and delayed calls, and lets
+// scripts' messages in Unity's order frame by frame, runs coroutines, and lets
 // a host program register scenes and prefabs, feed input and read what was drawn.
 using System;
 using System.Collections.Generic;
@@ -475,7 +475,7 @@ namespace UnityEngine.StandIn
             foreach (MonoBehaviour mb in RunningBehaviours()) Send(mb, "OnApplicationQuit", null);
             // Then every object still loaded is unloaded as a scene is: the scenes' objects, then those kept across loads.
             UnloadObjects(s_Objects.Where(g => g.m_Scene != DontDestroyScene && g.transform.parent == null).ToArray());
-            UnloadObjects(s_Objects.Where(g => g.m_Scene == DontDestroyScene && g.transform.parent == null).ToArray());
+            UnloadObjects(RootsOf(DontDestroyScene));
         }
 
         // ---------------------------------------------------------------- scenes and prefabs

@@ -11,12 +11,12 @@ namespace UnityEngine
 
     public static class Time
     {
-        static float s_Time, s_Unscaled;
+        static float s_Time;
 
         public static float unscaledDeltaTime => 1f / (Application.targetFrameRate > 0 ? Application.targetFrameRate : 30);
         public static float deltaTime => unscaledDeltaTime;
         public static float time => s_Time;
-        public static float realtimeSinceStartup => s_Unscaled;
+        public static float realtimeSinceStartup => s_Time;
         public static float fixedTime => s_Time;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
@@ -25,12 +25,11 @@ namespace UnityEngine
         {
             frameCount++;
             s_Time += deltaTime;
-            s_Unscaled += unscaledDeltaTime;
         }
 
         internal static void Reset()
         {
-            s_Time = s_Unscaled = 0f;
+            s_Time = 0f;
             frameCount = 0;
         }
     }
@@ -71,13 +70,8 @@ namespace UnityEngine
         public static bool isEditor { get; set; }
         public static int targetFrameRate { get; set; } = 30;
         public static string version { get; set; } = "1.0";
-        static SystemLanguage? s_SystemLanguage;
-        /// <summary>The machine's language, from the user's culture (LANG/LC_ALL), as the engine reads the OS's; a host may set it.</summary>
-        public static SystemLanguage systemLanguage
-        {
-            get => s_SystemLanguage ?? Locale.SystemLanguageOf(System.Globalization.CultureInfo.CurrentUICulture);
-            set => s_SystemLanguage = value;
-        }
+        /// <summary>The machine's language, from the user's culture (LANG/LC_ALL), as the engine reads the OS's.</summary>
+        public static SystemLanguage systemLanguage => Locale.SystemLanguageOf(System.Globalization.CultureInfo.CurrentUICulture);
 
         public static void LoadLevel(string name) => Runtime.QueueLoad(name, SceneManagement.LoadSceneMode.Single);
 

@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine.Physics: each frame moves the rigidbodies by their velocity under gravity and sends OnTriggerEnter when a trigger starts to overlap another collider.
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.StandIn;
 
 namespace UnityEngine
 {
@@ -9,18 +8,17 @@ namespace UnityEngine
     {
         static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        static readonly Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
 
         /// <summary>One physics step: bodies fall and move; new trigger contacts (a trigger and a collider, one of them on a rigidbody, boxes overlapping) are told to both objects.</summary>
         internal static void Simulate(float step)
         {
-            GameObject[] live = Runtime.LiveObjects().Where(g => g.activeInHierarchy).ToArray();
-            foreach (Rigidbody body in live.SelectMany(g => g.GetComponents<Rigidbody>()).ToArray())
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
             {
-                if (body.useGravity) body.velocity += gravity * step;
+                if (body.useGravity) body.velocity += s_Gravity * step;
                 if (body.velocity != Vector3.zero) body.position += body.velocity * step;
             }
-            Collider[] colliders = live.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled).ToArray();
+            Collider[] colliders = Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToArray();
             var touching = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < colliders.Length; i++)
             {
