@@ -73,6 +73,18 @@ namespace Host
                 });
                 return go;
             });
+            // The trail a swipe leaves behind the finger.
+            Runtime.RegisterPrefab("Fx/FxBubbleTrail", () =>
+            {
+                GameObject go = Obj("FxBubbleTrail");
+                go.Add<TrailRenderer>();
+                return go;
+            });
+            // The sparks that run along the sides of the context shape, round a context circle.
+            foreach (string name in new[] { "SelectionLigne", "SelectionCercle", "SelectionCercle2" })
+                Runtime.RegisterPrefab("Skin/ShapesHead/" + name, () => Obj(name).Add<ParticleSystem>().gameObject);
+            // The dust that circles round an amulet.
+            Runtime.RegisterPrefab("Skin/Mario/TexturePoudre/AmuletteParticle", () => Obj("AmuletteParticle").Add<ParticleSystem>().gameObject);
             // The badge's card on the book's right page. It lies flat as the Polydex turns it: a quarter
             // turn about x shows the recto, a half turn more about its own axis the verso. Each face's
             // parts lie in the face's x-z plane, seen from -y, +z down the card; the picture is a plane
@@ -88,9 +100,8 @@ namespace Host
                     CardPart(Text("CardName", face.transform, 0, 0).gameObject, 0, -0.5f, -170).Add<TextMeshLocalizer>(t => t.m_UseTextMgr = false);
                     CardPart(Text("CardContent", face.transform, 0, 0).gameObject, 0, -0.5f, 150).Add<TextMeshLocalizer>(t => t.m_UseTextMgr = false);
                     Plane("CardPic", face.transform, new Vector3(0, -0.5f, -20), Quaternion.Euler(0, 0, 180));
-                    GameObject flip = CardPart(Button("FlipButton", face.transform, 0, 0, 50, 50, "Images/Polydex/flipButton"), 0, 0, 0);
-                    flip.transform.localPosition = Polydex.m_FlipBtHiddenPos;
-                    flip.Add<PolydexFlipButton>();
+                    Vector3 hidden = Polydex.m_FlipBtHiddenPos;
+                    CardPart(Button("FlipButton", face.transform, 0, 0, 50, 50, "Images/Polydex/flipButton"), hidden.x, hidden.y, hidden.z).Add<PolydexFlipButton>();
                 }
                 return go;
             });

@@ -7,7 +7,6 @@
 // Blank lines and lines starting with # are skipped.
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -17,17 +16,14 @@ namespace Host
     public static class Script
     {
         /// <summary>Runs each line of a script; false once the game or the script has quit.</summary>
-        public static bool Run(TextReader reader)
+        public static bool Run(params string[] lines)
         {
-            string line;
-            while ((line = reader.ReadLine()) != null)
+            foreach (string line in lines)
             {
                 if (!Do(line)) return false;
             }
             return !Runtime.QuitRequested;
         }
-
-        public static bool Run(params string[] lines) => Run(new StringReader(string.Join("\n", lines)));
 
         /// <summary>Does one line of a script; false on quit.</summary>
         public static bool Do(string line)

@@ -19,7 +19,7 @@ namespace Host
             Context();
             Camera();
             Systems();
-            Obj("Fond", null, 0.5f, 0.5f, 10).Add<GUITextureReplacement>(t => t.texture = Resources.Load<Texture2D>("Skin/Talrelin/Background/Intro"));
+            Fond("Intro");
             var playerName = Text("TXT_PlayerName", null, 512, 600);
 
             AgeGatePopUp gate = AgeGate(null);
@@ -37,6 +37,10 @@ namespace Host
             Text("OptionsText", options.transform, 0, -0.6f);
             options.Add<OptionsButton>();
         }
+
+        /// <summary>The menu's full-screen background "Fond", drawn by the GUI.</summary>
+        static void Fond(string background) =>
+            Obj("Fond", null, 0.5f, 0.5f, 10).Add<GUITextureReplacement>(t => t.texture = Resources.Load<Texture2D>("Skin/Talrelin/Background/" + background));
 
         /// <summary>The parents' gate: hold it 3 s to pass; a full-screen locker behind it resets it.</summary>
         static AgeGatePopUp AgeGate(Transform parent)

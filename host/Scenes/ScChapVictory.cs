@@ -2,7 +2,6 @@
 // the world map's party game (or the end video after the last chapter). No code of the game loads it.
 using TalreLin.Geometry.Menus.Levels;
 using UnityEngine;
-using UnityEngine.StandIn;
 using static Host.Builder;
 
 namespace Host
@@ -12,16 +11,11 @@ namespace Host
         [Scene("ScChapVictory")]
         static void ChapVictory()
         {
-            AmuletPrefabs();
             Context();
             Camera();
             Systems();
             Obj("ScChapVictory").Add<ScChapVictory>();
             Obj("Amulette").Add<AmuletVictory>(a => a.m_CameraParticle = Prefabs.OtherCamera("CamParticle"));
         }
-
-        /// <summary>The dust that circles round an amulet.</summary>
-        static void AmuletPrefabs() =>
-            Runtime.RegisterPrefab("Skin/Mario/TexturePoudre/AmuletteParticle", () => Obj("AmuletteParticle").Add<ParticleSystem>().gameObject);
     }
 }

@@ -17,8 +17,7 @@ namespace Host
             Camera().cullingMask = ~(1 << PolydexLayer);
             Systems();
             Obj("GUI");
-            Camera cam = Prefabs.OtherCamera("CamPolyDex");
-            Text("PolydexGoaText", cam.transform, 0, 300).gameObject.layer = PolydexLayer;
+            PolydexCamera();
             Obj("ScEditor").Add<ScEditor>();
             // After the editor's script, as in the level screen: it starts once the level controller is made.
             LevelHelpPopup();

@@ -15,7 +15,7 @@ namespace Host
             Context();
             Camera();
             Systems();
-            Obj("Fond", null, 0.5f, 0.5f, 10).Add<GUITextureReplacement>(t => t.texture = Resources.Load<Texture2D>("Skin/Talrelin/Background/Levels"));
+            Fond("Levels");
             Obj("ScMenuLevel").Add<ScMenuLevel>();
         }
     }

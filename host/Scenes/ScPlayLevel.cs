@@ -18,7 +18,6 @@ namespace Host
         [Scene("ScPlayLevel")]
         static void PlayLevel()
         {
-            PlayExtras();
             Context();
             // The Polydex's layer is shown by its own camera only.
             Camera().cullingMask = ~(1 << PolydexLayer);
@@ -43,8 +42,7 @@ namespace Host
                 b.m_TexBookClose = Resources.Load<Texture2D>("Images/Polydex/BookButtonClosed");
                 b.m_IDCardPrefab = Prefabs.Asset("ScPlayLevel/IDCard", Prefabs.IDCard);
             }));
-            Camera cam = Prefabs.OtherCamera("CamPolyDex");
-            Text("PolydexGoaText", cam.transform, 0, 300).gameObject.layer = PolydexLayer;
+            PolydexCamera();
             Camera popupCam = Prefabs.OtherCamera("CamPopup");
             Prefabs.OtherCamera("CamForeground");
 
@@ -57,6 +55,13 @@ namespace Host
             });
             // After the level's script: it starts once the level controller is made.
             LevelHelpPopup();
+        }
+
+        /// <summary>The Polydex's own camera, and the goal text on the layer only it shows.</summary>
+        static void PolydexCamera()
+        {
+            Camera cam = Prefabs.OtherCamera("CamPolyDex");
+            Text("PolydexGoaText", cam.transform, 0, 300).gameObject.layer = PolydexLayer;
         }
 
         /// <summary>The help button's popup, closed: next rule, all rules, support (behind the parents' gate), close.</summary>

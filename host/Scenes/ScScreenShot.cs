@@ -11,7 +11,6 @@ namespace Host
         [Scene("ScScreenShot")]
         static void ScreenShot()
         {
-            // The Polydex's card, which the tool's start loads for the levels.
             Context();
             Camera();
             Systems();

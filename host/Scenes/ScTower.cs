@@ -25,8 +25,7 @@ namespace Host
         static void DoorBoard()
         {
             Prefabs.OtherCamera("CamCollision");
-            Camera cam = Prefabs.OtherCamera("CamPolyDex");
-            Text("PolydexGoaText", cam.transform, 0, 300).gameObject.layer = PolydexLayer;
+            PolydexCamera();
         }
 
         /// <summary>

@@ -16,15 +16,15 @@ namespace Host
         const int MapFloors = 7;
 
         /// <summary>Where each level's button goes on its floor, relative to the floor's centre: "NNN#levelId" markers of Chapter_c.</summary>
-        static readonly Dictionary<int, (string id, float x, float y)[]> MapLevelMarkers = new Dictionary<int, (string, float, float)[]>
+        static readonly (string id, float x, float y)[][] MapLevelMarkers =
         {
-            { 0, new[] { ("L1", -28f, -12f), ("L2", -6f, 4f), ("L3", 18f, -6f), ("Triangle", 36f, 6f) } },
-            { 1, new[] { ("L4", -20f, -8f), ("EquilTool", -5f, -1f), ("L5", 10f, 6f) } },
-            { 2, new[] { ("L6", -20f, -8f), ("EquilAngle", -5f, -1f), ("L7", 10f, 6f) } },
-            { 3, new[] { ("L8", -6f, -4f) } },
-            { 4, new[] { ("T5", -6f, -4f) } },
-            { 5, new[] { ("T6", -6f, -4f) } },
-            { 6, new[] { ("T7", -6f, -4f) } },
+            new[] { ("L1", -28f, -12f), ("L2", -6f, 4f), ("L3", 18f, -6f), ("Triangle", 36f, 6f) },
+            new[] { ("L4", -20f, -8f), ("EquilTool", -5f, -1f), ("L5", 10f, 6f) },
+            new[] { ("L6", -20f, -8f), ("EquilAngle", -5f, -1f), ("L7", 10f, 6f) },
+            new[] { ("L8", -6f, -4f) },
+            new[] { ("T5", -6f, -4f) },
+            new[] { ("T6", -6f, -4f) },
+            new[] { ("T7", -6f, -4f) },
         };
 
         static float MapFloorY(int c) => MapFloor * 0.5f + MapFloor * c;
@@ -138,7 +138,7 @@ namespace Host
             {
                 GameObject chapter = Obj("Chapter_" + c, go.transform, 0, MapFloorY(c));
                 chapter.Add<LinkChildWithLineRenderer>();
-                if (!MapLevelMarkers.TryGetValue(c, out var markers)) continue;
+                var markers = MapLevelMarkers[c];
                 for (int i = 0; i < markers.Length; i++) Obj(i.ToString("000") + "#" + markers[i].id, chapter.transform, markers[i].x, markers[i].y);
             }
             return go;
