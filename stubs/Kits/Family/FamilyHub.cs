@@ -18,7 +18,6 @@ namespace Kahoot.Family
     {
         public ProfileSystemInstaller profileSystemInstaller;
         public List<IProfile> profiles;
-        ProfileSystemManager m_Manager;
         ProfileStateSynchronizer m_Sync;
 
         public static FamilyHub Instance { get; private set; }
@@ -29,9 +28,9 @@ namespace Kahoot.Family
         {
             Instance = this;
             DontDestroyOnLoad(gameObject);
-            m_Manager = new ProfileSystemManager(Sessions, null);
-            profileSystemInstaller.Install(m_Manager);
-            m_Sync = new ProfileStateSynchronizer(m_Manager.ProfileStateManagerFactory, m_Manager.SynchronizationTriggers);
+            var manager = new ProfileSystemManager(Sessions, null);
+            profileSystemInstaller.Install(manager);
+            m_Sync = new ProfileStateSynchronizer(manager.ProfileStateManagerFactory, manager.SynchronizationTriggers);
         }
 
         /// <summary>The profile's saved state as the hub syncs it.</summary>

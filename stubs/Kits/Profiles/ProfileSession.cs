@@ -50,8 +50,7 @@ namespace Kahoot.Profiles.Session
         public async UniTask Play()
         {
             PlaySession = null;
-            if (m_Enter != null)
-                await m_Enter(this);
+            await m_Enter(this);
             PlaySession = new PlaySession();
         }
 
@@ -89,7 +88,7 @@ namespace Kahoot.Profiles.Session
         UniTask Enter(IProfileSession session)
         {
             Resuming?.Invoke(session);
-            return m_Enter != null ? m_Enter(session) : UniTask.CompletedTask;
+            return m_Enter(session);
         }
 
         /// <summary>Makes the profile's session the current one and starts playing it.</summary>
