@@ -34,10 +34,7 @@ namespace Tests
         /// <summary>The console opened by its tap sequence on the title, "openc N", Play, then two swipes up to the third floor.</summary>
         static void OpenChapter3(int openc, string level)
         {
-            Play.Start();
-            Play.Console("openc " + openc);
-            Script.Run("click 512 438", "wait 100",
-                       "drag 512 200 512 500 5", "wait 30", "drag 512 200 512 500 5", "wait 100", level, "wait 60");
+            Play.OpenFloor(openc, 2, level);
             Assert.Equal("ScPlayLevel", Play.Scene);
             // The goals' bubbles come in, then the input is let go.
             Until(() => !ComboManager.instance.inputManager.blockInput);

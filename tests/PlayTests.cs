@@ -24,13 +24,6 @@ namespace Tests
         /// <summary>L1: the segment between its two points.</summary>
         static readonly string[] Segment = { "drag 362 384 662 384", "wait 100" };
 
-        /// <summary>L2: from the centre to the other point, a pause there, then round the circle.</summary>
-        static readonly string[] Circle =
-        {
-            "down 462 384", "move 500 384", "move 540 384", "move 580 384", "move 612 384", "move 612 384",
-            "move 610 410", "move 603 435", "move 592 459", "move 577 480", "up 577 480", "wait 100"
-        };
-
         /// <summary>L2's extra move: the same circle the other way, round the other point.</summary>
         static readonly string[] OtherCircle =
         {
@@ -51,9 +44,6 @@ namespace Tests
 
         static LevelController.State State => LevelController.instance.state;
 
-        static BT_Level.LvState ButtonState(string level) =>
-            Object.FindObjectsOfType<BT_Level>().Single(b => b.m_LvlStat.id == level).m_State;
-
         [Fact]
         public void PlayLeavesTheTitleForTheWorldMapWhoseIntroIsSkippedThenBackLeavesForTheTitle()
         {
@@ -70,8 +60,8 @@ namespace Tests
             Script.Run("key Escape", "wait 30");
             Assert.Equal("ScWorldMap", Play.Scene);
             Assert.False(Cinematic_Intro.Instance.IsPlaying);
-            Assert.Equal(BT_Level.LvState.Open, ButtonState("L1"));
-            Assert.Equal(BT_Level.LvState.Closed, ButtonState("L2"));
+            Assert.Equal(BT_Level.LvState.Open, Play.Button("L1").m_State);
+            Assert.Equal(BT_Level.LvState.Closed, Play.Button("L2").m_State);
             Assert.NotNull(GameObject.Find("CloudChap_1"));
 
             Script.Run("click 61 61", "wait 60");
@@ -92,16 +82,16 @@ namespace Tests
 
             Script.Run(Next, "wait 60");
             Assert.Equal("L2", LevelController.instance.level.name);
-            Script.Run(Circle);
+            Script.Run(Play.Circle);
             Assert.Equal(LevelController.State.Won, State);
 
             Play.Start(data);
             Script.Run(PlayButton, "wait 100");
             Assert.Equal("ScWorldMap", Play.Scene);
             Assert.False(Cinematic_Intro.Instance.IsPlaying);
-            Assert.Equal(BT_Level.LvState.Finished, ButtonState("L1"));
-            Assert.Equal(BT_Level.LvState.Finished, ButtonState("L2"));
-            Assert.Equal(BT_Level.LvState.Open, ButtonState("L3"));
+            Assert.Equal(BT_Level.LvState.Finished, Play.Button("L1").m_State);
+            Assert.Equal(BT_Level.LvState.Finished, Play.Button("L2").m_State);
+            Assert.Equal(BT_Level.LvState.Open, Play.Button("L3").m_State);
             LevelStatus l2 = ProgressionStatusManager.Instance.Status.chapters.Single(c => c.id == "C1").levels.Single(l => l.id == "L2");
             Assert.True(l2.isWon && l2.star3);
             Assert.Contains("\\\"isWon\\\":true", File.ReadAllText(Path.Combine(data, "data", "profile_auto.json")));
@@ -156,7 +146,7 @@ namespace Tests
             // L2 with the other circle first: 2 moves, two stars.
             Script.Run(Next, "wait 60");
             Script.Run(OtherCircle);
-            Script.Run(Circle);
+            Script.Run(Play.Circle);
             Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "Star"));
             Assert.Contains("2 / 2", Play.Texts);
             LevelStatus status = ProgressionStatusManager.Instance.currentLevel;
@@ -164,9 +154,9 @@ namespace Tests
 
             // Replayed in one move, then in two again: the third star, once earned, stays.
             string[] restart = { "click 992 40", "wait 30", "click 772 180", "wait 60" };
-            Script.Run(restart.Concat(Circle).ToArray());
+            Script.Run(restart.Concat(Play.Circle).ToArray());
             Assert.Equal(3, Runtime.Draws.Count(d => d.texture == "Star"));
-            Script.Run(restart.Concat(OtherCircle).Concat(Circle).ToArray());
+            Script.Run(restart.Concat(OtherCircle).Concat(Play.Circle).ToArray());
             Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "Star"));
             status = ProgressionStatusManager.Instance.currentLevel;
             Assert.True(status.star1 && status.star2 && status.star3);

@@ -14,9 +14,7 @@ namespace Tests
         public void ToolbarLevelIsWonWithTheEquilateralTriangleToolOnItsTwoPoints()
         {
             // EquilTool, chapter 2's second level, reached as a tester does: "openc 1", Play, a swipe up a floor.
-            Play.Start();
-            Play.Console("openc 1");
-            Script.Run("click 512 438", "wait 100", "drag 512 200 512 500 5", "wait 100", "click 457 395", "wait 60");
+            Play.OpenFloor(1, 1, "click 457 395");
             LevelController level = LevelController.instance;
             Assert.Equal("EquilTool", level.level.name);
             // The toolbar shows the level's toolbar rules; the equilateral triangle is the last one.

@@ -18,15 +18,6 @@ namespace Tests
     {
         public void Dispose() => Game.Layer = ServiceLayer.Default;
 
-        /// <summary>A new player's data folder holding the old game's preferences (key, type, value lines).</summary>
-        static string OldPrefs(params string[] lines)
-        {
-            string data = Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllLines(Path.Combine(data, "PlayerPrefs.txt"), lines);
-            return data;
-        }
-
         static string Slot(int slot, string name, int coins, string levels) => string.Join("\n",
             "Slot" + slot + "\tstring\t" + name,
             "PlayerStatus_" + name + "_" + slot + "\tstring\t{\"m_NbCoins\":" + coins + ",\"m_ChoiceDifficulty\":\"Hard\"}",
@@ -48,7 +39,7 @@ namespace Tests
         [Fact]
         public void AccountBuildSignsInAStudentWhoseProgressionResets()
         {
-            string data = OldPrefs(Slot(0, "student", 7, TwoWon));
+            string data = Play.OldPrefs(Slot(0, "student", 7, TwoWon));
             Start(ServiceLayer.TalreLin, data);
             Assert.Equal("ScLoginAccess", Play.Scene);
             Assert.Equal(ServiceLayer.TalreLin, AppContextLayerHelper.API.Type);
@@ -72,7 +63,7 @@ namespace Tests
         [InlineData(425, "MainMenu", "teacher")]
         public void QuitSavesTheProfileThenShowsTheScreenOfTheAccountType(int signIn, string screen, string profile)
         {
-            string data = OldPrefs();
+            string data = Play.OldPrefs();
             Start(ServiceLayer.TalreLin, data);
             Script.Run("click 512 " + signIn, "wait 5");
             ProgressionStatusManager.Instance.Status.Coins = 5;
@@ -112,7 +103,7 @@ namespace Tests
         [Fact]
         public void TheHubReadsTheProfileStateAndItsCommitsWhilePlaying()
         {
-            Start(ServiceLayer.Kahoot, OldPrefs(Slot(0, "ann", 3, TwoWon)));
+            Start(ServiceLayer.Kahoot, Play.OldPrefs(Slot(0, "ann", 3, TwoWon)));
             Assert.Contains("Ann (2 levels)", Play.Texts);
             var state = FamilyHub.Instance.State(FamilyHub.Instance.profiles[0]);
             Assert.Equal(UnityEngine.Application.version, state.Metadata["app_version"]);
@@ -135,7 +126,7 @@ namespace Tests
         [InlineData(ServiceLayer.Kahoot, "click 512 285", "ann")]
         public void AnOlderDeviceTakesTheProgressionWonOnAnotherThroughTheCloud(ServiceLayer layer, string enter, string profile)
         {
-            string cloud = Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N")), a = OldPrefs(Slot(0, profile, 12, L1Open)), b = OldPrefs(Slot(0, profile, 7, L1Open));
+            string cloud = Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N")), a = Play.OldPrefs(Slot(0, profile, 12, L1Open)), b = Play.OldPrefs(Slot(0, profile, 7, L1Open));
             Start(layer, a, cloud);
             Script.Run(enter, "wait 5", "click 512 438", "wait 100", "click 922 714", "wait 30", "click 206 515", "wait 60", "drag 362 384 662 384", "wait 100");
             Assert.Equal(1, Saved(a, profile).TotalCompletedLevels);
@@ -145,7 +136,7 @@ namespace Tests
             Script.Run(enter, "wait 5");
             Assert.Contains("x 12", Play.Texts);
             Script.Run("click 512 438", "wait 100");
-            Assert.Equal(BT_Level.LvState.Finished, UnityEngine.Object.FindObjectsOfType<BT_Level>().Single(l => l.m_LvlStat.id == "L1").m_State);
+            Assert.Equal(BT_Level.LvState.Finished, Play.Button("L1").m_State);
             Assert.Equal(saveA, File.ReadAllText(Path.Combine(b, "data", "profile_" + profile + ".json")));
             var stored = JObject.Parse(File.ReadAllText(Path.Combine(cloud, "profile_" + profile + ".json")));
             Assert.Equal("{\"totalCompletedLevels\":1}", (string)stored["metadata"]["progression"]);
@@ -156,12 +147,12 @@ namespace Tests
         public void TheCloudCommitIsNotRestoredWhileTheProfilePlays()
         {
             string cloud = Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N")), store = Path.Combine(cloud, "profile_student.json");
-            Start(ServiceLayer.TalreLin, OldPrefs(), cloud);
+            Start(ServiceLayer.TalreLin, Play.OldPrefs(), cloud);
             Script.Run("click 512 345", "wait 5", "click 574 19", "wait 10");
             string reset = File.ReadAllText(store);
             File.Delete(store);
 
-            string b = OldPrefs(Slot(0, "student", 7, L1Open));
+            string b = Play.OldPrefs(Slot(0, "student", 7, L1Open));
             Start(ServiceLayer.TalreLin, b, cloud);
             Script.Run("click 512 345", "wait 5", "click 512 438", "wait 100", "click 922 714", "wait 30", "click 206 515", "wait 60");
             File.WriteAllText(store, reset);
@@ -192,7 +183,7 @@ namespace Tests
         [Fact]
         public void FirstStartMovesTheOldPrefsToFiles()
         {
-            string data = OldPrefs(Slot(0, "default_k_family_user", 12, TwoWon), Slot(1, "Ann", 3, TwoWon),
+            string data = Play.OldPrefs(Slot(0, "default_k_family_user", 12, TwoWon), Slot(1, "Ann", 3, TwoWon),
                 "MusicVol\tint\t30", "ShowTutorials\tint\t1");
             Start(ServiceLayer.Default, data);
 
@@ -208,7 +199,7 @@ namespace Tests
         [Fact]
         public void MigrationIsSkippedOnceAppSettingsExistAndTheHubClearsTheOldPrefs()
         {
-            string data = OldPrefs(Slot(0, "ann", 3, TwoWon));
+            string data = Play.OldPrefs(Slot(0, "ann", 3, TwoWon));
             Directory.CreateDirectory(Path.Combine(data, "data"));
             File.WriteAllText(Path.Combine(data, "data", "app.json"), "{\"entries\":[]}");
             Start(ServiceLayer.Kahoot, data);

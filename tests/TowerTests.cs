@@ -35,12 +35,14 @@ namespace Tests
         /// <summary>From the title: "openc N" in the console, Play, a swipe up a floor at a time, then the floor's level, won by its triangle.</summary>
         static void WinFloorLevel(int openc, int floor)
         {
-            Play.Start();
-            Play.Console("openc " + openc);
-            Script.Run("click 512 438", "wait 100");
-            for (int i = 0; i < floor; i++) Script.Run("drag 512 200 512 500 5", "wait 30");
-            Script.Run("wait 70", FloorLevel, "wait 60");
+            Play.OpenFloor(openc, floor, FloorLevel);
             Assert.Equal("ScPlayLevel", Play.Scene);
+            DrawTriangleUntilNext();
+        }
+
+        /// <summary>Once the level lets the input go, its triangle drawn, then the wait for Next.</summary>
+        static void DrawTriangleUntilNext()
+        {
             Assert.True(Game.Run(() => !ComboManager.instance.inputManager.blockInput, 300));
             Script.Run(Triangle);
             Assert.True(Game.Run(() => ButtonManager.Instance.GetButton("PlayNext") != null, 300));
@@ -93,7 +95,7 @@ namespace Tests
             // The pillars go down, then the next floor's level pops in, open.
             Assert.True(Game.Run(() => UnityEngine.Object.FindObjectsOfType<BT_Level>().Any(b => b.m_LvlStat.id == "T6"), 600));
             Assert.False(PartyGame.isRunning);
-            Assert.Equal(BT_Level.LvState.Open, UnityEngine.Object.FindObjectsOfType<BT_Level>().Single(b => b.m_LvlStat.id == "T6").m_State);
+            Assert.Equal(BT_Level.LvState.Open, Play.Button("T6").m_State);
         }
 
         [Fact]
@@ -156,9 +158,7 @@ namespace Tests
 
             // Its level from the menu: won, Next offered, the win saved; the book opens.
             Script.Run("click 199 249", "wait 60");
-            Assert.True(Game.Run(() => !ComboManager.instance.inputManager.blockInput, 300));
-            Script.Run(Triangle);
-            Assert.True(Game.Run(() => ButtonManager.Instance.GetButton("PlayNext") != null, 300));
+            DrawTriangleUntilNext();
             Assert.True(ProgressionStatusManager.Instance.Status.chapters.Single(c => c.id == "C8").levels.Single().isWon);
             Script.Run("click 964 708", "wait 30");
             Assert.True(LevelController.instance.Polydex.IsOpened());

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using TalreLin.Geometry.Core.Levels;
@@ -25,12 +24,6 @@ namespace Tests
         // The level menu's third level and its back button; the chapter menu's first chapter.
         const string MenuLevel3 = "click 322 249", MenuBack = "click 32 32", MenuChapter1 = "click 512 192";
 
-        static readonly string[] Circle =
-        {
-            "down 462 384", "move 500 384", "move 540 384", "move 580 384", "move 612 384", "move 612 384",
-            "move 610 410", "move 603 435", "move 592 459", "move 577 480", "up 577 480", "wait 100"
-        };
-
         /// <summary>L6's triangle, drawn round its three corners.</summary>
         static readonly string[] Triangle =
         {
@@ -45,23 +38,15 @@ namespace Tests
         }
 
         /// <summary>A new player's data folder holding the old game's save: its coins and the levels of its chapters.</summary>
-        static string OldSave(int coins, params string[] chapters)
+        static string OldSave(int coins, params string[] chapters) => Play.OldPrefs(new[]
         {
-            string data = Path.Combine(Path.GetTempPath(), "geometry-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
-            File.WriteAllLines(Path.Combine(data, "PlayerPrefs.txt"), new[]
-            {
-                "Slot0\tstring\tdefault_k_family_user",
-                "PlayerStatus_default_k_family_user_0\tstring\t{\"m_NbCoins\":" + coins + ",\"m_ChoiceDifficulty\":\"Normal\"}"
-            }.Concat(chapters.Select((levels, i) => "Players/default_k_family_user/Book1/C" + (i + 1) + "\tstring\t{\"LevelsStatus\":[" + levels + "]}")));
-            return data;
-        }
+            "Slot0\tstring\tdefault_k_family_user",
+            "PlayerStatus_default_k_family_user_0\tstring\t{\"m_NbCoins\":" + coins + ",\"m_ChoiceDifficulty\":\"Normal\"}"
+        }.Concat(chapters.Select((levels, i) => "Players/default_k_family_user/Book1/C" + (i + 1) + "\tstring\t{\"LevelsStatus\":[" + levels + "]}")).ToArray());
 
         static string Won(params string[] ids) => string.Join(",", ids.Select(id => "{\"ID\":\"" + id + "\",\"Locked\":false,\"Won\":true,\"Star1\":true}"));
 
         const string L3ForTwenty = "{\"ID\":\"L1\",\"Locked\":false,\"Won\":true,\"Star1\":true},{\"ID\":\"L2\",\"Locked\":false},{\"ID\":\"L3\",\"Locked\":true,\"CoinsPrice\":20}";
-
-        static BT_Level Button(string level) => UnityEngine.Object.FindObjectsOfType<BT_Level>().Single(b => b.m_LvlStat.id == level);
 
         static LevelStatus Status(string chapter, string level) =>
             ProgressionStatusManager.Instance.Status.chapters.Single(c => c.id == chapter).levels.Single(l => l.id == level);
@@ -80,9 +65,9 @@ namespace Tests
 
             Assert.Equal("ScWorldMap", Play.Scene);
             Assert.False(Cinematic_Intro.Instance.IsPlaying);
-            Assert.Equal(BT_Level.LvState.Finished, Button("L3").m_State);
-            Assert.Equal(BT_Level.LvState.Open, Button("L4").m_State);
-            Assert.Equal(BT_Level.LvState.Closed, Button("L5").m_State);
+            Assert.Equal(BT_Level.LvState.Finished, Play.Button("L3").m_State);
+            Assert.Equal(BT_Level.LvState.Open, Play.Button("L4").m_State);
+            Assert.Equal(BT_Level.LvState.Closed, Play.Button("L5").m_State);
             // The floors above the second are not reached: under clouds, with no buttons.
             Assert.Null(GameObject.Find("CloudChap_1"));
             Assert.NotNull(GameObject.Find("CloudChap_2"));
@@ -92,7 +77,7 @@ namespace Tests
             var select = UnityEngine.Object.FindObjectOfType<ChapterSelect>();
             Assert.Equal(1, select.Target);
             Assert.False(select.m_IsScrolling);
-            Assert.True(Button("L4").m_Clickable);
+            Assert.True(Play.Button("L4").m_Clickable);
 
             Script.Run(FloorFirstLevel, "wait 60");
             Assert.Equal("ScPlayLevel", Play.Scene);
@@ -105,7 +90,7 @@ namespace Tests
         {
             Play.Start(OldSave(25, L3ForTwenty));
             Script.Run(PlayButton, "wait 100", "click 446 340", "wait 60");
-            Script.Run(Circle);
+            Script.Run(Play.Circle);
             // The next level has a price and is locked: Next leads to the level menu.
             Script.Run(Next, "wait 60");
             Assert.Equal("ScMenuLevel", Play.Scene);
