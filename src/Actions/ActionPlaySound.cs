@@ -70,7 +70,7 @@ namespace TalreLin.Geometry.Actions
 				this.m_StartTimeStamp = Time.time;
 				this.m_Started = true;
 			}
-			else if (this.m_SoundSource != null && Time.time - this.m_StartTimeStamp >= this.m_SoundSource.clip.length)
+			else if (this.m_Started && (this.m_SoundSource == null || Time.time - this.m_StartTimeStamp >= this.m_SoundSource.clip.length))
 			{
 				this.m_DoAction = false;
 			}
