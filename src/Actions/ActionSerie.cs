@@ -66,14 +66,14 @@ namespace TalreLin.Geometry.Actions
 		}
 
 		/// <summary>
-		/// Only lowers the count. The entry stays in the list and is still seen by GetNbAction and
-		/// GetActionOfType.
+		/// Removes the last entry from the list and lowers the count.
 		/// </summary>
 		public void RemoveLastAction()
 		{
 			if (this.actionCount > 0)
 			{
 				this.actionCount--;
+				this.actions.RemoveAt(this.actionCount);
 			}
 			if (this.currentAction >= this.actionCount)
 			{
