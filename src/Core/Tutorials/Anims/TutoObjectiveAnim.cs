@@ -55,10 +55,11 @@ namespace TalreLin.Geometry.Core.Tutorials.Anims
             // holds for m_DisplayDuration.
             AddTexture(new Rect(m_StartPos.x, m_StartPos.y, BGTexture.width, BGTexture.height), m_StartAlpha, m_EndAlpha, m_FadeDuration, BGTexture, 0f, 0f, m_DisplayDuration);
 
-            // Example: a 400x200 bubble with ratios 0.5 gives a 200x100 text box offset by (100,
-            // 50), which centres it.
-            var TextStartPos = m_StartPos + new Vector2((((float) BGTexture.width) * 0.5f) * (1f - m_TextWidthRatio.x),
-                                                        (float) BGTexture.height * 0.5f * (1 - m_TextWidthRatio.y));
+            // The text box is centred on its rect's corner, so the corner is the bubble's centre.
+            // Example: a 400x200 bubble with ratios 0.5 gives a 200x100 text box centred at (200,
+            // 100).
+            var TextStartPos = m_StartPos + new Vector2(((float) BGTexture.width) * 0.5f,
+                                                        (float) BGTexture.height * 0.5f);
             AddText(m_ObjectiveStr, new Rect(TextStartPos.x, TextStartPos.y, ((float) BGTexture.width) * m_TextWidthRatio.x, (float) BGTexture.height * m_TextWidthRatio.y),
                     -6f, FontManager.Type.Title, 1);
             base.StartAction();
