@@ -44,6 +44,8 @@ namespace TalreLin.Geometry.App.Services.KahootFamily {
                             .Select(r => Unit.Default)
                             .Subscribe(unit => {
                                 KahootFamilyManager.Instance.CloseUIModal(Kahoot.UserDialogManager).Forget();
+                                o.OnNext(unit);
+                                o.OnCompleted();
                             });
                     });
                 // Disposing the subscription also closes the modal, so it may be closed twice when
