@@ -498,6 +498,7 @@ namespace TalreLin.Geometry.Audio
                 // The background loop uses the music channel, so whatever music was playing is
                 // stopped before the ambience takes over.
                 AudioManager.StopMusic();
+                backgroundTrack.Stop();
 
                 GetAmbientMeteoTimeline.Start();
                 backgroundTrack.Start();
@@ -507,7 +508,10 @@ namespace TalreLin.Geometry.Audio
                 // GameObject.Find only returns active objects, so the rain object must be active
                 // in the scene when this runs. It is hidden at once and shown only in the Rain
                 // state.
-                rainGameObject = GameObject.Find("Rain");
+                if (rainGameObject == null)
+                {
+                    rainGameObject = GameObject.Find("Rain");
+                }
                 if (rainGameObject != null)
                 {
                     rainGameObject.SetActive(false);
