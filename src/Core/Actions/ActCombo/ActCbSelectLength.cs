@@ -136,8 +136,10 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 					// The beam end slides along the segment around its midpoint by at most 40% of
 					// the half length.
 					ActTh.SetPnt2((Pt + Pd) / 2f + va * offset * (Dist / 2f));
-					return true;
+					return ActTh.GetDoAction();
 				};
+				m_ActP.AddAction(ActTh);
+				m_ActP.AddAction(actionDelegate);
 			}
 			else if (element is ElementAngleBase && ComboManager.instance.contextManager.contextDefine && ComboManager.instance.contextManager.currentContextElements[0] is ElementShapeBase)
 			{
@@ -147,6 +149,7 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 				ActTh2.m_PlaySound = false;
 				ActTh2.SetBeamTintColor(ActionThunder.GetColorRGBFromHSV(((ElementAngleBase)element).GetHSVAngle(), 1f), false);
 				ActTh2.SetSnapTintColor(ActionThunder.GetColorRGBFromHSV(((ElementAngleBase)element).GetHSVAngle(), 1f), false);
+				m_ActP.AddAction(ActTh2);
 			}
 			// The highlight runs alongside the pulse for half of m_SelectDuration.
 			m_ActP.AddAction(new ActionHightLightLengthOrAngle(element, m_SelectDuration / 2f));
