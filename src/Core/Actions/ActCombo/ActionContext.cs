@@ -51,6 +51,14 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 		public bool Init()
 		{
 			m_ActS = new ActionSerie();
+			if (m_ParticleLine != null)
+			{
+				for (int i = 0; i < m_ParticleLine.Count; i++)
+				{
+					UnityEngine.Object.Destroy(m_ParticleLine[i]);
+				}
+				m_ParticleLine = null;
+			}
 			ActionBase action = DefineActionFromElt(m_LElt);
 			if (action != null)
 			{
@@ -99,7 +107,10 @@ namespace TalreLin.Geometry.Core.Actions.ActCombo
 				PrefabLine = Resources.Load<GameObject>("Skin/ShapesHead/SelectionLigne");
 			}
 			List<Vector2> pntShape = _Shape.GetPntShape();
-			m_ParticleLine = new List<GameObject>();
+			if (m_ParticleLine == null)
+			{
+				m_ParticleLine = new List<GameObject>();
+			}
 			// A shape with fewer than two points has no edge to decorate.
 			if (pntShape.Count < 2)
 			{
