@@ -88,6 +88,10 @@ namespace TalreLin.Geometry.Core.Actions
 			// supplied delegate, in that order.
 			m_BtNextLvlSame.InputUp += delegate
 			{
+				if (m_LongestSerie != null)
+				{
+					return;
+				}
 				m_LongestSerie = new ActionSerie();
 				ActionInterpolate ActIF7 = new ActionInterpolate(InterpolationUtility.Equations.QuadEaseIn, 1f, 0.9f, 0.04f);
 				ActIF7.updateValueCallback += delegate
