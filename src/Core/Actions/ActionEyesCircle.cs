@@ -102,7 +102,7 @@ namespace TalreLin.Geometry.Core.Actions
 				else
 				{
 					m_StartRotAngle = Mathf.Atan2(vector.y, vector.x);
-					m_StartRotAngle -= Mathf.DeltaAngle(m_StartRotAngle, m_RotAngle);
+					m_StartRotAngle -= m_RotAngle;
 				}
 			}
 			else if (MouseController.Instance.m_DoEmit && MouseController.Instance.m_CurrentEvt.m_Type == MouseController.Type.DragMove)
