@@ -28,12 +28,14 @@ namespace TalreLin.Geometry.Core.Actions
 			element.SetSkinColor(m_Color);
 			m_ActS = new ActionSerie();
 			m_DoAction = true;
+			// A count of -1 builds one full blink (0→1, 1→0) per pass of the loop.
+			int blinkSteps = m_Count == -1 ? 2 : m_Count;
 
 			// Lines and circles blink through the skin's colour alpha, while areas blink through
 			// the fx mesh alpha; any other element only gets recoloured.
 			if (element is ElementLineBase || element is ElementCircle)
 			{
-				for (int i = 0; i < m_Count; i++)
+				for (int i = 0; i < blinkSteps; i++)
 				{
 					// i % 2 and (i + 1) % 2 alternate the ramp direction: 0→1, 1→0, 0→1, and so
 					// on.
@@ -52,7 +54,7 @@ namespace TalreLin.Geometry.Core.Actions
 			}
 			else if (element is ElementArea)
 			{
-				for (int i = 0; i < m_Count; i++)
+				for (int i = 0; i < blinkSteps; i++)
 				{
 					var ActI = new ActionInterpolate(InterpolationUtility.Equations.Linear, i % 2, (i + 1) % 2, 0.35f);
 					ActI.updateValueCallback += () => element.m_SkinBase.m_SkinFxMeshBehaviour.SetColorAlpha(ActI.GetValue());
