@@ -96,7 +96,13 @@ namespace TalreLin.Geometry.Core.Actions
 				{
 					ActS.AddAction(new ActionWait(m_Duration));
 					var ActIFinal = new ActionInterpolate(InterpolationUtility.Equations.Linear, 1.5f, 1f, 0.35f);
-					ActIFinal.updateValueCallback += () => element.m_SkinBase.m_SkinFxMeshBehaviour.gameObject.GetComponent<Renderer>().material.SetFloat("_FactorAlpha", ActIFinal.GetValue());
+					ActIFinal.updateValueCallback += () =>
+					{
+						if ((element.m_SkinBase.m_SkinFxMeshBehaviour != null) && (element.m_SkinBase.m_SkinFxMeshBehaviour.m_ObjectIsCreated))
+						{
+							element.m_SkinBase.m_SkinFxMeshBehaviour.gameObject.GetComponent<Renderer>().material.SetFloat("_FactorAlpha", ActIFinal.GetValue());
+						}
+					};
 				ActS.AddAction(ActIFinal);
 				}
 			}
