@@ -792,9 +792,18 @@ namespace TalreLin.Geometry.Core.Actions
                     // proves the angles equal, and the rule marks them.
                     if (!_AlreadyExist && ComboManager.instance.inputManager.IsTheoremActive(ComboInputManager.Theorem.AltIntAnglesRec))
                     {
-                        // This return skips the beam abort and done = true below.
+                        // Without two side lines there is nothing to test, so the beam is aborted
+                        // and the action ends before leaving.
                         if (ParaLine.Count < 2)
+                        {
+                            if (m_ActThunMac != null)
+                            {
+                                m_ActThunMac.Abort();
+                                m_ActThunMac = null;
+                            }
+                            done = true;
                             return;
+                        }
 
                         if (LevelController.instance.elementGraphManager.elementMacaronManager.LinesGetSameMacaron(ParaLine[0], ParaLine[1]) == true)
                         {
@@ -813,7 +822,7 @@ namespace TalreLin.Geometry.Core.Actions
                         }
                     }
 
-                    else if (_AlreadyExist && ComboManager.instance.inputManager.IsTheoremActive(ComboInputManager.Theorem.AltIntAngles) && LevelController.instance.comboManager.inputManager.TestParallel(ParaLine[0], ParaLine[1]) == true)
+                    else if (_AlreadyExist && ComboManager.instance.inputManager.IsTheoremActive(ComboInputManager.Theorem.AltIntAngles) && ParaLine.Count >= 2 && LevelController.instance.comboManager.inputManager.TestParallel(ParaLine[0], ParaLine[1]) == true)
                     {
                         List<ElementMacaron> _LEltMac = LevelController.instance.elementGraphManager.GetElementFromType<ElementMacaron>();
                         LevelController.instance.actionManager.Add(new ActionCreateMac(elementPointSnapped.m_Pos, _LEltMac[_LEltMac.Count - 1]));
