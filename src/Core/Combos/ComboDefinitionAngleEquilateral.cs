@@ -81,6 +81,7 @@ namespace TalreLin.Geometry.Core.Combos
                         // fewer than three points.
                         if (!(LPnt.Contains(middle))) LPnt.Add(middle);
                     }
+                    if (LPnt.Count < 3) return;
                     ElementShapeTriEquil equilat = new ElementShapeTriEquil(LPnt[0], LPnt[1], LPnt[2], ElementBase.State.Constructed);
 
                     ElementShapeTriBase triangle = new ElementShapeTriBase(LPnt[0], LPnt[1], LPnt[2], ElementBase.State.Constructed);
