@@ -289,7 +289,9 @@ namespace TalreLin.Geometry.Core.Combos
                 if (AllowStartControl(_Evt) == false)
                 {
                     // Dropping the snake here makes every later move return false until the next
-                    // DragStart. DragEnd then skips the report and the cleanup of the skin.
+                    // DragStart. DragEnd then skips the report, so the skin is released here.
+                    m_TmpSnake.m_DrawElt = false;
+                    m_TmpSnake.m_SkinBase.Kill();
                     m_TmpSnake = null;
                     return false;
                 }
