@@ -1066,7 +1066,8 @@ namespace TalreLin.Geometry.Core.Combos
                 if (!done)
                 {
                     // A very short drag on an angle that produced nothing is treated as a tap.
-                    if (mouseController.m_CurrentEvt.GetDragTime() >= 0f &&
+                    if (MouseController.Instance.m_DragDist >= 50 * GUIUtility.AdaptScreenWidthFactor() &&
+                        mouseController.m_CurrentEvt.GetDragTime() >= 0f &&
                         mouseController.m_CurrentEvt.GetDragTime() < 0.15f)
                     {
                         ComputeClickUp(mouseController.m_CurrentEvt);
