@@ -131,6 +131,8 @@ namespace TalreLin.Geometry.Core.Display
 
                     forward = Vector2.Dot(line.m_P2 - line.m_P1, line.m_P2 - line.m_P1) > 0;
                     actionDraw = new ActionDrawLine3(line, Mathf.Min(0.25f, Vector2.Distance(line.m_P1, tmp) / Speed), forward, skin.DrawLineWithParticle());
+                    actionDraw.m_FrameID = FrameID;
+                    actionDraw.SetLPnt(points);
                     actionR.AddAction(actionDraw);
                 }
             }
