@@ -114,7 +114,7 @@ namespace TalreLin.Geometry.Core.Display
 			}
 			else
 			{
-				m_CollisionCam = GameObject.Find("CamCollision").GetComponent<Camera>();
+				m_CollisionCam = m_CollisionCam.gameObject.GetComponent<Camera>();
 			}
 
             // A mesh camera clone that is already in the scene is reused, so repeated scene setups
