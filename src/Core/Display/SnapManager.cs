@@ -463,6 +463,7 @@ namespace TalreLin.Geometry.Core.Display
 						var tmp_col = col;
 						col0List.Add(tmp_col);
 						b = true;
+						col = Color.black;
 					}
 
 				}
