@@ -443,10 +443,9 @@ namespace TalreLin.Geometry.Core.Elements.Characters
         {
             var pivot = m_RBody.center.AdaptToScreen();
             UnityEngine.GUIUtility.ScaleAroundPivot(m_BodyScale, pivot);
-            // Unlike DrawBody, this reads the material from the element as a shape and draws even
-            // when m_CrtTexBody is null.
+            // Unlike DrawBody, this draws even when m_CrtTexBody is null.
             Graphics.DrawTexture(m_RBody.AdaptToScreenR(), m_CrtTexBody,
-                (element as ElementShapeBase).GetMaterial()
+                m_Material
                 );
         }
 
