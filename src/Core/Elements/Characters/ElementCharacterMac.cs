@@ -86,6 +86,7 @@ namespace TalreLin.Geometry.Core.Elements.Characters
                 UnityEngine.GUIUtility.RotateAroundPivot(rot, pivot);
             }
 
+            var matrixBeforeScale = GUI.matrix;
             UnityEngine.GUIUtility.ScaleAroundPivot(m_BodyScale, pivot);
             Rect tmpRect = m_RBody;
             tmpRect.width = m_RBody.width / 3;
@@ -112,6 +113,7 @@ namespace TalreLin.Geometry.Core.Elements.Characters
             tmpRect.y = m_RBody.center.y;
             tmpRect = tmpRect.AdaptRealToScreen();
             Graphics.DrawTexture(tmpRect, m_TexWing, m_Material);
+            GUI.matrix = matrixBeforeScale;
 
             if (rot != 0)
             {
