@@ -343,11 +343,14 @@ namespace TalreLin.Geometry.Core.Elements
 
         public virtual void RefreshCharacter()
         {
-            // The old character is unregistered before a new one is made, but the field is not
-            // cleared first. CreateAndAddCharacter returns early while m_Character is set, so the
-            // refresh depends on that guard.
+            // The old character is unregistered and the field cleared before a new one is made.
+            // CreateAndAddCharacter returns early while m_Character is set, so the field must be
+            // null before that call.
             if(m_Character != null)
+            {
                 ElementCharacterManager.Instance.RemoveCharacter(m_Character);
+                m_Character = null;
+            }
             CreateAndAddCharacter();
         }
         #endregion
