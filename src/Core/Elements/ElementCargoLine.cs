@@ -486,7 +486,10 @@ namespace TalreLin.Geometry.Core.Elements
             int _Index2;
             bool _MustInvert;
 
-            FindTwoPointInterval(out _Index1, out _Index2, out _MustInvert, _seg);
+            if (!FindTwoPointInterval(out _Index1, out _Index2, out _MustInvert, _seg))
+            {
+                return _Lres;
+            }
 
             for (int i = _Index1; i < _Index2; i++)
             {
@@ -601,6 +604,10 @@ namespace TalreLin.Geometry.Core.Elements
             {
                 for (int i = 0; i < m_LSubElt.Count; i++)
                 {
+                    if (m_LSubElt[i] != null)
+                    {
+                        m_LSubElt[i].DestroySkin();
+                    }
                     m_LSubElt[i] = null;
                 }
                 m_LSubElt.RemoveAt(_Index);
