@@ -188,10 +188,10 @@ namespace TalreLin.Geometry.Core.Elements
             {
                 if (_KeepConstructElt || _Lelt[i].GetState() != ElementBase.State.Constructed)
                 {
-                    AddElt(_Lelt[i].Clone());
-                    // This renames the element that was last appended, which may not be the clone
-                    // if the clone was a duplicate or a length.
-                    elements[elements.Count - 1].SetID(elements[elements.Count - 1].GetType().Name + (idCount++).ToString());
+                    var _clone = _Lelt[i].Clone();
+                    AddElt(_clone);
+                    // This renames the clone itself, whether or not it was kept in the graph.
+                    _clone.SetID(_clone.GetType().Name + (idCount++).ToString());
                 }
             }
         }
@@ -734,7 +734,7 @@ namespace TalreLin.Geometry.Core.Elements
         {
             bool _WithAnimationSave = graphManager.withAnimation;
             graphManager.withAnimation = false;
-            List<ElementBase> _LLst = GetFullElements(true);
+            List<ElementBase> _LLst = new List<ElementBase>(GetFullElements(true));
             for (int i = 0; i < _LLst.Count; i++)
             {
                 if (!_LLst[i].GetType().IsSubclassOf(typeof(ElementCargoBase)))
