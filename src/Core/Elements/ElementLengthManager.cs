@@ -266,7 +266,8 @@ namespace TalreLin.Geometry.Core.Elements
                 {
                     if (    EqualityUtility.AreSamePoint(_llength[k].m_P1, Lint.m_P1, 1) || 
                             EqualityUtility.AreSamePoint(_llength[k].m_P1, Lint.m_P2, 1) ||
-                            EqualityUtility.AreSamePoint(_llength[k].m_P2, Lint.m_P2, 1))
+                            EqualityUtility.AreSamePoint(_llength[k].m_P2, Lint.m_P2, 1) ||
+                            EqualityUtility.AreSamePoint(_llength[k].m_P2, Lint.m_P1, 1))
                     {
                         TriLLength.Add(_llength[k]);
                         Lint = _llength[k];
