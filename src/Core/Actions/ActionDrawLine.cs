@@ -36,7 +36,7 @@ namespace TalreLin.Geometry.Core.Actions
 			m_Pt2 = element.m_P2;
 			// The element is hidden while the tracing plays, and EndAction shows it again.
 			element.m_DrawElt = false;
-			if (element.GetType() == typeof(ElementLine) || element.GetType() == typeof(ElementLineHalf))
+			if ((element.GetType() == typeof(ElementLine) || element.GetType() == typeof(ElementLineHalf)) && (m_Pt2 - m_Pt1).normalized != Vector2.zero)
 			{
 				Vector2 normalized = (m_Pt2 - m_Pt1).normalized;
 				if (element.GetType() == typeof(ElementLine))

@@ -107,10 +107,15 @@ namespace TalreLin.Geometry.Core.Elements
         public static List<Vector2> GetPntShapeLL (Vector2 _P1, Vector2 _P2)
         {
             List<Vector2> Lpnt = new List<Vector2>();
-            // Steps of one unit along the direction. Equal points give a zero direction, and the
-            // loop below then never ends.
+            // Steps of one unit along the direction. Equal points give a zero direction, so only
+            // the point itself is returned.
             Vector2 Dir = (_P2 - _P1).normalized;
             Vector2 ppt = _P1;
+            if (Dir == Vector2.zero)
+            {
+                Lpnt.Add(ppt);
+                return Lpnt;
+            }
 
             // Trouver une droite parallèle (Pt) qui n'est pas à l'écran
             while (ScreenManager.ScreenReal.Contains(ppt))
@@ -118,9 +123,10 @@ namespace TalreLin.Geometry.Core.Elements
 
             // Dessiner tous les points sur la ligne jusqu'à se qu'ils soient TOUS dessiner
             Lpnt.Add(ppt);
-            // Walks forward to where the line enters the screen, then in steps of 5 until it
-            // leaves it, so the points cover the visible part.
-            while (!ScreenManager.ScreenReal.Contains(ppt))
+            // Walks forward to where the line enters the screen (or until it is past the screen),
+            // then in steps of 5 until it leaves it, so the points cover the visible part.
+            while (!ScreenManager.ScreenReal.Contains(ppt)
+                   && Vector2.Dot(ScreenManager.ScreenReal.center - ppt, Dir) > -ScreenManager.ScreenReal.size.magnitude)
             {
                 ppt = ppt + Dir;
                 Lpnt.Add(ppt);
