@@ -42,6 +42,10 @@ namespace TalreLin.Geometry.Core.Elements
                 {
                     return false;
                 }
+                if (Vector2.Distance(m_P1, (_Src as ElementLineHalf).m_P1) > 1f)
+                {
+                    return false;
+                }
 
                 float angle = Vector2.Angle(m_P2 - m_P1, ((_Src as ElementLineHalf).m_P2 - (_Src as ElementLineHalf).m_P1));
                 // Vector2.Angle is never negative, so this checks for less than 0.2 degrees,
