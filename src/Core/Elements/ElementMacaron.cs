@@ -123,6 +123,11 @@ namespace TalreLin.Geometry.Core.Elements
                 m_Material = m_HSV.CreateHSVMaterial();
                 ComputeAngle();
 
+                m_Rct.width = m_Rct.height = m_Tex.width;
+                m_Rct.x = m_Pnt.x - m_Tex.width / 2f;
+                m_Rct.y = m_Pnt.y - m_Tex.height / 2f;
+                m_Rct = Utilities.GeometryUtility.ZoomRect(m_Rct, 0.5f * LevelController.instance.level.zoomMacaron);
+
                 CreateAndAddCharacter();
             }
 
