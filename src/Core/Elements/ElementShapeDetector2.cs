@@ -61,7 +61,7 @@ namespace TalreLin.Geometry.Core.Elements
         public List<string> DetecShape(ElementGraphManager graphManager, FinalPolyFunc _finalTest, NextPointPolyFunc _nextVoisinTest, List<Vector2> _lPnt = null)
         {
             List<string> _lPolygonResult = new List<string>();
-            if (_lPnt.Count <= 4)
+            if (_lPnt == null || _lPnt.Count <= 4)
             {
                 m_DVoisinage = new Dictionary<string, List<string>>();
                 List<ElementPoint> LPoint = graphManager.GetLPoint();
@@ -246,13 +246,15 @@ namespace TalreLin.Geometry.Core.Elements
                     LSzShape = Detect_Hexagone(_lPnt);
                     break;
                 case "rectangle":
-                    LSzShape = Detect_TriangleEqui(_lPnt);
+                    LSzShape = Detect_RegularShape(4, 90, _lPnt);
                     break;
                 case "carre":
                     LSzShape = Detect_Square(_lPnt);
                     break;
                 case "isocele":
-                    LSzShape = Detect_TriangleEqui(_lPnt);
+                    m_ShapeNbSegment = 3;
+                    m_ShapeAngle = -1;
+                    LSzShape = DetecShape(levelController.elementGraphManager, TestFinal_IsoceleShape, TestNextPoint_RegularShape, _lPnt);
                     break;
                 case "pentagone":
                     LSzShape = Detect_Pentagone(_lPnt);
@@ -375,6 +377,21 @@ namespace TalreLin.Geometry.Core.Elements
                 }
             }
             return true;
+        }
+
+        private bool TestFinal_IsoceleShape(List<string> _lPnt)
+        {
+            if (_lPnt.Count != 3)
+            {
+                return false;
+            }
+            Vector2 _a = levelController.elementGraphManager.GetPointByID(_lPnt[0]).m_Pos;
+            Vector2 _b = levelController.elementGraphManager.GetPointByID(_lPnt[1]).m_Pos;
+            Vector2 _c = levelController.elementGraphManager.GetPointByID(_lPnt[2]).m_Pos;
+            float _ab = Vector2.Distance(_a, _b);
+            float _bc = Vector2.Distance(_b, _c);
+            float _ca = Vector2.Distance(_c, _a);
+            return Mathf.Abs(_ab - _bc) <= 1 || Mathf.Abs(_bc - _ca) <= 1 || Mathf.Abs(_ca - _ab) <= 1;
         }
 
         /// <summary>
