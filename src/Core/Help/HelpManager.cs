@@ -425,7 +425,7 @@ namespace TalreLin.Geometry.Core.Help
         /// </summary>
         static void PatchTestTutoDone()
         {
-            if (ScBase.m_ScBaseInst != null && ScBase.m_ScBaseInst is ScPlayLevel && (ScBase.m_ScBaseInst as ScPlayLevel).tutorialManager.currentTutorial != null)
+            if (ScBase.m_ScBaseInst != null && ScBase.m_ScBaseInst is ScPlayLevel && (ScBase.m_ScBaseInst as ScPlayLevel).tutorialManager != null && (ScBase.m_ScBaseInst as ScPlayLevel).tutorialManager.currentTutorial != null)
             {
                 (ScBase.m_ScBaseInst as ScPlayLevel).tutorialManager.currentTutorial.TestBravo();
             }
