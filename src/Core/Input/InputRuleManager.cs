@@ -344,18 +344,18 @@ namespace TalreLin.Geometry.Core.Input
             // found a usable second point.
             isElementValid = (feedColor == Color.green);
             skinLineFee.SetStateValid(isElementValid);
-            // A shape the level's tools do not name falls back to Segment. The match is a
-            // substring test on tool names, so "Line" also matches "HalfLine", and "Half" matches
-            // "HalfLine".
+            // A shape the level's tools do not name falls back to Segment. The match is an exact
+            // test on tool names, with "Half" looked up as "HalfLine".
             if (ActiveRulesContainsFeedBack(elementType.ToString()) == false)
                 elementType = ElementType.Segment;
         }
 
         private bool ActiveRulesContainsFeedBack(string _v)
         {
+            string tool = _v == "Half" ? "HalfLine" : _v;
             for (int i = 0; i < LevelController.instance.level.tools.Count; i++)
             {
-                if (LevelController.instance.level.tools[i].Contains(_v))
+                if (LevelController.instance.level.tools[i] == tool)
                 {
                     return true;
                 }
