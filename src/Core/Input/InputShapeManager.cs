@@ -162,14 +162,14 @@ namespace TalreLin.Geometry.Core.Input {
                         i--;
 
                     }
-                    if (ElementFunction.PointsAreAligned_LL(stonedPoints[stonedPoints.Count-2].m_Pos, stonedPoints[stonedPoints.Count-1].m_Pos, stonedPoints[0].m_Pos)) {
-                        ((SkinPntBase) stonedPoints[stonedPoints.Count-1].m_SkinBase).SetIsStoned(false);
-                        stonedPoints.RemoveAt(stonedPoints.Count - 1);
-                    }
-                    if (ElementFunction.PointsAreAligned_LL(stonedPoints[stonedPoints.Count-1].m_Pos, stonedPoints[0].m_Pos, stonedPoints[1].m_Pos)) {
-                        ((SkinPntBase) stonedPoints[0].m_SkinBase).SetIsStoned(false);
-                        stonedPoints.RemoveAt(0);
-                    }
+                }
+                if (stonedPoints.Count >= 3 && ElementFunction.PointsAreAligned_LL(stonedPoints[stonedPoints.Count-2].m_Pos, stonedPoints[stonedPoints.Count-1].m_Pos, stonedPoints[0].m_Pos)) {
+                    ((SkinPntBase) stonedPoints[stonedPoints.Count-1].m_SkinBase).SetIsStoned(false);
+                    stonedPoints.RemoveAt(stonedPoints.Count - 1);
+                }
+                if (stonedPoints.Count >= 3 && ElementFunction.PointsAreAligned_LL(stonedPoints[stonedPoints.Count-1].m_Pos, stonedPoints[0].m_Pos, stonedPoints[1].m_Pos)) {
+                    ((SkinPntBase) stonedPoints[0].m_SkinBase).SetIsStoned(false);
+                    stonedPoints.RemoveAt(0);
                 }
             }
         }
@@ -484,10 +484,10 @@ namespace TalreLin.Geometry.Core.Input {
                         k--;
                     }
                 }
-                if (ElementFunction.PointsAreAligned_LL(postmatic[postmatic.Count-2].m_Pos, postmatic[postmatic.Count-1].m_Pos, postmatic[0].m_Pos)) {
+                if (postmatic.Count >= 3 && ElementFunction.PointsAreAligned_LL(postmatic[postmatic.Count-2].m_Pos, postmatic[postmatic.Count-1].m_Pos, postmatic[0].m_Pos)) {
                     postmatic.RemoveAt(postmatic.Count - 1);
                 }
-                if (ElementFunction.PointsAreAligned_LL(postmatic[postmatic.Count-1].m_Pos, postmatic[0].m_Pos, postmatic[1].m_Pos)) {
+                if (postmatic.Count >= 3 && ElementFunction.PointsAreAligned_LL(postmatic[postmatic.Count-1].m_Pos, postmatic[0].m_Pos, postmatic[1].m_Pos)) {
                     postmatic.RemoveAt(0);
                 }
             }
