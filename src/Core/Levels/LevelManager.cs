@@ -45,14 +45,14 @@ namespace TalreLin.Geometry.Core.Levels {
             // The absolute Resources path is cut down to one relative to the Resources folder. For
             // example, dataPath + "/Resources/LD/Book" becomes "LD/Book".
             bookBank.Load(booksPath.Replace(Application.dataPath + "/Resources/", ""));
-            // The same index i selects both the book and chapterBank.chapters[i].
-            SetBookAndLoadChapters(bookBank.Books[i]);
-            currentChapter = chapterBank.chapters[i];
-
             //Generate Classic Book if Book is empty
             if (bookBank.Books.Count == 0) {
                 GenerateClassicBook();
             }
+
+            // The same index i selects both the book and chapterBank.chapters[i].
+            SetBookAndLoadChapters(bookBank.Books[i]);
+            currentChapter = chapterBank.chapters[i];
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace TalreLin.Geometry.Core.Levels {
                 levelFile += '/' + levelId;
                 return LevelBank.Instance.LoadAndStoreLevel(levelFile);
             }
-            return null;
+            return LevelBank.Instance.GetLevel(levelId);
         }
 
         public Level LoadLevelPto(string levelId) {
