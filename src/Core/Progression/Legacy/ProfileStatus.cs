@@ -113,7 +113,7 @@ namespace TalreLin.Geometry.Core.Progression.Legacy
         /// </summary>
         private void UnlockIfFullyOpen(Status status)
         {
-            if (IsLevelDesignFullyOpen() && status.IsLocked)
+            if (status != null && IsLevelDesignFullyOpen() && status.IsLocked)
             {
                 status.Unlock();
             }
