@@ -13,7 +13,7 @@ namespace TalreLin.Geometry.Core.Progression
     /// Owns the player's saved progression under StorageKey and the chapter and level currently
     /// being played. The first initialized instance becomes the static Instance.
     /// </summary>
-    public class ProgressionStatusManager : IInitializable
+    public class ProgressionStatusManager : IInitializable, IDisposable
     {
         public const string StorageKey = "progression";
         private readonly IFullDataStorage dataStorage;
