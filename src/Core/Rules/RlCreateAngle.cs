@@ -265,9 +265,9 @@ namespace TalreLin.Geometry.Core.Rules
 				ElementLineBase _Line1 = null;
 				ElementLineBase _Line2 = null;
 
-				// This default swipe on m_Seg1 is replaced when a quadrant matches; it is faded
-				// only through the matching branch.
-				ActionSwipeOnLine _swipeAct1 = new ActionSwipeOnLine(_angleSource.m_Pnt, _angleSource.m_Seg1, true);
+				// This default swipe on m_Seg1 is replaced when a quadrant matches; otherwise it
+				// stays faded.
+				ActionSwipeOnLine _swipeAct1 = new ActionSwipeOnLine(_angleSource.m_Pnt, _angleSource.m_Seg1, false);
 				
 				bool _stateCreateAngle = false;
 
