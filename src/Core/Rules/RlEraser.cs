@@ -47,6 +47,8 @@ namespace TalreLin.Geometry.Core.Rules
 			// removed from the graph right after.
 			if(_lEltB.Count>0)
 			{
+				_lEltB = new List<ElementBase>(_lEltB);
+
 				if(m_LEltClicked == null)
 					m_LEltClicked = new List<ElementBase>();
 
