@@ -55,6 +55,8 @@ namespace TalreLin.Geometry.Core.Rules
 				// angle, CreatedAngle is null.
 				ElementAngleBase DefaultAngle = new  ElementAngleRight(_shape.m_Middle, _rctSeg1, _rctSeg2, ElementBase.State.Contextible);
 				ElementAngleBase CreatedAngle = RlCreateAngle.AddAngleToGraphMgr(_graph, _pntRect, _rctSeg1, _rctSeg2, ElementBase.State.Contextible);
+				if(CreatedAngle == null)
+					return;
 
 				ActCbPropagateAngle ActPropa = new ActCbPropagateAngle(DefaultAngle, CreatedAngle);
 				
@@ -122,6 +124,8 @@ namespace TalreLin.Geometry.Core.Rules
 							DefaultAngle = new ElementAngleBase(_shape.m_Middle, (_list[iNxt]- _list[i]).normalized, (_list[iPrv] - _list[i]).normalized, ElementBase.State.Contextible);
 						
 						CreatedAngle = RlCreateAngle.AddAngleToGraphMgr(_graph, _list[i], (_list[iNxt]- _list[i]).normalized, (_list[iPrv] - _list[i]).normalized, ElementBase.State.Contextible);
+						if(CreatedAngle == null)
+							continue;
 									
 						ActCbPropagateAngle ActPropa = new ActCbPropagateAngle(DefaultAngle, CreatedAngle, false);
 						

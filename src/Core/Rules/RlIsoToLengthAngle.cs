@@ -186,6 +186,10 @@ namespace TalreLin.Geometry.Core.Rules
                 // The new angle sits at the missing vertex, between its next and previous
                 // neighbours.
                 elementAngleBase = RlCreateAngle.AddAngleToGraphMgr(_graph, _SelectedTri.m_LPnt[num2], (_SelectedTri.m_LPnt[index4] - _SelectedTri.m_LPnt[num2]).normalized, (_SelectedTri.m_LPnt[index3] - _SelectedTri.m_LPnt[num2]).normalized, TalreLin.Geometry.Core.Elements.ElementBase.State.Contextible);
+                if (elementAngleBase == null)
+                {
+                    return;
+                }
                 ActCbPropagateAngle ActPropa = new ActCbPropagateAngle(elementAngleBase2, elementAngleBase, true);
                 ActionParallel actionParallel = new ActionParallel();
                 ActionThunder ActThund = new ActionThunder(_SelectedTri.GetFaceRct().center, _SelectedTri.GetFaceRct().center, 0.7f);
