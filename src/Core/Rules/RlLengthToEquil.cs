@@ -77,7 +77,7 @@ namespace TalreLin.Geometry.Core.Rules
                         return;
                     }
                     ElementLength elementLength2 = TalreLin.Geometry.Core.Levels.LevelController.GetEltLengthMgr().FindSegmentLength(elementLineSegment2);
-                    if (elementLength2 == null)
+                    if (elementLength2 == null || !this.IsValidLength(elementLength2))
                     {
                         return;
                     }
@@ -101,7 +101,7 @@ namespace TalreLin.Geometry.Core.Rules
                     if (elementLineSegment3 != null)
                     {
                         ElementLength elementLength3 = TalreLin.Geometry.Core.Levels.LevelController.GetEltLengthMgr().FindSegmentLength(elementLineSegment3);
-                        if (elementLength3 != null)
+                        if (elementLength3 != null && this.IsValidLength(elementLength3))
                         {
                             this.elementLen3 = elementLength3;
                             this.elementLen3.m_IsSelected = true;
@@ -115,7 +115,7 @@ namespace TalreLin.Geometry.Core.Rules
 
         /// <summary>
         /// It checks equal lengths, distinct segments and shared endpoints for the current step;
-        /// UpdateMouse never calls it, so picks are not validated.
+        /// UpdateMouse calls it for the second and third picks.
         /// </summary>
         private bool IsValidLength(ElementLength _Length)
         {
