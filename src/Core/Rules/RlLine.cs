@@ -30,8 +30,11 @@ namespace TalreLin.Geometry.Core.Rules
                 }
                 // The clicked list is rebuilt from the arguments, so calls from outside the mouse
                 // flow also leave it in step.
-                this.m_LEltClicked.Clear();
-                this.m_LEltClicked.AddRange(_lEltB);
+                if (!object.ReferenceEquals(this.m_LEltClicked, _lEltB))
+                {
+                    this.m_LEltClicked.Clear();
+                    this.m_LEltClicked.AddRange(_lEltB);
+                }
                 ElementPoint elementPoint = (ElementPoint)_lEltB[0];
                 ElementPoint elementPoint2 = (ElementPoint)_lEltB[1];
                 ElementLine element = new ElementLine(elementPoint.m_Pos, elementPoint2.m_Pos, TalreLin.Geometry.Core.Elements.ElementBase.State.Constructed);

@@ -197,8 +197,11 @@ namespace TalreLin.Geometry.Core.Rules
                 // The list is rebuilt from the arguments, so an outside call can run the rule
                 // without going through the clicks.
                 if (this.m_LEltClicked == null) this.m_LEltClicked = new List<ElementBase>();
-                this.m_LEltClicked.Clear();
-                this.m_LEltClicked.AddRange(_lEltB);
+                if (this.m_LEltClicked != _lEltB)
+                {
+                    this.m_LEltClicked.Clear();
+                    this.m_LEltClicked.AddRange(_lEltB);
+                }
 
                 ElementPoint ElementPointCenter = (ElementPoint)_lEltB[0];
                 ElementPoint ElementPointRadius = (ElementPoint)_lEltB[1];
