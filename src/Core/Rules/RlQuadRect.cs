@@ -146,8 +146,9 @@ namespace TalreLin.Geometry.Core.Rules
                 ElementLineSegment elementLine4 = new ElementLineSegment(this.m_P4, this.m_P1, ElementBase.State.Constructed);
                 elementLine4.m_DrawElt = false;
                 _graph.AddElt(elementLine4, 0);
-                // Only P4 is added as a new point; P1 and P2 already exist on the board and P3 was
-                // added to the clicked list.
+                // P3 and P4 are added as new points; P1 and P2 already exist on the board.
+                ElementPoint elementPoint5 = new ElementPoint(this.m_P3, ElementBase.State.Constructed);
+                _graph.AddElt(elementPoint5, 0);
                 ElementPoint elementPoint4 = new ElementPoint(this.m_P4, ElementBase.State.Constructed);
                 _graph.AddElt(elementPoint4, 0);
 
