@@ -25,8 +25,11 @@ namespace TalreLin.Geometry.Core.Rules
 				}
 				// The clicked list is refilled with the arguments so that later drawing reads the
 				// same points this rule used.
-				m_LEltClicked.Clear();
-				m_LEltClicked.AddRange(_lEltB);
+				if (m_LEltClicked != _lEltB)
+				{
+					m_LEltClicked.Clear();
+					m_LEltClicked.AddRange(_lEltB);
+				}
 				TalreLin.Geometry.Core.Elements.ElementPoint elementPoint = (TalreLin.Geometry.Core.Elements.ElementPoint)_lEltB[0];
 				TalreLin.Geometry.Core.Elements.ElementPoint elementPoint2 = (TalreLin.Geometry.Core.Elements.ElementPoint)_lEltB[1];
 				// The half-line starts at the first clicked point and passes through the second,
@@ -65,8 +68,11 @@ namespace TalreLin.Geometry.Core.Rules
 				{
 					m_LEltClicked = new List<TalreLin.Geometry.Core.Elements.ElementBase>();
 				}
-				m_LEltClicked.Clear();
-				m_LEltClicked.AddRange(_lEltB);
+				if (m_LEltClicked != _lEltB)
+				{
+					m_LEltClicked.Clear();
+					m_LEltClicked.AddRange(_lEltB);
+				}
 				TalreLin.Geometry.Core.Elements.ElementPoint elementPoint = (TalreLin.Geometry.Core.Elements.ElementPoint)_lEltB[0];
 				TalreLin.Geometry.Core.Elements.ElementPoint elementPoint2 = (TalreLin.Geometry.Core.Elements.ElementPoint)_lEltB[1];
 				Vector2 lineStart = default(Vector2);
@@ -435,8 +441,11 @@ namespace TalreLin.Geometry.Core.Rules
 				{
 					m_LEltClicked = new List<TalreLin.Geometry.Core.Elements.ElementBase>();
 				}
-				m_LEltClicked.Clear();
-				m_LEltClicked.AddRange(_lEltB);
+				if (m_LEltClicked != _lEltB)
+				{
+					m_LEltClicked.Clear();
+					m_LEltClicked.AddRange(_lEltB);
+				}
 				TalreLin.Geometry.Core.Elements.ElementPoint elementPoint = (TalreLin.Geometry.Core.Elements.ElementPoint)_lEltB[0];
 				TalreLin.Geometry.Core.Elements.ElementPoint elementPoint2 = (TalreLin.Geometry.Core.Elements.ElementPoint)_lEltB[1];
 				TalreLin.Geometry.Core.Elements.ElementLineSegment eltA = new TalreLin.Geometry.Core.Elements.ElementLineSegment(elementPoint.m_Pos, elementPoint2.m_Pos, TalreLin.Geometry.Core.Elements.ElementBase.State.Constructed);
