@@ -76,10 +76,12 @@ namespace TalreLin.Geometry.Core.Tutorials
                     }
                 }
             }
-            // m_Angle1 is dereferenced here without a check, so this line needs the loop above to
-            // have found a matching pair. Scaling the second side by 100 gives the lookup a far
-            // point along that side of the angle.
-            this.m_Line = LevelController.instance.elementGraphManager.GetCargoLineFromPntDirection(this.m_Angle1.m_Pnt, this.m_Angle1.m_Seg2 * 100f);
+            // m_Angle1 is only dereferenced when the loop above found a matching pair. Scaling the
+            // second side by 100 gives the lookup a far point along that side of the angle.
+            if (this.m_Angle1 != null)
+            {
+                this.m_Line = LevelController.instance.elementGraphManager.GetCargoLineFromPntDirection(this.m_Angle1.m_Pnt, this.m_Angle1.m_Seg2 * 100f);
+            }
         }
 
         protected void CancelActionContext()
