@@ -401,12 +401,10 @@ namespace TalreLin.Geometry.Debugging
             {
                 Debug.LogWarning("invalid command " + key);
             }
-#if !PROD_VERSION
             if (m_HideConsoleOnDecode)
             {
                 HideConsoleAndGoToMain();
             }
-#endif
             
         }
         /// <summary>
