@@ -96,7 +96,9 @@ namespace TalreLin.Geometry.Display.Buttons
 		{
 			if (ButtonExists(_name))
 			{
-				buttonsToRemove.Add(GetButton(_name));
+				Button bt = GetButton(_name);
+				buttonsToAdd.Remove(bt);
+				buttonsToRemove.Add(bt);
 				return true;
 			}
 			return false;
