@@ -385,7 +385,7 @@ namespace TalreLin.Geometry.Display.Buttons
 
         public void DestroyButtonList()
         {
-            for (int i = 0; i < m_LButton.Count; i++)
+            for (int i = m_LButton.Count - 1; i >= 0; i--)
             {
                 ((m_LButton[i]) as Button).DestroyBt();
             }
