@@ -186,10 +186,10 @@ namespace TalreLin.Geometry.Display.Buttons
         /// <returns></returns>
         private int ComputeInt()
         {
-            // Mapping uses (max + min) * fraction, not min + (max - min) * fraction, so it matches
-            // the range only when min is 0. Example: min 0, max 10 and fraction 0.45 give 5 after
-            // rounding. Parse throws if T's text is not an integer.
-            return Mathf.RoundToInt((int.Parse(m_MaxValue.ToString()) + int.Parse(m_MinValue.ToString())) * m_Value);
+            // Mapping uses min + (max - min) * fraction. Example: min 0, max 10 and fraction 0.45
+            // give 5 after rounding. Parse throws if T's text is not an integer.
+            int l_min = int.Parse(m_MinValue.ToString());
+            return l_min + Mathf.RoundToInt((int.Parse(m_MaxValue.ToString()) - l_min) * m_Value);
         }
         /// <summary>
         /// Méthode qui calcul la valeur actuelle du float
@@ -197,7 +197,8 @@ namespace TalreLin.Geometry.Display.Buttons
         /// <returns></returns>
         private float ComputeFloat()
         {
-            return ((float.Parse(m_MaxValue.ToString()) + float.Parse(m_MinValue.ToString())) *m_Value);
+            float l_min = float.Parse(m_MinValue.ToString());
+            return l_min + (float.Parse(m_MaxValue.ToString()) - l_min) * m_Value;
         }
 
         /// <summary>
@@ -246,12 +247,12 @@ namespace TalreLin.Geometry.Display.Buttons
                 case "System.Int16":
                 case "System.Int32":
                 case "System.Int64":
-                    m_BtValue.SetValue(Encode(ComputeInt()));
+                    m_BtValue.SetValue(Encode(System.Convert.ChangeType(ComputeInt(), typeof(T))));
                     break;
                 case "System.Double":
                 case "System.Float":
                 case "System.Single":
-                    m_BtValue.SetValue(Encode(ComputeFloat()));
+                    m_BtValue.SetValue(Encode(System.Convert.ChangeType(ComputeFloat(), typeof(T))));
                     break;
                 case "Enum":
                     m_BtValue.SetValue(Encode(ComputeEnum()));
