@@ -68,8 +68,8 @@ namespace TalreLin.Geometry.Display.Buttons
             GUI.DrawTexture(GUIUtility.AdaptToScreenR(l_rTexture, false), texture);
             l_rTexture.width = GetRect().width - l_rTexture.width;
             l_rTexture.x = GetRect().xMax - l_rTexture.width;
-            // The label shows the generated name, not m_Info.
-            FontManager.Instance.GUILabel(GUIUtility.AdaptToScreenR(l_rTexture.ZoomRect(0.8f), false), name, 0, TextAnchor.MiddleCenter, false, true);
+            // The label shows m_Info.
+            FontManager.Instance.GUILabel(GUIUtility.AdaptToScreenR(l_rTexture.ZoomRect(0.8f), false), m_Info, 0, TextAnchor.MiddleCenter, false, true);
 
         }
     }
