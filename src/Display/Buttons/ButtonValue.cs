@@ -93,14 +93,13 @@ namespace TalreLin.Geometry.Display.Buttons
                         {
                             m_Increment -= m_step * m_speed;
                             // "N0" rounds to a whole number, but it also inserts group separators,
-                            // so from 1000 upward int.Parse of the string throws with the default
-                            // number style.
-                            m_Value = Encode(int.Parse(m_Increment.ToString("N0")));
+                            // so the string is parsed with the Number style that accepts them.
+                            m_Value = Encode(Convert.ChangeType(int.Parse(m_Increment.ToString("N0"), System.Globalization.NumberStyles.Number), typeof(T)));
                         }
                         else if (UnityEngine.Input.mousePosition.x > this.guiRect.ScreenRect.x + this.guiRect.ScreenRect.width / 2)
                         {
                             m_Increment += m_step * m_speed;
-                            m_Value = Encode(int.Parse(m_Increment.ToString("N0")));
+                            m_Value = Encode(Convert.ChangeType(int.Parse(m_Increment.ToString("N0"), System.Globalization.NumberStyles.Number), typeof(T)));
                         }
                         // The release test covers the whole standard screen, so letting go outside
                         // the button still ends the drag.
@@ -128,12 +127,12 @@ namespace TalreLin.Geometry.Display.Buttons
                             m_Increment -= m_step * m_speed;
                             // Rounds to three decimals; "N3" group separators make float.Parse
                             // throw from 1000 upward.
-                            m_Value = Encode(float.Parse(m_Increment.ToString("N3")));
+                            m_Value = Encode(Convert.ChangeType(float.Parse(m_Increment.ToString("N3")), typeof(T)));
                         }
                         else if (UnityEngine.Input.mousePosition.x > this.guiRect.ScreenRect.x + this.guiRect.ScreenRect.width / 2)
                         {
                             m_Increment += m_step * m_speed;
-                            m_Value = Encode(float.Parse(m_Increment.ToString("N3")));
+                            m_Value = Encode(Convert.ChangeType(float.Parse(m_Increment.ToString("N3")), typeof(T)));
                         }
                         if (MouseFinger.TestButtonUp(GUIUtility.AdaptToScreenR(ScreenManager.ScreenStandard, false), true))
                         {
@@ -280,8 +279,8 @@ namespace TalreLin.Geometry.Display.Buttons
                         // stays; the field then shows it again on the next frame.
                         if (m_WriteEnabled && int.TryParse(result, out r))
                         {
-                            // r is an int, so with Int16 or Int64 as T the cast in Encode throws.
-                            m_Value = Encode(r);
+                            // r is an int, so it is converted to T before the cast in Encode.
+                            m_Value = Encode(Convert.ChangeType(r, typeof(T)));
                         }
                         break;
                     case "System.Boolean":
@@ -301,8 +300,8 @@ namespace TalreLin.Geometry.Display.Buttons
                         }
                         if (m_WriteEnabled && float.TryParse(result, out f))
                         {
-                            // f is a float, so with Double as T the cast in Encode throws.
-                            m_Value = Encode(f);
+                            // f is a float, so it is converted to T before the cast in Encode.
+                            m_Value = Encode(Convert.ChangeType(f, typeof(T)));
                         }
 
                         break;
