@@ -25,7 +25,7 @@ namespace TalreLin.Geometry.Display
 				var x = Mathf.Clamp(m_ViewportPosition.x, safeAreaMarginX, Screen.safeArea.xMax / Screen.width);
 				// Clamps the distance from the top edge into the safe area's vertical range, then
 				// converts it back to viewport y.
-				var y = 1f - Mathf.Clamp(1f - m_ViewportPosition.y, Screen.safeArea.yMin / Screen.height, Screen.safeArea.yMax / Screen.height);
+				var y = 1f - Mathf.Clamp(1f - m_ViewportPosition.y, 1f - Screen.safeArea.yMax / Screen.height, 1f - Screen.safeArea.yMin / Screen.height);
 				m_ViewportPosition = new Vector3(x, y, m_ViewportPosition.z);
 			}
 		}
