@@ -838,19 +838,19 @@ namespace TalreLin.Geometry.Input
 						BugFix.ReportOnce ("ZoomNRE m_MouseMulti.m_LTouch.Count issue", "m_MouseMulti.m_LTouch has less than 2 elements");
 						error = true;
 					}
-					if (mouseMultiTouch.m_LTouch [0] == null) {
+					if (!error && mouseMultiTouch.m_LTouch [0] == null) {
 						BugFix.ReportOnce ("ZoomNRE m_MouseMulti.m_LTouch[0] null", "m_MouseMulti.m_LTouch[0] is null");
 						error = true;
 					}
-					if (mouseMultiTouch.m_LTouch [1] == null) {
+					if (!error && mouseMultiTouch.m_LTouch [1] == null) {
 						BugFix.ReportOnce ("ZoomNRE m_MouseMulti.m_LTouch[1] null", "m_MouseMulti.m_LTouch[1] is null");
 						error = true;
 					}
-					if (mouseMultiTouch.m_LTouch [0].m_CurrentEvt == null) {
+					if (!error && mouseMultiTouch.m_LTouch [0].m_CurrentEvt == null) {
 						BugFix.ReportOnce ("ZoomNRE m_MouseMulti.m_LTouch[0].m_CurrentEvt null", "m_MouseMulti.m_LTouch[0].m_CurrentEvt is null");
 						error = true;
 					}
-					if (mouseMultiTouch.m_LTouch [1].m_CurrentEvt == null) {
+					if (!error && mouseMultiTouch.m_LTouch [1].m_CurrentEvt == null) {
 						BugFix.ReportOnce ("ZoomNRE m_MouseMulti.m_LTouch[1].m_CurrentEvt null", "m_MouseMulti.m_LTouch[1].m_CurrentEvt is null");
 						error = true;
 					}
