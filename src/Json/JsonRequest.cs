@@ -121,6 +121,10 @@ namespace TalreLin.Geometry.Json
                         _LData.Add((T)_LTData[i]);
                     break;
                 case "System.Double":
+                    List<double> _LDouble = new List<double>();
+                    for (int i = 0; i < _LTData.Count; i++)
+                        _LDouble.Add(double.Parse(_LTData[i].ToString()));
+                    return _LDouble as List<T>;
                 case "System.Float":
                 case "System.Single":
                     List<float> _LFloat = new List<float>();
