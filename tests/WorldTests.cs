@@ -96,7 +96,7 @@ namespace Tests
             Assert.Equal("ScMenuLevel", Play.Scene);
             Assert.Contains("x 20", Play.Texts);
             Assert.Contains("x 25", Play.Texts);
-            Assert.Equal(2, Runtime.Draws.Count(d => d.texture == "StarOk" && d.rect.width > 0));
+            Assert.Equal(4, Runtime.Draws.Count(d => d.texture == "StarOk" && d.rect.width > 0));
             Assert.Single(Runtime.Draws, d => d.texture == "cadenas");
 
             Script.Run(MenuLevel3, "wait 5");

@@ -385,9 +385,9 @@ namespace TalreLin.Geometry.Menus.Levels
                 var r = GetRect();
                 // Width of the three stars side by side, used to center the row under the button.
                 float globalStarSizeX = starRects.Count * offTexture.width * ButtonAspectRatio;
-                // Only the first star rect is placed; the other two keep their zero rects when
-                // drawn below.
-                for (int i = 0; i < 1; i++)
+                // Each star rect is placed side by side under the button before being drawn
+                // below.
+                for (int i = 0; i < starRects.Count; i++)
                 {
                     var starRect = starRects[i];
                     starRect.x = r.center.x - globalStarSizeX / 2 + i * offTexture.width * ButtonAspectRatio;
