@@ -335,6 +335,8 @@ namespace TalreLin.Geometry.Menus
                 Debug.LogWarning(string.Format("Trying to load _LevelName {0} while leaving scene", _LevelName));
             }
 
+            m_StartLeavingScene = true;
+
             if (_DoFading == true)
             {
                 StartFadeLevel(_LevelName);
