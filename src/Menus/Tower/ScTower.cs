@@ -111,9 +111,9 @@ namespace TalreLin.Geometry.Menus.Tower
         {
             MouseController.m_ZoomControl = false;
             MouseController.m_MoveControl = false;
-            // InitScene reads m_DoorStageRect, so this must run before it. InternalStart keeps
-            // that order by calling InitMode(Start) only after InitScene returns, which means
-            // InitScene still sees the zero rect here.
+            // InitScene reads m_DoorStageRect, so it sets the rect the same way before reading it.
+            // InternalStart calls InitMode(Start) only after InitScene returns, and this then
+            // reuses the already loaded texture.
             LoadTexture(ref m_DoorStageTex, "Images/ChapterContent/9");
             m_DoorStageRect = new Rect(512f - m_DoorStageTex.width / 2f,
                 384f - m_DoorStageTex.height / 2f, m_DoorStageTex.width, m_DoorStageTex.height);
@@ -167,6 +167,9 @@ namespace TalreLin.Geometry.Menus.Tower
             m_APos[7] = new Vector2(17, 4223 + 16);
             m_APos[8] = new Vector2(36, 4979 + 16);
 
+            LoadTexture(ref m_DoorStageTex, "Images/ChapterContent/9");
+            m_DoorStageRect = new Rect(512f - m_DoorStageTex.width / 2f,
+                384f - m_DoorStageTex.height / 2f, m_DoorStageTex.width, m_DoorStageTex.height);
             Vector2 v2 = m_DoorStageRect.GetPosition();
             float endTowerY = 0;
 
