@@ -172,6 +172,11 @@ namespace TalreLin.Geometry.Menus.World
 					levelsss = allG[index];
 				}
 			}
+			if(levelsss.m_State == LvState.Closed )
+			{
+				ScBase.PlayLockedSound();
+				return;
+			}
 			
 			
 			levelsss.Click();			
