@@ -49,6 +49,12 @@ namespace TalreLin.Geometry.Menus.World.Cinematic
 				// With no video, the window wait is 0 s, so the window appears as soon as the
 				// parallel block starts.
 				m_VideoDuration = 0f;
+				ActionDelegate aD = new ActionDelegate();
+				aD.StartActionEvent += delegate
+				{
+					base.Init();
+				};
+				m_ActionSerie.AddAction(aD);
 				Movie.SetActive(false);
 				GetComponent<AudioSource>().enabled = false;
 			}
