@@ -52,8 +52,7 @@ namespace TalreLin.Geometry.Menus.World
 			ActionInterpolate ActintG = new ActionInterpolate(InterpolationUtility.Equations.Linear,-3,17,1.2f);
 			ActintG.updateValueCallback += () => SetGoYLocalPos(m_PillierGauche,ActintG.GetValue());
 			
-			// The centre interpolation is built but never added, so the centre pillar keeps its
-			// start height.
+			// The centre pillar rises alongside the others.
 			ActionInterpolate ActintC = new ActionInterpolate(InterpolationUtility.Equations.Linear,3,13,0.50f);
 			ActintC.updateValueCallback += () => SetGoYLocalPos(m_PillierCentre,ActintC.GetValue());
 			
@@ -65,6 +64,7 @@ namespace TalreLin.Geometry.Menus.World
 			ActionSerie ActD = new ActionSerie();
 			
 			ActP.AddAction(ActintG);
+			ActP.AddAction(ActintC);
 			ActP.AddAction(ActintD);
 			
 			// Runs after the parallel part, so m_RockReady turns true only once the slowest
@@ -100,6 +100,7 @@ namespace TalreLin.Geometry.Menus.World
 			ActionPlaySound ActSoundE = new ActionPlaySound("Sounds/Sound_EarthQuake");
 
 			ActP.AddAction(ActintG);
+			ActP.AddAction(ActintC);
 			ActP.AddAction(ActintD);
 			
 			ActionDelegate ActStart = new ActionDelegate();
