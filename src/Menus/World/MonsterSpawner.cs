@@ -54,7 +54,8 @@ namespace TalreLin.Geometry.Menus.World
 						Spawn(pos);
 					}
 				}
-				gameObject.GetComponent<LineRenderer>().enabled = false;
+				if (gameObject.GetComponent<LineRenderer>() != null)
+					gameObject.GetComponent<LineRenderer>().enabled = false;
 			}
 		}
 
@@ -81,7 +82,8 @@ namespace TalreLin.Geometry.Menus.World
                     go.GetComponent<MonsterEyes>().isDoingLeftRight = true;
                 }
                 // Line start is the top of the drop, matching the GoesDown start point.
-                gameObject.GetComponent<LineRenderer>().SetPosition(0, (transform.position + go.UpPos + new Vector3(0, 0, -10)));
+                if (gameObject.GetComponent<LineRenderer>() != null)
+                    gameObject.GetComponent<LineRenderer>().SetPosition(0, (transform.position + go.UpPos + new Vector3(0, 0, -10)));
             }
             else
             {
