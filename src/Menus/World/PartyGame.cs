@@ -383,6 +383,8 @@ namespace TalreLin.Geometry.Menus.World
             m_Laser.SetActive(true);
             Point = 0;
             m_LEyeSpawner.Clear();
+            m_LPatatoesSpawner.Clear();
+            m_AfficionadosAppeared = false;
             m_Timestart = Time.time;
 
             if (m_ChapterToActive == 7)
