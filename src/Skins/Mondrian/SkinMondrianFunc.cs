@@ -23,9 +23,9 @@ namespace TalreLin.Geometry.Skins.Mondrian
 				return Color.white;
 			case ElementBase.State.TargetComplete:
 				// Channels are given as 0–255 and divided by 255, so 134 becomes about 0.53.
-				return new Color( 134f/255f,  193/255f ,   20/255f);
+				return new Color( 134f/255f,  193f/255f ,   20f/255f);
 			case ElementBase.State.Constructed:
-				return new Color( 60f/255f,  155/255f ,   235/255f);
+				return new Color( 60f/255f,  155f/255f ,   235f/255f);
 			default:
 				return Color.cyan;
 			}
