@@ -80,8 +80,8 @@ public class GUITextReplacement : GUIElementReplacement
     public override bool HitTest(Vector3 v)
     {
         Bounds bounds;
-        Vector3 min = rect.min;
-        Vector3 max = rect.max;
+        Vector3 min = new Vector3(rect.xMin, Screen.height - rect.yMax, 0);
+        Vector3 max = new Vector3(rect.xMax, Screen.height - rect.yMin, 0);
         // Bounds are flat at z 0, so only points whose z is 0 can be inside.
         min.z = 0;
         max.z = 0;
