@@ -54,7 +54,7 @@ public class GUITextureReplacement : GUIElementReplacement
     void Update()
     {
         // Checked every frame so a texture assigned later reaches the material.
-        if (meshMaterial.mainTexture != texture)
+        if (meshMaterial != null && meshMaterial.mainTexture != texture)
         {
             meshMaterial.mainTexture = texture;
         }
@@ -62,11 +62,19 @@ public class GUITextureReplacement : GUIElementReplacement
 
     void LateUpdate()
     {
-        if (transform.hasChanged)
+        if (updater != null && transform.hasChanged)
         {
             updater.UpdatePos();
             UpdateRenderingOrder();
         }
+    }
+
+    void OnDestroy()
+    {
+        if (meshObject != null)
+            Destroy(meshObject);
+        if (meshMaterial != null)
+            Destroy(meshMaterial);
     }
 
     Camera FindCameraRenderingThisObject()
