@@ -202,9 +202,9 @@ public static class GeometryUtility
 		// steps.
 		float lng = Mathf.Ceil(V01.magnitude/_LengthBetweenPoints);
 		
-		for (int i=0 ; i<lng ; i++) 
+		for (int i=1 ; i<=lng ; i++) 
 		{						
-			// i starts at 0, so P0 appears twice in the output (added above and at t=0).
+			// i runs from 1 to lng, so P0 and P1 are only added once each (above and below).
 			float	t	=	i/(lng+1);
 
 			float	w	=	m0*t*t*t + m1*t*t + m2*t;
@@ -382,7 +382,7 @@ public static class GeometryUtility
 		Vector2	RefVect		=	_Lv[_indexS]*2 - Vector2.zero - _Lv[_indexS];
 		float	refAngle	=	-1;								
 			
-		for (int i=1; i<_indexE-1; i++) 
+		for (int i=_indexS+1; i<_indexE; i++) 
 		{		
 			givenVect	=	_Lv[i] - _Lv[_indexS];			
 			
@@ -461,9 +461,8 @@ public static class GeometryUtility
 	public static	Vector2	GetAverage(List<Vector2>	_lPnt, int	_indexS, int	_indexE) 
 	{
 		Vector2	pOut	=	Vector2.zero;
-		// Cpt starts at 1, so the sum is divided by count+1: averaging (2,0) and (4,0) gives
-		// (2,0), not (3,0). An empty list would index -1.
-		int		Cpt	=	1;
+		// Cpt counts the summed points; an empty range returns zero. An empty list would index -1.
+		int		Cpt	=	0;
 		
 		for (int i=Mathf.Min(Mathf.Max(0, _indexS), _lPnt.Count-1); i<_lPnt.Count && i<=_indexE; i++) 
 		{		
@@ -471,19 +470,16 @@ public static class GeometryUtility
 			Cpt++;
 		}		
 		
-		return pOut/Cpt;
+		return Cpt > 0 ? pOut/Cpt : pOut;
 	}
 	
 	public	static	float	GetTriSurface(Vector2	_P1, Vector2	_P2, Vector2	_P3)
 	{
 		float	dist	=	0;
 		
-		Vector2	proj	=	ElementFunction.PntProjectedOnSegment(_P1, _P2, _P3);
-		dist = Vector2.Distance(_P1, proj);
-		// Half base times height, where the height is the distance from _P1 to its projection on
-		// segment P2P3; for an obtuse angle at P2 or P3 the projection may be clamped to an
-		// endpoint.
-		return (Vector2.Distance(_P2, _P3) * dist/2);
+		dist = Mathf.Abs(VectorProduct(_P2 - _P1, _P3 - _P1));
+		// Half the magnitude of the cross product of the two edges from _P1.
+		return (dist/2);
 	}
 	
 	//Rayon = 2 Sfond / P --- Centre = Intersection( M1M3, M2Q)
