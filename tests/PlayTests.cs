@@ -80,7 +80,8 @@ namespace Tests
             Assert.Equal(LevelController.State.Won, State);
             Assert.Contains("Level complete", Play.Texts);
 
-            Script.Run(Next, "wait 60");
+            // Next tapped twice before the level changes: the next level, not the one after it.
+            Script.Run(Next, Next, "wait 60");
             Assert.Equal("L2", LevelController.instance.level.name);
             Script.Run(Play.Circle);
             Assert.Equal(LevelController.State.Won, State);
