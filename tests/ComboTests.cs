@@ -9,6 +9,7 @@ using TalreLin.Geometry.Core.Levels;
 using TalreLin.Geometry.Menus;
 using TalreLin.Geometry.Menus.Play;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 using static TalreLin.Geometry.Core.Combos.ComboGoalManager;
 
@@ -104,7 +105,10 @@ namespace Tests
             Assert.Equal(GoalState.Open, Goal(ComboType.TriEquil).m_State);
             Assert.Equal(LevelController.State.Started, Level.state);
 
-            Script.Run(Angles);
+            // A tapped angle flashes a lightning beam from the triangle to it.
+            Script.Run(Angles.Take(2).ToArray());
+            Assert.Contains(Runtime.Draws, d => d.texture == "lightning5");
+            Script.Run(Angles.Skip(2).ToArray());
             Until(() => Level.state == LevelController.State.Won);
             Assert.IsType<ElementShapeTriEquil>(Assert.Single(Shapes));
             Assert.Equal(GoalState.Won, Goal(ComboType.TriEquil).m_State);
