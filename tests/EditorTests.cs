@@ -197,6 +197,25 @@ namespace Tests
         }
 
         [Fact]
+        public void TriedWithTheHalfLineToolAloneAStrokeThroughBothPointsDrawsNoFullLine()
+        {
+            Play.Start();
+            OpenFromDevMenu("click 150 290");
+            // Two points made starters, the HalfLine tool alone switched on, tried.
+            Script.Run("click 949 613", "click 949 613", "click 400 400", "click 600 400", "wait 5",
+                       "click 65 307", "click 65 367", "click 455 367", "click 65 307",
+                       "click 65 307", "click 65 337", "click 65 307", "click 323 38", "click 323 158", "click 323 38",
+                       "click 1000 645", "wait 10");
+            Assert.Equal(new List<string> { "HalfLine" }, Controller.level.tools);
+            // From beyond one point to beyond the other: a full line, which the level does not offer.
+            Script.Run("drag 300 400 700 400 20", "wait 30");
+            Assert.Empty(Controller.elementGraphManager.GetLSubEltFromCargo());
+            // From the first point to beyond the second: the half line.
+            Script.Run("drag 400 400 700 400 20", "wait 30");
+            Assert.Equal(1, ((ElementCargoLine)Controller.elementGraphManager.GetLCargo().Single()).GetNbHalfLine());
+        }
+
+        [Fact]
         public void SavingOverALevelAsksFirst()
         {
             Play.Start();
