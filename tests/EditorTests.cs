@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Host;
 using TalreLin.Geometry.Core.Elements;
+using TalreLin.Geometry.Core.Elements.Shapes;
 using TalreLin.Geometry.Core.Levels;
 using UnityEngine;
 using Xunit;
@@ -213,6 +214,21 @@ namespace Tests
             // From the first point to beyond the second: the half line.
             Script.Run("drag 400 400 700 400 20", "wait 30");
             Assert.Equal(1, ((ElementCargoLine)Controller.elementGraphManager.GetLCargo().Single()).GetNbHalfLine());
+        }
+
+        [Fact]
+        public void LengthToEquilTakesNoSegmentTwice()
+        {
+            Play.Start();
+            OpenFromDevMenu("click 150 290");
+            DrawSegment();
+            // The rules menu's length tools: Create Length on the segment, then Length To Equil (on the
+            // category's second page) with the segment tapped three times: no triangle is made of it.
+            Script.Run("click 65 307", "click 65 397", "click 195 397", "click 195 457", "wait 20", "click 500 400", "wait 20");
+            Assert.Single(LevelController.GetEltLengthMgr().m_LEltLength);
+            Script.Run("click 195 397", "click 195 577", "click 195 547", "wait 20",
+                       "click 500 400", "wait 10", "click 500 400", "wait 10", "click 500 400", "wait 30");
+            Assert.Empty(Controller.elementGraphManager.GetElementFromType<ElementShapeBase>());
         }
 
         [Fact]
