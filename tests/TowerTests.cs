@@ -89,11 +89,16 @@ namespace Tests
             Assert.True(Game.Run(() => PartyGame.isRunning, 600));
             Assert.Equal(5, PartyGame.Instance.m_ChapterToActive);
             Assert.Equal(11f, PartyGame.Instance.gauge.m_ActualPointValue);
+            // The three pillars rise, the centre one too.
+            Transform centre = GameObject.Find("PillierCentre").transform;
+            Assert.True(Game.Run(() => PartyGame.Instance.m_Pillier.m_RockReady, 300));
+            Assert.Equal(13f, centre.localPosition.y);
 
             PlayParty();
             Assert.Equal(5, ProgressionStatusManager.Instance.Status.LastChapterPlayed);
             // The pillars go down, then the next floor's level pops in, open.
             Assert.True(Game.Run(() => UnityEngine.Object.FindObjectsOfType<BT_Level>().Any(b => b.m_LvlStat.id == "T6"), 600));
+            Assert.Equal(3f, centre.localPosition.y);
             Assert.False(PartyGame.isRunning);
             Assert.Equal(BT_Level.LvState.Open, Play.Button("T6").m_State);
         }
