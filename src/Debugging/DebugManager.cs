@@ -10,7 +10,7 @@ using TalreLin.Geometry.Utilities;
 using TalreLin.LegacyGUIElements;
 using TalreLin.Geometry.Core.Display;
 using TalreLin.Geometry.Core.Elements.Characters;
-using SimpleQueue = System.Collections.Queue;
+using System.Collections;
 
 namespace TalreLin.Geometry.Debugging
 {
@@ -49,13 +49,13 @@ namespace TalreLin.Geometry.Debugging
 
         public static ShowDebugStatus m_ShowDebug = ShowDebugStatus.Nothing;
 
-        private static readonly SimpleQueue m_LastMouseEvents = new SimpleQueue();
-        private static readonly SimpleQueue m_LastMouseAfterFirstUpEvents = new SimpleQueue();
+        private static readonly Queue m_LastMouseEvents = new Queue();
+        private static readonly Queue m_LastMouseAfterFirstUpEvents = new Queue();
         private static readonly int m_MaxMouseEvents = 20;
 
         private static string m_LastExceptionAsString;
 
-        private static readonly SimpleQueue m_LastTouchCounts = new SimpleQueue();
+        private static readonly Queue m_LastTouchCounts = new Queue();
         private static readonly int m_MaxTouchCounts = 40;
 
         private static string m_BlockedInputID;
@@ -135,7 +135,7 @@ namespace TalreLin.Geometry.Debugging
         /// Keeps the queue at most max long by dropping the oldest entry after each enqueue; since
         /// it adds one at a time, one dequeue is enough.
         /// </summary>
-        private static void QueueWithMax<T>(SimpleQueue _Queue, T elt, int max)
+        private static void QueueWithMax<T>(Queue _Queue, T elt, int max)
         {
             _Queue.Enqueue(elt);
             if (_Queue.Count > max)
