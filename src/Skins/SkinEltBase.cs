@@ -14,7 +14,7 @@ namespace TalreLin.Geometry.Skins
 	{
 		public ElementBase					element;
 		public Color						color = Color.white;
-		public ElementBase.State			gb;
+		public ElementBase.State			state;
 		protected Material					m_Material;
 		protected float						m_Width = ElementBase.m_BaseWidth;
 		// -1 stretches the texture once over the whole ribbon.
@@ -49,7 +49,7 @@ namespace TalreLin.Geometry.Skins
 			base.Copy(_Src);
 			SkinEltBase lSrc = (SkinEltBase)_Src;
 			color = lSrc.color;
-			gb = lSrc.gb;
+			state = lSrc.state;
 			m_Material = lSrc.m_Material;
 			m_Width = lSrc.m_Width;
 			m_PatchLength = lSrc.m_PatchLength;
@@ -67,7 +67,7 @@ namespace TalreLin.Geometry.Skins
 		/// </summary>
 		public virtual void SetSkinInfoFromState(ElementBase.State _State)
 		{
-			gb = _State;
+			state = _State;
 		}
 
 		public virtual List<Vector2> GetLPntShape()

@@ -90,7 +90,7 @@ namespace TalreLin.Geometry.Skins.Day
 			// The previous base width is kept so a width change is flagged only when the state
 			// actually alters it.
 			float lWidthSaved = this.m_WidthBase;
-			this.gb = _State;
+			this.state = _State;
 			// Every state starts from width 5 and white; only target states widen to 10.
 			this.m_WidthBase=5F;
 			base.color =UnityEngine.Color.white;

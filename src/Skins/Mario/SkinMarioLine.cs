@@ -90,7 +90,7 @@ namespace TalreLin.Geometry.Skins.Mario
 		{
 			//On garde l epaisseur de base
 			float OldWidthBase	= m_WidthBase;
-			gb 					= _State;
+			state 				= _State;
 			m_WidthBase 		= 5;
 			color 				= Color.white;
 

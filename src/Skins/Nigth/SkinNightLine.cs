@@ -130,7 +130,7 @@ namespace TalreLin.Geometry.Skins.Nigth
 		{
 			//On garde l epaisseur de base
 			float OldWidthBase	= m_WidthBase;
-			gb 					= _State;
+			state 				= _State;
 			m_WidthBase 		= 5;
 			color 				= Color.white;
 

@@ -73,7 +73,7 @@ namespace TalreLin.Geometry.Skins.Picmin
                     m_Material = m_MatSnake;
                     break;
             }
-            gb = _State;
+            state = _State;
             // The flag is raised only when the width really changed, so the line points are not
             // recomputed when nothing moved.
             m_WidthHasChanged = v_OldWidth != m_Width;

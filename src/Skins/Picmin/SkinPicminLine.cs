@@ -71,7 +71,7 @@ namespace TalreLin.Geometry.Skins.Picmin
         public override void SetSkinInfoFromState(ElementBase.State _State)
         {
             float v_OldWidth = m_Width;
-            gb = _State;
+            state = _State;
             // Width defaults to 5, and only the Target states widen it to 10. A state not listed
             // keeps its current material.
             m_Width = 5f;
