@@ -76,7 +76,7 @@ namespace TalreLin.Geometry.Menus.Levels
             GameObject Temp = (GameObject)Resources.Load("Skin/Mario/TexturePoudre/AmuletteParticle");
 
 
-            ActionSerie ActSe_ength = new ActionSerie();
+            ActionSerie ActSerie = new ActionSerie();
 
 
             // First, a 2.5 s fade to full black hides the switch to ScTower.
@@ -102,9 +102,9 @@ namespace TalreLin.Geometry.Menus.Levels
 
             ActV2.updateValueCallback += () => m_BlackOpacite = ActV2.GetValue();
 
-            ActSe_ength.AddAction(ActV);
-            ActSe_ength.AddAction(ActDl);
-            ActSe_ength.AddAction(ActV2);
+            ActSerie.AddAction(ActV);
+            ActSerie.AddAction(ActDl);
+            ActSerie.AddAction(ActV2);
             
             ActionInterpolateVec ActInt = new ActionInterpolateVec(InterpolationUtility.Equations.Linear, Vector2.zero,
                                                     new Vector2(100, 100), 1.5f);
@@ -118,7 +118,7 @@ namespace TalreLin.Geometry.Menus.Levels
                         m_RctAmulette.y = GUIUtility.zoomPosition.y - ActInt.GetValue().x / 2;
                     };
 
-            ActSe_ength.AddAction(ActInt);
+            ActSerie.AddAction(ActInt);
 
             ActionDelegate ActDel = new ActionDelegate();
             ActDel.StartActionEvent += () =>
@@ -131,7 +131,7 @@ namespace TalreLin.Geometry.Menus.Levels
                     m_Mode = Mode.Load;
                 };
 
-            ActSe_ength.AddAction(ActDel);
+            ActSerie.AddAction(ActDel);
 
 
 
@@ -145,13 +145,13 @@ namespace TalreLin.Geometry.Menus.Levels
                         m_Radius = ActIntRad.GetValue();
                     };
 
-            ActSe_ength.AddAction(ActIntRad);
+            ActSerie.AddAction(ActIntRad);
 
             ActionWait ActWait = new ActionWait(1f);
 
 
 
-            ActSe_ength.AddAction(ActWait);
+            ActSerie.AddAction(ActWait);
             // Zooms from 0.6 to 0.45 while moving from the stage center to the door over 2 s.
             ActionZoomMove ActZMove = new ActionZoomMove(0.6f, 0.45f,
                                               new Vector2(512, ScTower.GetStageCenterFromChapterPto(LevelManager.Instance.currentChapter).y),
@@ -160,7 +160,7 @@ namespace TalreLin.Geometry.Menus.Levels
 
 
 
-            ActSe_ength.AddAction(ActZMove);
+            ActSerie.AddAction(ActZMove);
 
 
             ActionInterpolate ActIntRad2 = new ActionInterpolate(InterpolationUtility.Equations.Linear, 150, 0, 1);
@@ -170,7 +170,7 @@ namespace TalreLin.Geometry.Menus.Levels
                         m_Radius = ActIntRad2.GetValue();
                     };
 
-            ActSe_ength.AddAction(ActIntRad2);
+            ActSerie.AddAction(ActIntRad2);
 
             ActionDelegate ActDel2 = new ActionDelegate();
             // The door is unlocked only after the zoom has reached it.
@@ -190,10 +190,10 @@ namespace TalreLin.Geometry.Menus.Levels
 
                 };
 
-            ActSe_ength.AddAction(ActDel2);
+            ActSerie.AddAction(ActDel2);
 
             if (m_DoAmulette)
-                mActManager.Add(ActSe_ength);
+                mActManager.Add(ActSerie);
          
 
         }
