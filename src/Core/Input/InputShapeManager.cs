@@ -432,7 +432,7 @@ namespace TalreLin.Geometry.Core.Input {
         private List<ElementPoint> ExtractEltPntPos(List<Vector2> _lPnt, int _startindex = 0){      
            var range = 100f;
 
-            var postmatic = new List<ElementPoint>();
+            var corners = new List<ElementPoint>();
             var indexes = new List<int>();
 
             if(debugPoints == null)
@@ -470,28 +470,28 @@ namespace TalreLin.Geometry.Core.Input {
                 // point add that point only once.
                 var pnt = levelController.snapManager.GetSnapPoint(_lPnt[indexes[i]],(range /GUIUtility.zoomFactor), SnapManager.AcceptSnap.NoTarget,0);
                 if(pnt != null) {
-                    if(!postmatic.Contains(pnt))
-                        postmatic.Add(pnt);
+                    if(!corners.Contains(pnt))
+                        corners.Add(pnt);
                 }
             }
 
             // Same collinear pruning as the stoning step, including the wrap-around checks for a
             // closed stroke. Three points in a line reduce to the two end points.
-            if (postmatic.Count >= 3) {
-                for (var k = 0; k < postmatic.Count - 2; k++) {
-                    if(ElementFunction.PointsAreAligned_LL(postmatic[k].m_Pos, postmatic[k+1].m_Pos, postmatic[k+2].m_Pos)) {
-                        postmatic.RemoveAt(k + 1);
+            if (corners.Count >= 3) {
+                for (var k = 0; k < corners.Count - 2; k++) {
+                    if(ElementFunction.PointsAreAligned_LL(corners[k].m_Pos, corners[k+1].m_Pos, corners[k+2].m_Pos)) {
+                        corners.RemoveAt(k + 1);
                         k--;
                     }
                 }
-                if (postmatic.Count >= 3 && ElementFunction.PointsAreAligned_LL(postmatic[postmatic.Count-2].m_Pos, postmatic[postmatic.Count-1].m_Pos, postmatic[0].m_Pos)) {
-                    postmatic.RemoveAt(postmatic.Count - 1);
+                if (corners.Count >= 3 && ElementFunction.PointsAreAligned_LL(corners[corners.Count-2].m_Pos, corners[corners.Count-1].m_Pos, corners[0].m_Pos)) {
+                    corners.RemoveAt(corners.Count - 1);
                 }
-                if (postmatic.Count >= 3 && ElementFunction.PointsAreAligned_LL(postmatic[postmatic.Count-1].m_Pos, postmatic[0].m_Pos, postmatic[1].m_Pos)) {
-                    postmatic.RemoveAt(0);
+                if (corners.Count >= 3 && ElementFunction.PointsAreAligned_LL(corners[corners.Count-1].m_Pos, corners[0].m_Pos, corners[1].m_Pos)) {
+                    corners.RemoveAt(0);
                 }
             }
-            return postmatic;
+            return corners;
         }
 
         /// <summary>
