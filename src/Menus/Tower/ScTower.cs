@@ -673,14 +673,14 @@ namespace TalreLin.Geometry.Menus.Tower
         {
             // 0 at m_BornDown and 1 at m_BornUp, so the background scrolls in parallax with the
             // tower.
-            float nowant = GUIUtility.zoomPosition.y;
-            nowant = (m_BornDown - nowant) / (m_BornDown - m_BornUp);
+            float scrollRatio = GUIUtility.zoomPosition.y;
+            scrollRatio = (m_BornDown - scrollRatio) / (m_BornDown - m_BornUp);
 
             // The source rect keeps the screen's aspect ratio at the texture's full width. It is
             // then turned into 0..1 UV units, which is what Graphics.DrawTexture expects.
             Rect backgroundRct =
                 new Rect(0, 0, m_FondTex.width, m_FondTex.width * Screen.height / Screen.width);
-            backgroundRct.y = nowant * (m_FondTex.height - backgroundRct.height);
+            backgroundRct.y = scrollRatio * (m_FondTex.height - backgroundRct.height);
 
             backgroundRct.y /= m_FondTex.height;
 
