@@ -1237,13 +1237,13 @@ namespace TalreLin.Geometry.Menus.Polydex
                 rectName.width *= 2;
                 rectName.height = 30;
 
-                int titlefozize = 16;
+                int fontSize = 16;
 
                 float ratio = GUIUtility.GetScreenRefRatio();
-                titlefozize = Mathf.RoundToInt(titlefozize * ratio);
+                fontSize = Mathf.RoundToInt(fontSize * ratio);
 
                 fontManager.GUILabel(GUIUtility.AdaptToScreenRKeepRatio(rectName),
-                    TextManager.Get(sName), Color.black, titlefozize, TextAnchor.UpperLeft, true, false);
+                    TextManager.Get(sName), Color.black, fontSize, TextAnchor.UpperLeft, true, false);
 
                 //draw famillystr
                 string sFamillyStr = TextManager.Get("Polydex.Familly") + " : " + TextManager.Get(evoInfo.m_FamillyStr);
@@ -1257,12 +1257,12 @@ namespace TalreLin.Geometry.Menus.Polydex
                 rectFamillyStr.width *= 2;
                 rectFamillyStr.height = 30;
 
-                titlefozize = 12;
+                fontSize = 12;
 
-                titlefozize = Mathf.RoundToInt(titlefozize * ratio);
+                fontSize = Mathf.RoundToInt(fontSize * ratio);
 
                 Color famillyColor = (evoInfo.m_FamillyStr == "TRI") ? evoTriColor : evoQuadColor;
-                fontManager.GUILabel(rectFamillyStr.AdaptToScreenRKeepRatio(), sFamillyStr, famillyColor, titlefozize,
+                fontManager.GUILabel(rectFamillyStr.AdaptToScreenRKeepRatio(), sFamillyStr, famillyColor, fontSize,
                     TextAnchor.LowerLeft, false, false);
             }
         }
