@@ -66,7 +66,7 @@ namespace TalreLin.Geometry.Audio
 		{
 			if (startAfterCinematic)
 			{
-				return 8f;
+				return introRainDuration;
 			}
 			return stateTimeMap[state];
 		}
