@@ -162,7 +162,7 @@ namespace TalreLin.Geometry.Actions
 			{
 				throw new System.Exception("Obj is not : " + typeof(T));
 			}
-			T result = (T)((object)obj);
+			T result = (T)obj;
 			return result;
 		}
 

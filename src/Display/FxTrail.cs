@@ -112,7 +112,7 @@ namespace TalreLin.Geometry.Display
 		{
 			// simple way : each point of the polyline defines a trail section 
 			
-			TrailSection[] _section = new TrailSection[(int)_LPnt.Count];
+			TrailSection[] _section = new TrailSection[_LPnt.Count];
 			// First compute the total length 
 			float totalLength = 0;
 			float offsetLength = 0;

@@ -183,7 +183,7 @@ namespace TalreLin.Geometry.Menus
 
         protected static GameObject FindAndAdaptToScreenR(string _GOName)
         {
-            var go = GameObject.Find(_GOName) as GameObject;
+            var go = GameObject.Find(_GOName);
             if (go != null)
             {
                 var iss = go.GetComponent<GUITextureReplacement>();

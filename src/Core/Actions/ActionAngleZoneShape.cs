@@ -77,7 +77,7 @@ namespace TalreLin.Geometry.Core.Actions
 				Material l_Mat = Resources.Load("Skin/Picmin/Fx/MaterialSablier") as Material;
 				
 				// Copied so that colour and threshold changes affect only this zone.
-				m_GoZone.GetComponent<Renderer>().material = (Material)GameObject.Instantiate(l_Mat);
+				m_GoZone.GetComponent<Renderer>().material = GameObject.Instantiate(l_Mat);
 				
 				// Value is zeroed, then hue shifts 32 away from the sign of saturation and
 				// saturation becomes (s+100)*3; s = 0 gives 300.

@@ -98,7 +98,7 @@ namespace TalreLin.Geometry.Core.Actions
 			
 			m_IsPlaying = true;
 			
-			m_BadgeGO = (GameObject)GameObject.Instantiate(m_BadgePrefab);
+			m_BadgeGO = GameObject.Instantiate(m_BadgePrefab);
 			m_BadgeGO.transform.localScale = new Vector3(1.5f,1.5f,1.5f);
 			m_BadgeGO.transform.position = m_StartPos;
 			

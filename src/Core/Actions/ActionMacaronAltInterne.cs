@@ -216,7 +216,7 @@ namespace TalreLin.Geometry.Core.Actions
                 Material Gm = (Material)Resources.Load("Skin/Picmin/Fx/MatParallel");
                 // The material is instantiated so changing the color and shader values affects
                 // this mesh only, not the shared asset.
-                m_MeshPara.GetComponent<Renderer>().material = (Material)Object.Instantiate(Gm);
+                m_MeshPara.GetComponent<Renderer>().material = Object.Instantiate(Gm);
 
                 HSV Hsv = m_Mac1.m_HSV;
 

@@ -140,7 +140,7 @@ namespace TalreLin.Geometry.Core.Actions
 
             // The loaded material is copied so its color and _Alpha changes stay local to this
             // action.
-            m_ColorMat = (Material)Object.Instantiate(m_ColorMat);
+            m_ColorMat = Object.Instantiate(m_ColorMat);
             m_ColorMat.color = Color.white;
             m_ColorMat.SetFloat("_Alpha", 0);
 
@@ -166,7 +166,7 @@ namespace TalreLin.Geometry.Core.Actions
             ChangeShapeFromTex(m_ShapeFrom);
             ChangeShapeToTex(m_ShapeTo);
 
-            m_ColorMat = (Material)Object.Instantiate(m_ColorMat);
+            m_ColorMat = Object.Instantiate(m_ColorMat);
 
             m_ColorMat.color = _Col;
             m_ColorMat.SetFloat("_Alpha", 0);

@@ -22,7 +22,7 @@ namespace TalreLin.Geometry.Core.Actions
 			this.m_P2 = _Line.GetLineSupport().m_P2;
 			if (ActionParticleOnLine.PrefabCircle == null)
 			{
-				ActionParticleOnLine.PrefabCircle = (UnityEngine.Resources.Load<UnityEngine.GameObject>("Skin/ShapesHead/SelectionCercle2") as UnityEngine.GameObject);
+				ActionParticleOnLine.PrefabCircle = UnityEngine.Resources.Load<UnityEngine.GameObject>("Skin/ShapesHead/SelectionCercle2");
 			}
 		}
 

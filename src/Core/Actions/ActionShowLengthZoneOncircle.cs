@@ -138,7 +138,7 @@ namespace TalreLin.Geometry.Core.Actions
 
 			if(m_Mat!=null && m_TexDeg!=null)
 			{
-				Graphics.DrawTexture (r, m_TexDeg, (Material)null);
+				Graphics.DrawTexture (r, m_TexDeg, null);
 			}
 			// The reverse rotation restores the GUI matrix for later drawing.
 			if(m_Angle!=0)

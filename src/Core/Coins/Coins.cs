@@ -23,7 +23,7 @@ namespace TalreLin.Geometry.Core.Coins
 			
 			// The material is copied per renderer so each coin's texture offset animates
 			// independently.
-			gameObject.GetComponent<Renderer>().material = (Material)GameObject.Instantiate(m_Mat);
+			gameObject.GetComponent<Renderer>().material = GameObject.Instantiate(m_Mat);
 			// The sheet holds 13 frames of 32 pixels across 416 pixels, so one frame is 32/416 of
 			// the width.
 			gameObject.GetComponent<Renderer>().material.mainTextureScale = new Vector2(32f/416f,1f);

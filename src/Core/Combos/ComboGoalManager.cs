@@ -723,7 +723,7 @@ namespace TalreLin.Geometry.Core.Combos
                     // On décrémente le compteur pour montrer les bulles restant à remplir
                 
                     var CbType = ComboTypeFromElementName(element.m_NameElt);
-                    var actGoalBulle = ((ActionBulleGoal)ActionBulleGoal.GetActGoalFromType(CbType));
+                    var actGoalBulle = ActionBulleGoal.GetActGoalFromType(CbType);
                     ActionBulleGoal.DecreaseGoalType(CbType);
 
                     if (element is ElementShapeBase && actGoalBulle != null)

@@ -307,7 +307,7 @@ namespace TalreLin.Geometry.Core.Combos
             else if (m_TmpSnake.GetState() != ElementBase.State.Contextible)
             {
                 m_TmpSnake.SetState(ElementBase.State.Contextible, true);
-                ((Component) m_TmpSnake.m_SkinBase.m_SkinFxMeshBehaviour)
+                m_TmpSnake.m_SkinBase.m_SkinFxMeshBehaviour
                     .GetComponent<Renderer>().material.mainTexture =
                     Resources.Load<Texture2D>("Skin/Night/snakes/gris");
             }

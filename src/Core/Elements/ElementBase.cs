@@ -556,7 +556,7 @@ namespace TalreLin.Geometry.Core.Elements
                 // so colour changes do not leak between elements.
                 m_ColosionMaterialBase = (Material)Resources.Load("Std/Shader/ColorShadMat");          // Pour la collision et le drawcollision
             }
-            m_CollisionMaterial = (Material)UnityEngine.Object.Instantiate(m_ColosionMaterialBase);
+            m_CollisionMaterial = UnityEngine.Object.Instantiate(m_ColosionMaterialBase);
         }
     }
 }

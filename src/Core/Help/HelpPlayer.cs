@@ -210,7 +210,7 @@ namespace TalreLin.Geometry.Core.Help
             if (_rule.name == "FusionMacaron")
             {
                 List<ElementLineBase> lines = new List<ElementLineBase>();
-                for (int k = 0; k < _rule.elements.Count; k++) { lines.Add((ElementLineBase)LevelController.instance.elementGraphManager.GetLineFromMacaron((ElementMacaron)_rule.elements[k])); }
+                for (int k = 0; k < _rule.elements.Count; k++) { lines.Add(LevelController.instance.elementGraphManager.GetLineFromMacaron((ElementMacaron)_rule.elements[k])); }
                 return LevelController.instance.elementGraphManager.elementMacaronManager.LinesGetSameMacaron(lines);
             }
 

@@ -56,7 +56,7 @@ namespace TalreLin.Geometry.Core.Input
             // managers do not duplicate them.
             if (GameObject.Find("CamTrail(Clone)") == null)
             {
-                camera = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/CamTrail") as GameObject, new Vector3(0, 0, -10), Quaternion.identity) as GameObject).GetComponent<Camera>();
+                camera = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/CamTrail") as GameObject, new Vector3(0, 0, -10), Quaternion.identity).GetComponent<Camera>();
                 camera.gameObject.SetActive(false);
             }
             else
@@ -66,7 +66,7 @@ namespace TalreLin.Geometry.Core.Input
 
             if (GameObject.Find("CamTrailTuto(Clone)") == null)
             {
-                cameraTutorial = (UnityEngine.Object.Instantiate(Resources.Load("Prefabs/CamTrailTuto") as GameObject, new Vector3(0, 0, -10), Quaternion.identity) as GameObject).GetComponent<Camera>();
+                cameraTutorial = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/CamTrailTuto") as GameObject, new Vector3(0, 0, -10), Quaternion.identity).GetComponent<Camera>();
                 cameraTutorial.gameObject.SetActive(false);
             }
             else

@@ -375,7 +375,7 @@ namespace TalreLin.Geometry.Core.Input {
                     ComboManager.instance.contextManager.InitNewContext(new ElementBase[] {element});
                     List<ElementBase> listPntBase = new List<ElementBase>();
                     for (var i = 0; i < listPnt.Count; i++) {
-                        listPntBase.Add((ElementBase)listPnt[i]);
+                        listPntBase.Add(listPnt[i]);
                     }
                     HelpManager.NotifyRuleExecuted("TriBase_Points", listPntBase, element);
                 } else if (!ElementBase.EltListComparaison(true, ComboManager.instance.contextManager.currentContextElements, new ElementBase[] {alreadyExist})) {
@@ -552,7 +552,7 @@ namespace TalreLin.Geometry.Core.Input {
                     ComboManager.instance.contextManager.InitNewContext(new ElementBase[] {el});
                     List<ElementBase> listPntBase = new List<ElementBase>();
                     for (var i = 0; i < listpnt.Count; i++) {
-                        listPntBase.Add((ElementBase)listpnt[i]);
+                        listPntBase.Add(listpnt[i]);
                     }
                     HelpManager.NotifyRuleExecuted("QuadBase_Points", listPntBase, el);
                     

@@ -123,7 +123,7 @@ namespace TalreLin.Geometry.Core.Levels
             {
                 if (_lelt[i].GetType().IsSubclassOf(typeof(ElementCargoBase)))
                 {
-                    lLsubelt.AddRange((IEnumerable<ElementBase>)((ElementCargoBase)_lelt[i]).GetLExistingSubElt());
+                    lLsubelt.AddRange(((ElementCargoBase)_lelt[i]).GetLExistingSubElt());
                 }
                 else
                 {

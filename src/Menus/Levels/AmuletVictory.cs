@@ -124,7 +124,7 @@ namespace TalreLin.Geometry.Menus.Levels
             ActDel.StartActionEvent += () =>
                 {
 
-                    m_ParticleAmulette = (GameObject)Instantiate(Temp, Vector3.zero, Quaternion.identity);
+                    m_ParticleAmulette = Instantiate(Temp, Vector3.zero, Quaternion.identity);
                     m_ParticleAmulette.transform.parent = gameObject.transform;
 
                     // Switching to Load starts the per-frame orbit in UpdateAmulette.

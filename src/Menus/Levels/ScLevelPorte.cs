@@ -109,8 +109,8 @@ namespace TalreLin.Geometry.Menus.Levels
                 new Vector2(64f, 64f),
                 (Texture2D)Resources.Load("Images/Buttons/Retour"),
                 (Texture2D)Resources.Load("Images/Buttons/Retour"),
-                (Texture2D)null,
-                (Texture2D)null)
+                null,
+                null)
             {
                 PixelInset = new Vector2(32f, -32f)
             };
@@ -415,10 +415,10 @@ namespace TalreLin.Geometry.Menus.Levels
 
         protected override void InternalOnGUI()
         {
-            GUI.DrawTexture(GUIUtility.AdaptToScreenR(new Rect(0.0f, 0.0f, 1024f, 768f)), (Texture)this.m_TexFond);
+            GUI.DrawTexture(GUIUtility.AdaptToScreenR(new Rect(0.0f, 0.0f, 1024f, 768f)), this.m_TexFond);
             MActManager.OnGUI();
             GUI.DrawTexture(GUIUtility.AdaptRealToScreen(m_RctLastStage),
-                (Texture)(Texture2D)Resources.Load("Images/ChapterContent/9"));
+                (Texture2D)Resources.Load("Images/ChapterContent/9"));
             for (int index = 0; index < m_LStages.Count; ++index)
                 m_LStages[index].Draw();
             levelController.OnGUI();
@@ -562,13 +562,13 @@ namespace TalreLin.Geometry.Menus.Levels
                 m_RealSize = new Vector2(40f, 40f);
                 m_Lvl = _Lvlpto;
                 this.name = "ButtonDoor" + _Lvlpto.name;
-                this.Size = new Vector2((float)((Texture)_tex).width, (float)((Texture)_tex).height);
+                this.Size = new Vector2((float)_tex.width, (float)_tex.height);
                 this.Position = _pos;
                 this.Scale = Vector2.one;
                 this.texture = _tex;
                 this.clickTexture = _tex;
                 this.selfDrawn = true;
-                ButtonManager.Instance.AddButton((Button)this);
+                ButtonManager.Instance.AddButton(this);
                 onUpdate += () =>
                 {
                     // With m_Locked true the amulet pulses between 0.5 and 1.1 alpha, with a
@@ -649,7 +649,7 @@ namespace TalreLin.Geometry.Menus.Levels
 
             public void Draw()
             {
-                GUI.DrawTexture(GUIUtility.AdaptRealToScreen(m_Rct), (Texture) m_Texture);
+                GUI.DrawTexture(GUIUtility.AdaptRealToScreen(m_Rct), m_Texture);
                 // Chapter names are drawn over the images only when m_ProdVersion is false.
                 if (AppStatusManager.m_ProdVersion)
                     return;

@@ -1364,9 +1364,9 @@ namespace TalreLin.Geometry.Menus.Play
 			// The shepherd prefab index is clamped to the range 1-8. The wall textures below use
 			// the raw index.
 			GameObject GoS = (GameObject)Resources.Load("Prefabs/Shepherd/Shepherd" + Mathf.Max(1, Mathf.Min(_Index, 8)).ToString());
-			GameObject Shep = (GameObject)GameObject.Instantiate(GoS);
+			GameObject Shep = GameObject.Instantiate(GoS);
 			// The polydex gets its own separate instance from the one placed under ShepGo.
-			this.levelController.Polydex.SetShepherd((GameObject)GameObject.Instantiate(GoS));
+			this.levelController.Polydex.SetShepherd(GameObject.Instantiate(GoS));
 
 			// Scale is read before parenting and restored afterward, so the prefab keeps its own
 			// local scale.

@@ -460,7 +460,7 @@ namespace TalreLin.Geometry.Menus.World
 		public void BurstGreenParticles()
 		{
             // z of -10 puts the particles in front of the monster as seen by the camera.
-            GameObject go = GameObject.Instantiate(GreenParticle, transform.position + new Vector3(0, 0, -10), Quaternion.identity) as GameObject;
+            GameObject go = GameObject.Instantiate(GreenParticle, transform.position + new Vector3(0, 0, -10), Quaternion.identity);
 			go.GetComponent<ParticleSystem>().playbackSpeed = 10;
 			go.GetComponent<ParticleSystem>().Play();
 		}

@@ -125,7 +125,7 @@ namespace TalreLin.Geometry.Core.Tutorials.Anims
             if (m_HasSwipeTrail && m_SwipeTrail != null)
             {
                 var endPos = m_CurrentActionShowTexture.m_Pos + m_SwipeTrailOffset;
-                m_SwipeTrail.DragUpdate((global::TalreLin.Geometry.Core.Elements.ElementPoint) null, global::TalreLin.Geometry.Utilities.GUIUtility.AdaptToScreen(endPos, false));
+                m_SwipeTrail.DragUpdate(null, global::TalreLin.Geometry.Utilities.GUIUtility.AdaptToScreen(endPos, false));
             }
 
             return base.Update_LL();

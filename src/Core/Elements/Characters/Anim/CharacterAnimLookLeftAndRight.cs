@@ -61,7 +61,7 @@ namespace TalreLin.Geometry.Core.Elements.Characters.Anim
                 m_CrtState = (MvtState)nexStateInt;
 
                 // Only Center uses the long idle, so Right and Left are held for just 0.5 s.
-                if ((MvtState)m_CrtState == MvtState.Center)
+                if (m_CrtState == MvtState.Center)
                 {
                     m_AnimDuration = m_EyeIdleDuration;
                     m_NbMoveToCenter++;
@@ -78,7 +78,7 @@ namespace TalreLin.Geometry.Core.Elements.Characters.Anim
             float deltaInterpol = 0;
 
             // Hold states keep deltaInterpol at 0, and their cases set fixed positions.
-            if ((MvtState)m_CrtState != MvtState.Center &&
+            if (m_CrtState != MvtState.Center &&
                 m_CrtState != MvtState.Right &&
                 m_CrtState != MvtState.Left)
                 deltaInterpol = InterpolationUtility.Interpol(InterpolationUtility.Equations.QuadEaseOut, currDeltaTime, 0.0f, 1.0f, m_AnimDuration);

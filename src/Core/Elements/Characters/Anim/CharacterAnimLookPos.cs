@@ -77,7 +77,7 @@ namespace TalreLin.Geometry.Core.Elements.Characters.Anim
                 else
                     m_AnimDuration = m_EyeMovingDuration;
 
-                if ((MvtState)m_CrtState == MvtState.Center)
+                if (m_CrtState == MvtState.Center)
                     m_NbMoveToCenter++;
 
                 // The event repeats on every state change while the count is 1, which covers the
@@ -89,7 +89,7 @@ namespace TalreLin.Geometry.Core.Elements.Characters.Anim
             float currDeltaTime = deltaTime;
             float deltaInterpol = 0;
 
-            if ((MvtState)m_CrtState != MvtState.Center && m_CrtState != MvtState.Pos)
+            if (m_CrtState != MvtState.Center && m_CrtState != MvtState.Pos)
                 deltaInterpol = InterpolationUtility.Interpol(InterpolationUtility.Equations.QuadEaseOut, currDeltaTime, 0.0f, 1.0f, m_AnimDuration);
 
             switch (m_CrtState)
