@@ -162,8 +162,7 @@ namespace TalreLin.Geometry.Actions
 			{
 				throw new System.Exception("Obj is not : " + typeof(T));
 			}
-			T result = (T)obj;
-			return result;
+			return (T)obj;
 		}
 
 		public List<ActionBase> GetActionsOfType(System.Type _t)
