@@ -387,7 +387,7 @@ namespace TalreLin.Geometry.Display.Buttons
         {
             for (int i = m_LButton.Count - 1; i >= 0; i--)
             {
-                ((m_LButton[i]) as Button).DestroyBt();
+                m_LButton[i].DestroyBt();
             }
             m_LButton.Clear();
         }
