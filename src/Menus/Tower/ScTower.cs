@@ -111,12 +111,6 @@ namespace TalreLin.Geometry.Menus.Tower
         {
             MouseController.m_ZoomControl = false;
             MouseController.m_MoveControl = false;
-            // InitScene reads m_DoorStageRect, so it sets the rect the same way before reading it.
-            // InternalStart calls InitMode(Start) only after InitScene returns, and this then
-            // reuses the already loaded texture.
-            LoadTexture(ref m_DoorStageTex, "Images/ChapterContent/9");
-            m_DoorStageRect = new Rect(512f - m_DoorStageTex.width / 2f,
-                384f - m_DoorStageTex.height / 2f, m_DoorStageTex.width, m_DoorStageTex.height);
             m_DoorRect = new Rect(0, 0, 80, 80);
             m_DoorRect = GeometryUtility.SyncRectCenter(m_DoorRect, new Vector2(508.7f, 163));
             LoadTexture(ref m_FondTex, "Images/ChapterContent/Fond");
@@ -167,6 +161,7 @@ namespace TalreLin.Geometry.Menus.Tower
             m_APos[7] = new Vector2(17, 4223 + 16);
             m_APos[8] = new Vector2(36, 4979 + 16);
 
+            // The door stage rect is set here, before the floors below are placed from it.
             LoadTexture(ref m_DoorStageTex, "Images/ChapterContent/9");
             m_DoorStageRect = new Rect(512f - m_DoorStageTex.width / 2f,
                 384f - m_DoorStageTex.height / 2f, m_DoorStageTex.width, m_DoorStageTex.height);
