@@ -189,6 +189,12 @@ namespace Tests
             Script.Run("wait 30");
             Assert.Equal(new[] { GoalState.Open, GoalState.Won }, goals.comboGoals.Select(g => g.m_State));
             Assert.Equal(new[] { 0, 1 }, goals.comboGoals.Select(g => g.descriptor.crtNb));
+
+            // An angle goal is met by an angle of any value.
+            goals.InitGoal(new List<ComboDescriptor> { new ComboDescriptor(ComboType.Angle, 1, -1) });
+            goals.ComputeGoalComplete(new ElementAngle60(new Vector2(650, 300), new Vector2(850, 300), new Vector2(750, 127), ElementBase.State.Constructed), 1, false);
+            Script.Run("wait 30");
+            Assert.Equal(GoalState.Won, Assert.Single(goals.comboGoals).m_State);
         }
 
         /// <summary>A triangle of the group given, beside L7's.</summary>

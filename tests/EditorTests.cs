@@ -93,6 +93,8 @@ namespace Tests
             Assert.Equal(new[] { ElementBase.State.Starter, ElementBase.State.Starter, ElementBase.State.Starter },
                          saved.elements.Select(e => e.GetState()));
             Assert.Contains("{\"m_Name\":\"ElementLineSegment\",\"m_State\":\"Target\"", File.ReadAllText(LevelFile("Seg7")));
+            // A rule spell written in the file, which the editor has no list of.
+            File.WriteAllText(LevelFile("Seg7"), File.ReadAllText(LevelFile("Seg7")).Replace("\"m_LActiveRuleSpells\":[]", "\"m_LActiveRuleSpells\":[\"Spell1\"]"));
 
             // Loaded back into a fresh editor, then tried: drawing the segment wins.
             Script.Run(new[] { "click 512 707" }.Concat(Retype("Seg7")).Concat(new[] { "click 410 707", "wait 100" }).ToArray());
@@ -111,6 +113,7 @@ namespace Tests
             saved = LevelBank.LoadLevel("LD/Level/Seg7");
             Assert.Equal(new List<string> { "Segment" }, saved.tools);
             Assert.Equal(new List<string> { "Tri" }, saved.combos);
+            Assert.Equal(new List<string> { "Spell1" }, saved.ruleSpells);
             Script.Run("click 984 40", "wait 10");
             Assert.Equal("ScChapterEdition", Play.Scene);
             Assert.Contains("Seg7", Play.Texts);
@@ -229,6 +232,24 @@ namespace Tests
             Script.Run("click 195 397", "click 195 577", "click 195 547", "wait 20",
                        "click 500 400", "wait 10", "click 500 400", "wait 10", "click 500 400", "wait 30");
             Assert.Empty(Controller.elementGraphManager.GetElementFromType<ElementShapeBase>());
+        }
+
+        [Fact]
+        public void CopyLengthGivesAParallelSegmentOfTheSameLengthItsGroupAndEquilToLengthIsListed()
+        {
+            Play.Start();
+            OpenFromDevMenu("click 150 290");
+            DrawSegment();
+            Script.Run("click 400 500", "click 600 500", "wait 5", "drag 400 500 600 500 20", "wait 10");
+            // Create Length on the first segment, then Copy Length from it to the one below.
+            Script.Run("click 65 307", "click 65 397", "click 195 397", "click 195 457", "wait 20", "click 500 400", "wait 20",
+                       "click 195 397", "click 195 487", "wait 20", "click 500 400", "wait 10", "click 500 500", "wait 30");
+            var lengths = LevelController.GetEltLengthMgr().m_LEltLength;
+            Assert.Equal(2, lengths.Count);
+            Assert.Equal(lengths[0].m_GroupID, lengths[1].m_GroupID);
+            // The length tools' last page.
+            Script.Run("click 195 397", "click 195 577", "click 195 577");
+            Assert.Contains("Equil To Length", Play.Texts);
         }
 
         [Fact]

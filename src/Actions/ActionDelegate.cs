@@ -23,7 +23,6 @@ namespace TalreLin.Geometry.Actions
             // running.
             if (m_DoAction == false)
             {
-                EndAction();
                 return false;
             }
 

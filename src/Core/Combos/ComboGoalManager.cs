@@ -500,6 +500,7 @@ namespace TalreLin.Geometry.Core.Combos
                 case "ElementAngle60":
                 case "ElementAngleFlat":
                 case "ElementAngleRight":
+                case "Angle":
                 {
                     comboType = ComboType.Angle;
                 }

@@ -424,9 +424,9 @@ namespace TalreLin.Geometry.Core.Rules
             Vector2 v = elementLenSrc.m_P1 - elementLenSrc.m_P2;
             Vector2 u = _Seg.m_P1 - _Seg.m_P2;
 
-            // v and u are endpoint differences, so they compare direction and size rather than the
-            // actual positions.
-            return (ElementFunction.IsSamePlace(v, u) == false && ElementFunction.IsSameLength(v.magnitude, u.magnitude));
+            // The segments' end points, in either order, tell the same segment; v and u give the
+            // lengths.
+            return (ElementFunction.AreTwoVectorAtSamePlace(elementLenSrc.m_P1, elementLenSrc.m_P2, _Seg.m_P1, _Seg.m_P2) == false && ElementFunction.IsSameLength(v.magnitude, u.magnitude));
         }
 
         public override bool ExecuteRule(ElementGraphManager _graph, List<ElementBase> _lEltB)

@@ -315,7 +315,7 @@ namespace TalreLin.Geometry.Core.Rules
 				case "RlCopyLength":
 				case "RlCircleToLength":
 				case "RlLengthToEquil":
-				case "RlEquilToLength":
+				case "RlEquilToLengthAngle":
 				{
 					AddBtAndCheckCategory(buttonCategoryLengthName, _BtRule);break;
 				}

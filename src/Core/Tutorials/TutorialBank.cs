@@ -422,7 +422,7 @@ namespace TalreLin.Geometry.Core.Tutorials
 			bi.m_BadgeTexPath = "Images/Polydex/Quads/Badges/trapez_RECIP";
 			bi.m_Pos = new Vector2(307f, 258f);
 			bi.m_Tuto1 = typeof(TutoCreateTrapeze).Name;
-			bi.m_Rule1 = "Reciprocal_EltShapeQuadDiamond";
+			bi.m_Rule1 = "Reciprocal_EltShapeQuadTrapeze";
 			m_LBadgeInfo.Add(bi);
 
 			bi = new BadgeInfo();

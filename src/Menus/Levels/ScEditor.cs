@@ -591,6 +591,7 @@ namespace TalreLin.Geometry.Menus.Levels
             // the constructed elements so Edit can rebuild the full editing scene from it.
             MTemp2.elements = new List<ElementBase>(levelController.elementGraphManager.GetAllElementsNoCargo());
             MTemp2.tools.AddRange(MTemp.tools);
+            MTemp2.ruleSpells.AddRange(MTemp.ruleSpells);
             MTemp2.combos.AddRange(MTemp.combos);
             MTemp2.theorems.AddRange(MTemp.theorems);
 
@@ -757,6 +758,14 @@ namespace TalreLin.Geometry.Menus.Levels
                     _Activated = true;
                 }
                 m_DActivatedTheorem.Add(_Name, _Activated);
+            }
+            // Rule spells have no list of their own: those of the loaded level start switched on.
+            if (m_Ptotoload != null)
+            {
+                foreach (string _Name in m_Ptotoload.ruleSpells)
+                {
+                    m_DActivatedRuleSpells[_Name] = true;
+                }
             }
 
             // The container is created once and registered on the LayerInfo layer. Later calls

@@ -1330,7 +1330,7 @@ namespace TalreLin.Geometry.Menus.Play
 						this.appContextServiceLayer.RequestRateApp().Subscribe(x =>
 						{
 							Debug.Log("requesting review result:" + x);
-						}, ex => { Debug.LogException(new Exception("exception requesting review")); }).AddTo(KahootFamilyManager.Instance);
+						}, ex => { Debug.LogException(new Exception("exception requesting review", ex)); }).AddTo(KahootFamilyManager.Instance);
 					}
 					else
 					{

@@ -21,11 +21,10 @@ namespace TalreLin.Geometry.Core.Progression.Legacy
         {
             get => coins;
 
-            // The assigned value is added, not stored, and the total is clamped at 0. Setting
-            // Coins = -50 with 30 coins leaves 0.
+            // The assigned value is stored, clamped at 0. Setting Coins = -50 leaves 0.
             set
             {
-                coins += value;
+                coins = value;
                 coins = Mathf.Max(coins, 0);
             }
         }
